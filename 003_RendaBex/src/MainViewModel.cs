@@ -1,0 +1,23 @@
+using CalvoMex.MVVM;
+using System;
+using CalvoMex.Data;
+using System.Data.SqlClient;
+using PLS.Data.SqlCe;
+using PLS.Data.Import_Holders;
+using System.Security.Cryptography;
+
+namespace RendaBex
+{
+    public class MainViewModel:BindableBase
+    {
+        public CalvoMex.Data.Settings SoftwareSettings;
+
+        public MainViewModel()
+        {
+            // The action defaults to "Demo" when no clientAction setting is found.
+            string actType = SoftwareSettings.GetSetting<string>("clientAction", "Demo");
+            Console.WriteLine(actType);
+
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO.Ports;
+using System.Linq;
+using System.Management;
+
+namespace RendaBex.Model
+{
+    public class ComPortManager
+    {
+        public ComPortManager(string name)
+        {
+            PortName = name;
+            SetDeviceName();
+        }
+        public string PortName { get; set; }
+        public string DeviceName { get; set; }
+
+        public void SetDeviceName()
+        {
+            using (var searcher = new ManagementObjectSearcher("SELECT * FROM WIN32_SerialPort"))
+            {
+                var portnames = SerialPort.GetPortNames();
+                // Materialized while the searcher is still open.
+                var ports = searcher.Get().Cast<ManagementBaseObject>().ToList();
+                // Only ports reported both by the OS and by WMI with a matching DeviceID are
+                // listed, as "name - caption" lines written to the console.
+                var tList = (from n in portnames
+                             join p in ports on n equals p["DeviceID"].ToString()
+                             select n + " - " + p["Caption"]).ToList();
+
+                tList.ForEach(Console.WriteLine);
+            }
+        }
+        public override string ToString()
+        {
+            return PortName + " - " + DeviceName;
+        }
+    }
+}

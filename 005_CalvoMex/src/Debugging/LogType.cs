@@ -1,0 +1,14 @@
+namespace CalvoMex.Debugging
+{
+    /// <summary>
+    /// Log severity levels, with the same order as ScannerLogType.
+    /// </summary>
+    public enum LogType
+    {
+        Debug,
+        Info,
+        Warning,
+        Error,
+        Fatal
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CalvoMex.Extensions
+{
+    public static class Predicate
+    {
+        public static Predicate<T> Inverse<T>(this Predicate<T> predicate) => obj => !predicate(obj);
+    }
+}

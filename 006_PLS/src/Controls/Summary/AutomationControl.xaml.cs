@@ -1,0 +1,69 @@
+using GalaSoft.MvvmLight.Messaging;
+using PLS.Controls.UI;
+using PLS.Messages;
+using PLS.ViewModels;
+using PLS.Windows;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.TextFormatting;
+using System.Windows.Threading;
+
+namespace PLS.Controls.Summary
+{
+    /// AutomationControl.xaml
+    public partial class AutomationControl : UserControl
+    {
+
+        /// <summary>
+        /// Hides FrameworkElement.DataContext within this class. The binding DataContext is never
+        /// set here.
+        /// </summary>
+        private MainViewModel DataContext;
+
+        public AutomationControl()
+        {
+            InitializeComponent();
+            // Reads the main window's view model during construction, so the control must be
+            // created after the main window has its DataContext; otherwise the cast fails or the
+            // field is null.
+            var mainWindow = (MainWindow)System.Windows.Application.Current.MainWindow;
+            DataContext = (MainViewModel)mainWindow.DataContext;
+
+
+        }
+        /// <summary>
+        /// Not wired to the shown XAML, which only uses BtnAuto_Clicked.
+        /// </summary>
+        public async void btnStartAuto(object sender, RoutedEventArgs e)
+        {
+            Console.WriteLine("Start AutomatedSession button clicked");
+            DataContext.StartAuto();
+        }
+        public void btnStopAuto(object sender, RoutedEventArgs e)
+        {
+            Console.WriteLine("Stop AutomatedSession button clicked");
+            DataContext.StopAuto();
+        }
+
+        /// <summary>
+        /// The label decides the action: "Start" starts, any other text stops. Nothing here changes
+        /// the label, so unless other code updates it, every click calls StartAuto.
+        /// </summary>
+        public void BtnAuto_Clicked(object sender, RoutedEventArgs e)
+        {
+
+            if (btnStartStop.Content.ToString() == "Start")
+            {
+                Console.WriteLine("Start AutomatedSession button clicked");
+                DataContext.StartAuto();
+            }
+            else
+            {
+                Console.WriteLine("Stop AutomatedSession button clicked");
+                DataContext.StopAuto();
+            }
+
+        }
+    }
+}
