@@ -8,10 +8,12 @@ using System.Text;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
+using CalvoMex;
 using CalvoMex.Collections;
 using CalvoMex.Extensions;
 using CalvoMex.Net;
 
+using FixedLength = CalvoMex.Collections.FixedLength;
 using Character = System.Char;
 using Integer = System.Int32;
 using SmallInteger = System.Int16;

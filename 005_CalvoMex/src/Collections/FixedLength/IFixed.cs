@@ -1,11 +1,13 @@
+using System.Collections.Generic;
+
 namespace CalvoMex.Collections.FixedLength
 {
     /// <summary>
     /// Indexed access to a collection with a fixed Count.
     /// </summary>
-    public interface IFixed<T>
+    public interface IFixed<T> : IList<T>
     {
-        T this[int index] { get; set; }
-        int Count { get; }
+        new T this[int index] { get; set; }
+        new int Count { get; }
     }
 }
