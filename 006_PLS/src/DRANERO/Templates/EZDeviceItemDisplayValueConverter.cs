@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows.Data;
 using static System.Int32;
 using CalvoMex.EZAnything.Utils;
+using CalvoMex.Units;
 
 namespace DRANERO.Templates
 {
@@ -18,10 +19,10 @@ namespace DRANERO.Templates
 		{
 			// Exactly three values are required. Anything else, or wrong types, gives an empty
 			// string.
-			if (values != null && values.Count() == 3 && values[0].GetType()== typeof(EZUnits) && values[1].GetType() == typeof(DeviceType))
+			if (values != null && values.Count() == 3 && values[0].GetType()== typeof(EzUnits) && values[1].GetType() == typeof(DeviceType))
 			{
 				string unitSymbol = string.Empty;
-				EZUnits unit = (EZUnits)values[0];
+				EzUnits unit = (EzUnits)values[0];
 				DeviceType deviceType = (DeviceType)values[1];
 
 				unitSymbol = CalvoMex.EZAnything.Utils.Utility.GetUnitAbbreviation(unit, deviceType);
