@@ -1,15 +1,14 @@
-using System;
-
 namespace CalvoMex.EZAnything.Data
 {
     /// <summary>
     /// A place on the vehicle. Each door has a bit of its own, so a byte of door flags (as a
-    /// device reports its active doors) casts straight to a DoorLocation. A door's other names
-    /// (LF, LeftFront, LhFr, Frontleft, ...) are the same value: callers store a location under
-    /// one name and compare it under another. Left, Right, Front and Rear are four further flags;
-    /// together they stand for any door.
+    /// device reports its active doors) casts straight to a DoorLocation and HasFlag tells the
+    /// doors apart. A door's other names (LF, LeftFront, LhFr, Frontleft, ...) are the same
+    /// value: callers store a location under one name and compare it under another. Left, Right,
+    /// Front and Rear are four further flags; together they stand for any door. The enum has no
+    /// [Flags] attribute: with the many names of "no place" (0), flag formatting would write
+    /// them all into every name.
     /// </summary>
-    [Flags]
     public enum DoorLocation
     {
         None = 0,
