@@ -7,8 +7,8 @@ namespace CalvoMex.EZAnything.Data.DynamicSettings
     /// </summary>
     public enum SettingUniqueKeyValues : ushort
     {
-        WindowRadius = DynamicSettingInfo.Key.WindowRadius,
-        Radius = DynamicSettingInfo.Key.DoorRadius,
+        WindowRadius = (ushort)DynamicSettingInfo.Key.WindowRadius,
+        Radius = (ushort)DynamicSettingInfo.Key.DoorRadius,
         UpperPerimeterTolerance = 85,
         LowerPerimeterTolerance = 106,
         UpperWarning = 710,
