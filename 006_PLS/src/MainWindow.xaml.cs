@@ -48,7 +48,7 @@ using CalvoMex.EZAnything.Data;
 using PLS.Data;
 using PLS.Data.Events;
 using CalvoMex.EZAnything.Data.Interfaces;
-using CalvoMex.DRM.EzKey;
+using static CalvoMex.DRM.EzKey;
 
 #endregion
 

@@ -10,6 +10,8 @@ namespace CalvoMex.DRM
         Audit,
         EzSlam,
         PL5,
+        // The name the line program (PLS) uses for this product.
+        PLS = PL5,
         EZ3D,
         EZMotion,
         EZMatix,
@@ -97,7 +99,14 @@ namespace CalvoMex.DRM
     public enum Pl5Feature
     {
         Base,
-        Vin
+        Vin,
+        // The modes and features the line program (PLS) uses.
+        Enabled,
+        Disabled,
+        On,
+        Pro,
+        POUpload,
+        PerformWeld
     }
 
     public enum AuditFeature

@@ -1,5 +1,4 @@
 using Aladdin.HASP;
-using DevExpress.Xpf.Bars.Customization;
 using CalvoMex.Data;
 using CalvoMex.DRM;
 using CalvoMex.Utils;

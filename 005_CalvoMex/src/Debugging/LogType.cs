@@ -9,6 +9,7 @@ namespace CalvoMex.Debugging
         Info,
         Warning,
         Error,
+        ERROR = Error,
         Fatal
     }
 }

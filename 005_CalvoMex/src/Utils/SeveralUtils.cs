@@ -51,7 +51,7 @@ namespace CalvoMex.Utils
 
                 foreach (int _code in license.Value)
                 {                    
-                    output += " - " + Enums.GetFeatureName(license.Key, _code);                    
+                    output += " - " + DRM.Enums.GetFeatureName(license.Key, _code);                    
                 }
             }
             return output;
@@ -93,7 +93,7 @@ namespace CalvoMex.Utils
 
                     foreach (int _code in license.Value)
                     {
-                        output += " - " + Enums.GetFeatureName(license.Key, _code);
+                        output += " - " + DRM.Enums.GetFeatureName(license.Key, _code);
                     }
                 }
             }

@@ -158,4 +158,47 @@ namespace CalvoMex.DataTypes.Char
       _code = CharToASCIICode(value[0]);
     }
   }
+
+  public class CharASCIIConverter : TypeConverter
+  {
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+    {
+      if (sourceType == typeof(CharASCII)) { return true; }
+      switch (Type.GetTypeCode(sourceType))
+      {
+      case TypeCode.Char:
+      case TypeCode.String:
+        return true;
+      }
+      return base.CanConvertFrom(context, sourceType);
+    }
+    public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, Object value)
+    {
+      if (value.GetType() == typeof(CharASCII)) { return value; }
+      switch (Type.GetTypeCode(value.GetType()))
+      {
+      case TypeCode.Char: return (CharASCII)(char)value;
+      case TypeCode.String:
+        // Like ReadXml, only a text of exactly one character is a CharASCII.
+        if (((string)value).Length != 1) { throw new InvalidCastException("CharASCII content not composed of one (1) character."); }
+        return (CharASCII)((string)value)[0];
+      }
+      return base.ConvertFrom(context, culture, value);
+    }
+    public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+    {
+      if (destinationType == typeof(CharASCII)) { return true; }
+      switch (Type.GetTypeCode(destinationType))
+      {
+      case TypeCode.Char:
+      case TypeCode.String:
+        return true;
+      }
+      return base.CanConvertTo(context, destinationType);
+    }
+    public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, Object value, Type destinationType)
+    {
+      return ((IConvertible)value).ToType(destinationType, culture);
+    }
+  }
 }

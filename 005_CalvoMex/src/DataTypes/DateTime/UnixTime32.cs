@@ -189,4 +189,50 @@ namespace CalvoMex.DataTypes.DateTime
       _seconds = OffsetToSecondsSinceEpoch(reader.ReadElementContentAsDateTime());
     }
   }
+
+  public class UnixTime32Converter : TypeConverter
+  {
+    public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+    {
+      if (sourceType == typeof(UnixTime32)) { return true; }
+      if (sourceType == typeof(DateTimeOffset)) { return true; }
+      switch (Type.GetTypeCode(sourceType))
+      {
+      case TypeCode.Int32:
+      case TypeCode.DateTime:
+      case TypeCode.String:
+        return true;
+      }
+      return base.CanConvertFrom(context, sourceType);
+    }
+    public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, Object value)
+    {
+      var type = value.GetType();
+      if (type == typeof(UnixTime32)) { return value; }
+      if (type == typeof(DateTimeOffset)) { return (UnixTime32)(DateTimeOffset)value; }
+      switch (Type.GetTypeCode(type))
+      {
+      case TypeCode.Int32:    return (UnixTime32)(int)value;
+      case TypeCode.DateTime: return (UnixTime32)(DateTimeOffset)(System.DateTime)value;
+      case TypeCode.String:   return (UnixTime32)DateTimeOffset.Parse((string)value, culture);
+      }
+      return base.ConvertFrom(context, culture, value);
+    }
+    public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+    {
+      if (destinationType == typeof(UnixTime32)) { return true; }
+      if (destinationType == typeof(DateTimeOffset)) { return true; }
+      switch (Type.GetTypeCode(destinationType))
+      {
+      case TypeCode.Int32:
+      case TypeCode.String:
+        return true;
+      }
+      return base.CanConvertTo(context, destinationType);
+    }
+    public override object ConvertTo(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, Object value, Type destinationType)
+    {
+      return ((IConvertible)value).ToType(destinationType, culture);
+    }
+  }
 }

@@ -185,7 +185,7 @@ namespace CalvoMex.UI.Windows
                 // before the user types anything.
                 CheckInputFields();
             }
-            else if (appProductChecker.KeyType != KeyType.LicGen)
+            else if (appProductChecker.KeyType != EzKey.EzKeyType.LicGen)
             {
                 licenceStateGrayIcon.Visibility = licenceStateYellowIcon.Visibility = licenceStateRedIcon.Visibility = Visibility.Collapsed;
                 licenceStateGreenIcon.Visibility = Visibility.Visible;
