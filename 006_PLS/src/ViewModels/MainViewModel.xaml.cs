@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using CalvoMex;
 using CalvoMex.BarcodeInput.Scanner;
 using CalvoMex.EZAnything;
 using CalvoMex.EZAnything.Data;

@@ -13,6 +13,11 @@ namespace CalvoMex.BarcodeInput.Scanner
         private readonly CoreScanner.CCoreScanner _cCoreScanner;
         public EventHandler<BarcodeEventArgs> WhenBarcodeScanned { get; set; }
 
+        public CoreScannerComImpl()
+        {
+            _cCoreScanner = new CoreScanner.CCoreScannerClass();
+        }
+
         /// <summary>
         /// Any status not listed here, including success, passes silently.
         /// </summary>

@@ -24,6 +24,33 @@ namespace CalvoMex.BarcodeInput.Scanner
         public bool ApiOpen { get; set; }
         public List<string> UserMessages;
         public Panasonic.Toughbook.BCR.BarcodeScanner[] toughScanners;
+
+        /// <summary>
+        /// Opens the CoreScanner API for all scanner types and registers for barcode events.
+        /// </summary>
+        public ZebraScannerManager()
+        {
+            UserMessages = new List<string>();
+            _cCoreScannerClass = new CoreScanner.CCoreScannerClass();
+            ApiOpen = OpenApi(ScannerTypes.All);
+            if (ApiOpen)
+            {
+                string inXml = new XElement("inArgs",
+                    new XElement("cmdArgs",
+                        new XElement("arg-int", 1),
+                        new XElement("arg-int", (int)ScannerEvents.Barcode))).ToString();
+                _cCoreScannerClass.ExecCommand((int)ScannerOpCodes.RegisterForEvents, ref inXml, out string outXml, out int status);
+            }
+        }
+
+        /// <summary>
+        /// A serial port came or went, so a scanner may have been plugged in or out: the API is
+        /// opened again to take in the scanners attached now.
+        /// </summary>
+        public void SerialPortService_PortsChanged(object sender, SerialPortService.PortsChangedArgs e)
+        {
+            ApiOpen = OpenApi(ScannerTypes.All);
+        }
         /// <summary>
         /// Returns true only when Open reports Success. Locked and all other codes are logged and
         /// give false.
