@@ -237,9 +237,9 @@ namespace CalvoMex.DRM
             else
             {
                 keyType = EzKeyType.Software;
-                DRM_Utils.ReadDeviceIdFile(out loginStatus, out keyId);
                 try
                 {
+                    DRM_Utils.ReadDeviceIdFile(out loginStatus, out keyId);
                     keyData = EzKeyData.GetKeyData(DRM_Utils.GetKeyDataFromKey(keyId, DRM_Utils.ReadSoftwareLicenseFile()));
                     TracingInformation tracingInfo = keyData == null ? null : DRM_Utils.ReadTracingFile();
                     if (tracingInfo != null)
@@ -249,8 +249,8 @@ namespace CalvoMex.DRM
                 }
                 catch (Exception ex)
                 {
-                    // A licence that can't be read is no licence.
-                    Logger.Log("Unable to read the software license", LogType.Error, ex);
+                    // A software key that can't be read holds no licence.
+                    Logger.Log("Unable to read the software key", LogType.Error, ex);
                     keyData = null;
                 }
             }

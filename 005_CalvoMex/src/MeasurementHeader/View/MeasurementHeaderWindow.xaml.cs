@@ -81,7 +81,7 @@ namespace CalvoMex.MeasurementHeader.View
 		public static void ShowDialog(Stream templateStream, Stream headerStream)
 		{
 			Template template;
-			try { template = Template.ReadFromStream(templateStream); }
+			try { template = Model.Template.ReadFromStream(templateStream); }
 			catch (IOException)
 			{ EZMDialogView.Show(strings.A_TemplateIOException_255, strings.A_Warning_255, MessageBoxButton.OK, MessageBoxImage.Error); return; }
 			catch (FormatException)
