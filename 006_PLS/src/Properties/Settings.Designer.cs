@@ -63,5 +63,17 @@ namespace PLS.Properties {
                 this["InitialStartup"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string LangSet {
+            get {
+                return ((string)(this["LangSet"]));
+            }
+            set {
+                this["LangSet"] = value;
+            }
+        }
     }
 }
