@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.IO;
+using CalvoMex.DRM;
+using Xunit;
+
+namespace PLS.Tests.CalvoMex
+{
+    // The HASP stand-in finds no dongle, so the checker falls back to the software key of the
+    // machine, which holds no licence here.
+    public class LicenceTests
+    {
+        [Fact]
+        public void WithoutKeyOrLicenceThePlsIsUnlicensed()
+        {
+            var checker = new ProductChecker(Product.PLS, 0);
+            var changes = new List<LicenseChangedEventArgs>();
+            checker.OnKeyChanged += (sender, e) => changes.Add(e);
+
+            Assert.Equal(EzKey.EzKeyStatus.EmptyKey, checker.CheckProductLicense());
+            Assert.Equal(EzKey.EzKeyStatus.EmptyKey, checker.ProductStatus);
+            Assert.Empty(checker.GetLicenses());
+            Assert.Empty(checker.EnabledFeatures);
+            // No feature came or went, so no change was raised.
+            Assert.Empty(changes);
+        }
+
+        [Fact]
+        public void LicenceFileThatIsNotAnEncryptedLicenceIsRefused()
+        {
+            var checker = new ProductChecker(Product.PLS, 0);
+            string file = Path.GetTempFileName();
+            try
+            {
+                // The licence in plain text, as it would be without the vendor's encryption.
+                var licence = new EzKeyData(new V2CData(EzKey.EzKeyType.Software, checker.DeviceId, "Org", "User", "user@example.com",
+                    licType: LicenseType.Permanent,
+                    licenses: new Dictionary<Product, List<int>> { { Product.PLS, new List<int> { (int)Pl5Feature.Enabled } } }));
+                File.WriteAllText(file, licence.ToString());
+
+                EzKeyData imported = EzKeyConverter.EncryptedString2KeyData(File.ReadAllText(file));
+
+                Assert.Equal(EzKey.UpdateStatus.BadV2C, checker.ImportKeyData(imported));
+                Assert.Empty(checker.EnabledFeatures);
+                Assert.NotEqual(EzKey.EzKeyStatus.Ok, checker.CheckProductLicense());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
