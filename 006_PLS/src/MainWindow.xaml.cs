@@ -154,7 +154,7 @@ public MainWindow()
 				// first RefreshUI.
 				mvm.CreatePLSConnect();
 				
-				if (((App)Application.Current).AppProductChecker.EnabledFeatures.Contains(Pl5Feature.Enabled))
+				if (((App)Application.Current).AppProductChecker.EnabledFeatures.Contains((int)Pl5Feature.Enabled))
 				{
 					Application.Current.Dispatcher.Invoke(() => mvm.pLS = Pl5Feature.Enabled);
 				}
@@ -208,7 +208,7 @@ public MainWindow()
 
                 // pLS follows the feature set first. The ToManyInstances branch queues Disabled
                 // later at the same priority, so in that case Disabled wins.
-                if (e.NewFeatures.Contains(Pl5Feature.Enabled))
+                if (e.NewFeatures.Contains((int)Pl5Feature.Enabled))
                 {
                     Application.Current.Dispatcher.InvokeAsync(() => ((MainViewModel)DataContext).pLS = Pl5Feature.Enabled);
                 }
