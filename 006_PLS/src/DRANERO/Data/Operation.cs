@@ -1,13 +1,13 @@
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.MVVM;
-using DRANERO.Data.Models;
+using PLS.Data.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Annotations;
 
-namespace DRANERO.Data
+namespace PLS.Data
 {
     /// <summary>
     /// Required keys combine door, measurement type, pin number and point name; each key holds

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 
-namespace DRANERO.Templates
+namespace PLS.Templates
 {
    /// <summary>
    /// Paints a gradient background only when the first value is a true flag and the second value

@@ -7,7 +7,7 @@ using static System.Int32;
 using CalvoMex.EZAnything.Utils;
 using CalvoMex.Units;
 
-namespace DRANERO.Templates
+namespace PLS.Templates
 {
    /// <summary>
    /// Formats a reading as a number with two decimals, followed by the unit symbol. Values are

@@ -1,11 +1,11 @@
 using CalvoMex.EZAnything.Data;
-using DRANERO.Utils;
+using PLS.Utils;
 using System;
 using System.Globalization;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 
-namespace DRANERO.Templates
+namespace PLS.Templates
 {
    /// <summary>
    /// Chooses a device icon. Values are connection state, initialization state and device type, in

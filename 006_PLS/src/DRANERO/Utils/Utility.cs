@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-namespace DRANERO.Utils
+namespace PLS.Utils
 {
    internal class Utility
    {

@@ -11,16 +11,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using EZLink = CalvoMex.EZAnything.Data.Models.Link;
 using EZMeasurement = CalvoMex.EZAnything.Data.Models.Measurement;
 using EZModel = CalvoMex.EZAnything.Data.Models.Model;
 using EZLoc = CalvoMex.EZAnything.Data.Models.Location;
 using EZLights = CalvoMex.EZAnything.Data.LedState;
 using EZSimpleDevice = CalvoMex.EZAnything.EZSimpleDevice;
-using DRANERO.ViewModels;
+using PLS.ViewModels;
 using DevExpress.Xpf.Core;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     /// <summary>
     /// Interaction logic for FakeDeviceControl.xaml
@@ -277,7 +276,7 @@ namespace DRANERO.Controls.Summary
             MeasurementType measurementType = currentDeviceType == DeviceType.EZ_SPEED ? MeasurementType.GAP : MeasurementType.FLUSH;
             // Find a compatible device from the `DevicesConnected` list based on the measurement type.
             List<DeviceType> compatibleDeviceTypes = GetDeviceTypesForMeasurement(measurementType);
-            EZSimpleDevice currentTargetDevice = viewModel.DRANEROConnect.DevicesConnected.FirstOrDefault(device =>
+            EZSimpleDevice currentTargetDevice = viewModel.PLSConnect.DevicesConnected.FirstOrDefault(device =>
                                                 device != null && compatibleDeviceTypes.Contains(device.Type));
 
             // Uses the view model's current location here, while tolerance lights later use the
@@ -396,7 +395,7 @@ namespace DRANERO.Controls.Summary
             previousFakeMeasurement = null;
             currentFakeMeasurement = null;
             // Ends the session on every connected device, not only the one that received readings.
-            foreach (EZSimpleDevice devices in (DataContext as MainViewModel).DRANEROConnect.DevicesConnected)
+            foreach (EZSimpleDevice devices in (DataContext as MainViewModel).PLSConnect.DevicesConnected)
             {
                 if (devices != null)
                 {
@@ -412,7 +411,7 @@ namespace DRANERO.Controls.Summary
                 var mainViewModel = DataContext as MainViewModel;
                 MeasurementType measurementType = currentFakeMeasurement.Type;
                 List<DeviceType> compatibleDeviceTypes = GetDeviceTypesForMeasurement(measurementType);
-                EZSimpleDevice currentTargetDevice = mainViewModel.DRANEROConnect.DevicesConnected.FirstOrDefault(device =>
+                EZSimpleDevice currentTargetDevice = mainViewModel.PLSConnect.DevicesConnected.FirstOrDefault(device =>
                                                     device != null && compatibleDeviceTypes.Contains(device.Type));
                 if (currentTargetDevice != null)
                 {
@@ -490,7 +489,7 @@ namespace DRANERO.Controls.Summary
 
         private void starButton_Clicked()
         {
-            System.Collections.ObjectModel.ObservableCollection<EZSimpleDevice> devices = (DataContext as MainViewModel).DRANEROConnect.DevicesConnected;
+            System.Collections.ObjectModel.ObservableCollection<EZSimpleDevice> devices = (DataContext as MainViewModel).PLSConnect.DevicesConnected;
 
             if (devices == null || !devices.Any()) // if no device is connnected
             {
@@ -532,7 +531,7 @@ namespace DRANERO.Controls.Summary
         private void RandomNextValue()
         {
             var mainViewModel = DataContext as MainViewModel;
-            EZSimpleDevice device = mainViewModel.DRANEROConnect.DevicesConnected.FirstOrDefault(d => d != null && d.SessionActive);
+            EZSimpleDevice device = mainViewModel.PLSConnect.DevicesConnected.FirstOrDefault(d => d != null && d.SessionActive);
             if (device != null)
             {
                 int rndValue;
@@ -558,7 +557,7 @@ namespace DRANERO.Controls.Summary
         private void calculateAverageValue()
         {
             var mainViewModel = DataContext as MainViewModel;
-            System.Collections.ObjectModel.ObservableCollection<EZSimpleDevice> devices = mainViewModel.DRANEROConnect?.DevicesConnected;
+            System.Collections.ObjectModel.ObservableCollection<EZSimpleDevice> devices = mainViewModel.PLSConnect?.DevicesConnected;
             if (devices != null && devices.Any())
             {
                 foreach (EZSimpleDevice device in devices)

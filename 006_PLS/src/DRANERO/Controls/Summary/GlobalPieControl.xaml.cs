@@ -5,11 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Microsoft.Win32;
-using DRANERO.Properties;
-using DRANERO.ViewModels;
+using PLS.Properties;
+using PLS.ViewModels;
 using DevExpress.Xpf.Charts;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     public partial class GlobalPieControl : UserControl
     {

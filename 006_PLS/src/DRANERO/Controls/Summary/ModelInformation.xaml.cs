@@ -8,7 +8,7 @@ using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.Extensions;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     /// <summary>
     /// Interaction logic for ModelInformation.xaml

@@ -7,7 +7,7 @@ using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     /// <summary>
     /// Interaction logic for RHRRWindowControl.xaml 

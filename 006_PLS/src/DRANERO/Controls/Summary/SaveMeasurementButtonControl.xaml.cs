@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
-using DRANERO.ViewModels;
+using PLS.ViewModels;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     /// <summary>
     /// Interaction logic for SaveMeasurementButtonControl.xaml 

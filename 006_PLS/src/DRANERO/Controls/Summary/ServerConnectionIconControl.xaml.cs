@@ -1,12 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DRANERO.ViewModels;
-using DRANERO.Controls.CustomDialogs;
-using DRANERO.Data;
-using DRANERO.Data.Events;
+using PLS.ViewModels;
+using PLS.Controls.CustomDialogs;
+using PLS.Data;
+using PLS.Data.Events;
 
-namespace DRANERO.Controls.Summary
+namespace PLS.Controls.Summary
 {
     /// <summary>
     /// Interaction logic for ServerConnectionIconControl.xaml 
