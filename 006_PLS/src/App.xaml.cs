@@ -18,10 +18,6 @@ using CalvoMex.DRM;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.Debugging;
 using PLS.Controls.Summary;
-using PLSLogic;
-using PLSLogic.Calculations;
-using PLSLogic.ReportingSQL;
-using ScreenResolutionChecker;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.Forms.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;
@@ -31,7 +27,6 @@ using PLS.Utils;
 using PLS.PLSSettings;
 using Screen = System.Windows.Forms.Screen;
 using Point = System.Windows.Point;
-using CalvoMex.EZAnything.Data.ViewModels;
 using MessageBoxAlias = System.Windows.MessageBox;
 
 namespace PLS

@@ -2,7 +2,6 @@ using System.Windows.Automation.Peers;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Automation;
-using DevExpress.Xpf.Editors.Helpers;
 using DevExpress.Xpf.Editors.Settings;
 using DevExpress.Xpf.Grid.LookUp;
 

@@ -3,20 +3,14 @@ using DevExpress.Xpf.Gauges;
 using CalvoMex.Data;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Repository;
 using CalvoMex.EZAnything.Utils;
-using CalvoMex.Gauges;
-using CalvoMex.Xpf;
 using GalaSoft.MvvmLight.Messaging;
 using Microsoft.Win32;
 using Newtonsoft.Json;
-using PLS.Bradeto.Lib;
 using PLS.ViewModels;
-using PLS.ViewModels.Reporting;
 using System;
 using System.Collections.Concurrent;
 using System.Windows;
-using Excel = Microsoft.Office.Interop.Excel;
 
 namespace PLS
 {

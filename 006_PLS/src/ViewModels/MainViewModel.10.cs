@@ -18,23 +18,15 @@ using System.Linq;
 using System.Windows;
 using System.Runtime.InteropServices;
 using System.Timers;
-using PLS.CustomTypes;
-using PLS.Devices;
 using DevExpress.Mvvm.Native;
 using System.Threading.Tasks;
 using System.Windows.Controls;
-using PLS.EngineeringTools;
 using PLS.Data.Events;
-using PLS.Data.UoW;
 using PLS.PLSSettings;
-using PLS.Windows;
-using PLS.Reporting_Tools;
 using DevExpress.XtraPrinting;
 using System.Windows.Input;
 using Converter = CalvoMex.EZAnything.Utils.Converter;
 using DevExpress.Xpf.Gauges;
-using DevExpress.Xpf.Core.ServerMode;
-using PLS.Rensaren;
 
 namespace PLS.ViewModels
 {

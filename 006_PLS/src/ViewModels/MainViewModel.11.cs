@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Ink;
 using System.IO.Ports;
 
 using DevExpress.XtraPrinting;
@@ -20,19 +19,13 @@ using CalvoMex.EZAnything.Data.Models;
 using Point = System.Windows.Point;
 using CalvoMex.MVVM;
 
-using PLS.Mercedes;
 using PLS.Properties;
-using PLS.RCM;
 using PLS.PLSSettings;
 using System.Net.Sockets;
 using Microsoft.Win32;
-using PLS.Views;
-using DevExpress.XtraReports.UI.PivotGrid;
 using System.Data.SqlServerCe;
 using System.Collections.Generic;
-using PLS.LEDBoard;
 using System.Windows.Threading;
-using PLS.Rensaren;
 using System.Diagnostics.Eventing;
 
 namespace PLS.ViewModels

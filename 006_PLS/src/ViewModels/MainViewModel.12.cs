@@ -7,7 +7,6 @@ using CalvoMex.MVVM;
 using DevExpress.Xpf.Core;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Data.Repositories;
 using System.Threading.Tasks;
 using System.Net.NetworkInformation;
 using System.Data.SqlClient;

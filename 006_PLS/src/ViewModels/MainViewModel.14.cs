@@ -14,28 +14,16 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using CalvoMex.EZAnything;
 using CalvoMex.Debugging;
-using CalvoMex.EZAnything.Data.UIItems;
 using DevExpress.Xpf.Core;
-using CalvoMex.Data.Events;
-using PLS.Errors;
 using PLS.PLSSettings;
 using PLS.ViewModels;
 using PLS.Data;
 using PLS.Data.Events;
-using PLS.Data.Helpers;
-using PLS.Data.Operations;
 using CalvoMex.MVVM;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Data.Repositories;
-using CalvoMex.Extensions.Generic;
 
 using CalvoMex.EZAnything.Data.Interfaces;
 
-using static CalvoMex.EZAnything.DefaultModels;
-using static CalvoMex.EZAnything.DefaultDatabaseModels;
-using PLS.ViewModels.Filters;
-using Filter = CalvoMex.EZAnything.Data.Models.Filter;
-using Segment = PLS.Data.Helpers.Segment;
 
 
 namespace PLS.ViewModels

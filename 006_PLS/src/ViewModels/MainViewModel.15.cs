@@ -21,7 +21,7 @@ namespace PLS.ViewModels
         /// <summary>
         /// Resets every connected device and measurement view for a new VIN, then resolves
         /// CurrentModel in this order: earlier records for the same VIN, the previous VIN, then a
-        /// VIN lookup. Rensaren and Mercedes overrides are applied after that. If no model resolves,
+        /// VIN lookup. Rensaren and Bradeto overrides are applied after that. If no model resolves,
         /// the previous VIN's values are re-imported and the method returns before the model is
         /// pushed to devices.
         /// </summary>
@@ -350,10 +350,10 @@ namespace PLS.ViewModels
                 return;
             }
 
-            // The Mercedes override runs after the VIN-based resolution and takes precedence over
+            // The Bradeto override runs after the VIN-based resolution and takes precedence over
             // it. A soft-close vehicle uses SoftCloseModelId before the id reported for the VIN.
             // When neither applies, CurrentModel is left as already resolved.
-            if (MercedesMode && mercedesClient != null)
+            if (BradetoMode && bradetoClient != null)
             {
                 if (CurrentVehicleSoftClose.GetValueOrDefault())
                 {
@@ -364,7 +364,7 @@ namespace PLS.ViewModels
                     }
                     else
                     {
-                        MercedesConsoleLogger($"Vin '{vin}' is soft close but no model with Id 'SoftClose' found in Models; falling back to Unknown.");
+                        BradetoConsoleLogger($"Vin '{vin}' is soft close but no model with Id 'SoftClose' found in Models; falling back to Unknown.");
                         CurrentModel = UnknownModel();
                     }
                 }
@@ -377,13 +377,13 @@ namespace PLS.ViewModels
                     }
                     else
                     {
-                        MercedesConsoleLogger($"AMDV/EMDV returned ModelId '{mercedesModelId}' but no matching entry found in Models.");
+                        BradetoConsoleLogger($"AMDV/EMDV returned ModelId '{mercedesModelId}' but no matching entry found in Models.");
                         CurrentModel = UnknownModel();
                     }
                 }
                 else
                 {
-                    MercedesConsoleLogger($"Could not determine model via AMDV/EMDV for vin '{vin}'.");
+                    BradetoConsoleLogger($"Could not determine model via AMDV/EMDV for vin '{vin}'.");
                 }
             }
 

@@ -12,24 +12,13 @@ using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.DynamicSettings;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Data.SettingProfiles;
-using CalvoMex.EZAnything.Data.SettingProfiles.Lazy;
 using CalvoMex.EZAnything.Data.SettingProfiles.Persistence;
-using CalvoMex.EZAnything.Utility;
-using CalvoMex.EZAnything.Data.Devices.Interfaces;
 using CalvoMex.EZAnything.Data.Errors.Messaging.Interfaces;
 using GalaSoft.MvvmLight;
-using PLS.Rensaren;
-using PLS.Rensaren.Signals;
-using CalvoMex.Logging;
-using PLS.Plus;
+using Completed = DRANERO.Rensaren.Completed;
 using System.Net.WebSockets;
-using PLS.Bradeto;
-using PLS.Classes;
-using PLS.Enums;
 using PLS.Properties;
-using DevExpress.Xpf.Ribbon;
 using System.Windows.Threading;
-using PLS.Connections;
 
 namespace PLS.ViewModels
 {

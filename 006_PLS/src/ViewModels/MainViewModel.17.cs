@@ -9,27 +9,20 @@ using System.Net.Sockets;
 using System.Timers;
 using System.Windows;
 using DevExpress.Xpf.Core;
-using CalvoMex.Alerts;
-using CalvoMex.Command;
 using CalvoMex.EZAnything;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.Extensions;
-using CalvoMex.HoleEdge;
 using CalvoMex.MVVM;
 using GalaSoft.MvvmLight.CommandWpf;
 using Newtonsoft.Json;
-using Plus;
-using LocationSequence = CalvoMex.EZAnything.Data.Models.LocationSequence;
-using Mercedes;
-using MercedesDevice = Mercedes.Device;
+using DRANERO;
+using ProductionNumber = DRANERO.Bradeto.ProductionNumber;
 using System.Windows.Controls;
 using System.Management;
-using PLS.Utility;
 using Measurement = CalvoMex.EZAnything.Data.Models.Measurement;
 using System.Windows.Threading;
 using Newtonsoft.Json.Linq;
-using PLS.Views;
 using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
@@ -40,7 +33,6 @@ namespace PLS.ViewModels
 {
     public partial class MainViewModel : BindableBase
     {
-        public delegate void CurrentDeviceMeasurementsCollectionChangedDelegate(object sender, MeasurementEventArgs e);
 
         /// <summary>
         /// Runs as async void, so exceptions escape to the dispatcher rather than to a caller. The
@@ -58,7 +50,7 @@ namespace PLS.ViewModels
             try
             {
                 HandleVinChange();
-                if (MercedesMode && mercedesClient != null)
+                if (BradetoMode && bradetoClient != null)
                 {
                     // If the upcoming-VIN dispatch already kicked off an AMDV request for this
                     // exact vin, await that task and consume its result.
@@ -77,7 +69,7 @@ namespace PLS.ViewModels
 
                             CurrentVehicleSoftClose = null;
                             mercedesModelId = null;
-                            MercedesConsoleLogger($"AMDV/EMDV query failed for vin '{vin}': {ex.Message}. Falling back to model's default measurement count.");
+                            BradetoConsoleLogger($"AMDV/EMDV query failed for vin '{vin}': {ex.Message}. Falling back to model's default measurement count.");
                         }
                         finally
                         {
@@ -249,11 +241,11 @@ namespace PLS.ViewModels
                 {
                     // Waits at most 10 seconds. A timeout is skipped quietly so that a later pass
                     // can retry.
-                    assemblyData = await mercedesClient.RequestAssemblyDataAsync(number, productionPoint, TimeSpan.FromSeconds(10));
+                    assemblyData = await bradetoClient.RequestAssemblyDataAsync(number, productionPoint, TimeSpan.FromSeconds(10));
                 }
                 catch (TimeoutException)
                 {
-                    MercedesConsoleLogger($"Timed out waiting for EMDV response for vehicle {buildNumber}; skipping reconciliation for now.");
+                    BradetoConsoleLogger($"Timed out waiting for EMDV response for vehicle {buildNumber}; skipping reconciliation for now.");
                     return;
                 }
 

@@ -3,7 +3,6 @@ using CalvoMex.EZAnything;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.DynamicSettings;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.IO;
 using CalvoMex.MVVM;
 using System;
 using System.Collections.Generic;
@@ -564,9 +563,9 @@ public async void Connect_OnMeasurement(object sender, MeasurementEventArgs e)
                         {
                             SendCommandToAis(AisVehicleCompleteString);
                         }
-                        if (MercedesMode && mercedesClient != null)
+                        if (BradetoMode && bradetoClient != null)
                         {
-                            SendResultsToMercedes();
+                            SendResultsToBradeto();
                         }
                         ExportMeasurements(false);
                         WaitScreenShown = false;

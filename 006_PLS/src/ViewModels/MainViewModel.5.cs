@@ -8,8 +8,6 @@ using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Utils;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
-using PLS.Interfaces;
-using PLS.Services;
 using QuickConverter;
 using System;
 using System.Collections.Generic;

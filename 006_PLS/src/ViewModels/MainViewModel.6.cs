@@ -17,29 +17,14 @@ using System.IO;
 using System.Text.RegularExpressions;
 
 using DevExpress.Xpf.Core;
-using DevExpress.Utils;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 
-using PLS.Converter;
-using PLS.Window;
-
 using PLS.Data;
-using PLS.Bradeto;
-using PLS.Rensaren;
-using PLS.View;
-using PLS.ViewModels.CalibrationModels;
-using PLS.ViewModels.DeviceFactories;
-using PLS.ViewModels.Interfaces;
 
-using static PLS.Bradeto.Constraints;
-
-using static PLS.ViewModels.Interfaces.IMainViewModel;
-
+using CalvoMex.EZAnything;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.Analysis.Abstract.EZModels;
-using CalvoMex.EZAnything.EZDevices;
 using CalvoMex.EZAnything.Data.DynamicSettings;
 
 using CalvoMex.Enums;
@@ -50,28 +35,12 @@ using ClosedXML.Excel;
 
 using DevExpress.Mvvm;
 using System.IO.Compression;
-using DevExpress.XtraPrinting.Native;
-using PLS.Dialogs;
 using System.Windows.Media.Animation;
-using DevExpress.XtraPrinting.Drawing;
 using System.Net.NetworkInformation;
 using System.Windows.Interop;
 using System.Windows.Media.Media3D;
-using CalvoMex.EZAnything.EZDevices.Enums;
-using PLS.ViewModels.ViewElements;
 using CalvoMex.EZAnything.Data.SettingProfiles.Persistence;
-using CalvoMex.EZAnything.Data.SettingProfiles.Interfaces;
-using CalvoMex.EZAnything.Data.SettingProfiles.REST.DTO;
-using PLS.Converter.JsonConverter;
-using PLS.ViewModels.DataTable;
-using ViewModels.GageMaintenance;
-using CalvoMex.SettingProfiles;
-using BaseSettingProfile = CalvoMex.SettingProfiles.BaseSettingProfile;
-using PLS.Dialogs.Data;
-using SpeedPodProfile = PLS.ViewModels.DeviceFactories.SpeedPodProfile;
 using PLS.Data.Models;
-using PLSSharedResources.ViewModels;
-using static PLS.ViewModels.Enums;
 
 
 namespace PLS.ViewModels

@@ -15,30 +15,19 @@ using DevExpress.Xpf.Charts;
 using PLS.Data;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using CalvoMex.EZAnything.Data.Unit;
 using System.Management;
 using System.IO;
 using System.IO.Ports;
-using PLS.AIApplication;
 using System.ComponentModel;
 using DevExpress.Xpf.Core;
 using PLS.Data.Models;
 using System.Threading;
 using CalvoMex.MVVM;
 using System.Diagnostics;
-using DevExpress.Printing.Core;
 using DevExpress.Xpf.Bars;
-using PLS.ResultRow;
-using PLS.Utilities.Settings;
-using PLS.Data.EasyConnects;
 using Newtonsoft.Json;
-using PLS.Utilities;
-using PLS.Interfaces.Integration;
 using CalvoMex.EZAnything.Utils;
 using PLS.Properties;
-using PLS.Mercedes.Interface;
-using PLS.Mercedes;
-using PLS.WPF.Mercedes;
 using System.Runtime.Remoting.Messaging;
 
 namespace PLS.ViewModels
@@ -47,7 +36,7 @@ namespace PLS.ViewModels
     {
 
         //Randomized measurement value for simulation device use only
-        public double GetRandomValue(Model model, Data.DoorLocation location)
+        public double GetRandomValue(Model model, DoorLocation location)
         {
             double GaussianNoise;
             double Value = 0.0;
@@ -442,9 +431,9 @@ namespace PLS.ViewModels
             ExportMeasurements();
 
             //send the results when the integration mode is active
-            if (MercedesMode && mercedesClient != null)
+            if (BradetoMode && bradetoClient != null)
             {
-                SendResultsToMercedes();
+                SendResultsToBradeto();
             }
         }
         /// <summary>

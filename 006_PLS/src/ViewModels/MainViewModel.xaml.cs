@@ -13,6 +13,7 @@ using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.MVVM;
+using DRANERO;
 
 namespace PLS.ViewModels
 {
@@ -279,7 +280,7 @@ namespace PLS.ViewModels
                 while (true)
                 {
                     var context = new RensarenRequestContext { startup = this };
-                    if (!owner.rensarenClient.TryGetRequest(ref context.request))
+                    if (!owner.rensarenClient.TryGetRequest(out context.request))
                     {
                         break;
                     }

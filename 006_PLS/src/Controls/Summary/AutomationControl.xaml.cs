@@ -1,8 +1,5 @@
 using GalaSoft.MvvmLight.Messaging;
-using PLS.Controls.UI;
-using PLS.Messages;
 using PLS.ViewModels;
-using PLS.Windows;
 using System;
 using System.Windows;
 using System.Windows.Controls;

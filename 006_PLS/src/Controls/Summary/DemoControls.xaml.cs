@@ -17,7 +17,6 @@ using CalvoMex.Data;
 using System.ComponentModel;
 using System.Windows.Controls;
 using PLS.Data.Interfaces;
-using PLS.Services;
 using System.Xml.Linq;
 
 namespace PLS.Controls.Summary

@@ -1,9 +1,7 @@
-using DevExpress.Xpf.Docking;
 using CalvoMex.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using GalaSoft.MvvmLight.Command;
-using MoreLinq;
 using PLS.Data.Interfaces;
 using PLS.Data.Models;
 using PLS.ViewModels;

@@ -1,15 +1,8 @@
 using DevExpress.Xpf.Charts;
-using CalvoMex.Charts;
-using CalvoMex.Charts.ViewModels;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.EZAnything.Forms.ViewModels.Measurements;
-using CalvoMex.EZAnything.VisualViewModels;
-using CalvoMex.EZAnything.VisualViewModels.Summary;
 using CalvoMex.Extensions;
-using CalvoMex.Model;
-using CalvoMex.Vin;
 using PLS.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -16,8 +16,6 @@ using CalvoMex.EZAnything;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
-using CalvoMex.UserInterface.Controls;
-using CalvoMex.ViewModels.Interfaces;
 using Microsoft.Win32;
 using PLS.Data.Interfaces;
 using PLS.Data.Models;

@@ -14,7 +14,6 @@ using DevExpress.Xpf.Charts;
 using DevExpress.Xpf.Editors.Settings;
 using PLS.Data.Interfaces;
 using PLS.ViewModels;
-using PLS.Views;
 using Microsoft.Win32;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;

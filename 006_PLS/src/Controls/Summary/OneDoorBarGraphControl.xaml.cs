@@ -1,10 +1,8 @@
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.WindowsUI.Internal;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.Extensions;
-using CalvoMex.ModelVeh;
 using PLS.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using PLS.Controls.Graphs;
 using PLS.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;

@@ -11,7 +11,6 @@ using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using GalaSoft.MvvmLight.Messaging;
-using PLS.Utilities;
 using PLS.ViewModels;
 
 namespace PLS.Controls.Summary

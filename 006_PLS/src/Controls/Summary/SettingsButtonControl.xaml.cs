@@ -1,5 +1,3 @@
-using DevExpress.Xpf.WindowsUI.Internal;
-using DevExpress.Xpo.DB.Helpers;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using PLS.ViewModels;

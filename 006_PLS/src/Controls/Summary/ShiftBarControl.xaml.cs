@@ -1,6 +1,5 @@
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Charts;
-using DevExpress.Xpf.Charts.Native;
 using DevExpress.Xpf.Core;
 using DevExpress.XtraPrinting;
 using CalvoMex.EZAnything.Data;

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Data.Interfaces;
-using PLS.Plugins;
 using PLS.ViewModels;
 
 namespace PLS.Controls.Summary

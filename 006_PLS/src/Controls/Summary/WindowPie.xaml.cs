@@ -17,7 +17,6 @@ using DevExpress.Xpf.Core;
 using System.Windows.Media;
 using System.Drawing;
 using System.Threading.Tasks;
-using DevExpress.Xpf.Charts.Native;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
 using Point = System.Windows.Point;

@@ -10,7 +10,6 @@ using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Data.SettingProfiles.Persistence;
 using CalvoMex.EZAnything.Utils;
 using Microsoft.Win32;
-using PLS.Core;
 using PLS.Data.Interfaces;
 using PLS.ViewModels;
 using System;

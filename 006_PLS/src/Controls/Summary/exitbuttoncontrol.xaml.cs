@@ -1,4 +1,3 @@
-using PLS.Controls.Overwatch;
 using PLS.ViewModels;
 using System;
 using System.Collections.Generic;
