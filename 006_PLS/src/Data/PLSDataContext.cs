@@ -18,7 +18,6 @@ using CalvoMex.EZAnything.Utils;
 using PLS.Controls.Summary;
 using PLS.Data.Events;
 using System.Globalization;
-using Excel;
 using System.Collections.ObjectModel;
 using CalvoMex.Data;
 

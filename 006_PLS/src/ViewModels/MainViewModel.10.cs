@@ -4,7 +4,6 @@ using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Utils;
 using CalvoMex.MVVM;
-using Excel;
 using dt = PLS.Data.PLSDataContext;
 using DevExpress.Xpf.Core;
 using Microsoft.Win32;

@@ -8,7 +8,6 @@ using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Utils;
 using GalaSoft.MvvmLight;
 using Newtonsoft.Json;
-using QuickConverter;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

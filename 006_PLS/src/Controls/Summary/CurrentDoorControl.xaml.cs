@@ -2,7 +2,6 @@ using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using PLS.ViewModels;
-using QuickConverter;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using CalvoMex.Data;
+using CalvoMex.Extensions;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.Models;
 using GalaSoft.MvvmLight.Command;
