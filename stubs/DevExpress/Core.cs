@@ -57,6 +57,13 @@ namespace DevExpress.Xpf.Core
         {
             return MessageBox.Show(messageBoxText, caption, button, icon, defaultResult);
         }
+
+        public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            return owner == null
+                ? MessageBox.Show(messageBoxText, caption, button, icon)
+                : MessageBox.Show(owner, messageBoxText, caption, button, icon);
+        }
     }
 
     /// <summary>A theme: its name, the assembly that would hold its resources, and its category.</summary>
