@@ -168,7 +168,7 @@ namespace PLS
 
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomainOnUnhandledException);
 
-            DXSplashScreen.Show<PLS.Controls.Summary.SplashScreen>();
+            DXSplashScreen.Show<PLS.Controls.SplashScreen>();
 
             // Handle when the text box gets focus
             EventManager.RegisterClassHandler(typeof(TextBox), UIElement.GotFocusEvent, new RoutedEventHandler(TextBox_GotFocus));

@@ -39,6 +39,7 @@ using EventArgs = System.EventArgs;
 using DevExpress.Xpf.Core;
 using GalaSoft.MvvmLight.Command;
 using PLS.ViewModels;
+using PLS.Controls;
 using PLS.Controls.Summary;
 using CalvoMex.DRM;
 using CalvoMex.Utils;

@@ -913,7 +913,7 @@ namespace PLS.Data
                             {
                                 if (!DXSplashScreen.IsActive)
                                 {
-                                DXSplashScreen.Show<PLS.Controls.Summary.SplashScreen>(WindowStartupLocation.CenterScreen);
+                                DXSplashScreen.Show<PLS.Controls.SplashScreen>(WindowStartupLocation.CenterScreen);
                                 }
                             }));
                             // The conversion runs only when Settings.AppFullPath\DBArchive exists

@@ -226,9 +226,9 @@ namespace PLS.ViewModels
                     {
                         foreach (Window window in Application.Current.Windows)
                         {
-                            if (window.GetType() == typeof(Windows.SettingsWindow))
+                            if (window.GetType() == typeof(SettingsWindow))
                             {
-                                (window as Windows.SettingsWindow).Focus();
+                                (window as SettingsWindow).Focus();
                             }
                         }
                     }));

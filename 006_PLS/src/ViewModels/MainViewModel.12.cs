@@ -57,7 +57,9 @@ namespace PLS.ViewModels
                     try
                     {
                         string barcode = ScannerCOM.ReadLine();
-                        OnVinAndModelReceived(barcode);
+                        // Scans are dropped while COM input is disabled (a soft-close vehicle).
+                        if (comInputEnabled)
+                            OnVinAndModelReceived(barcode);
                     }
                     catch (Exception ex1)
                     {

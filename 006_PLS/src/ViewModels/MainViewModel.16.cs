@@ -29,7 +29,7 @@ namespace PLS.ViewModels
         /// Another property-change event can run in between, while the earlier case is still
         /// looping over devices.
         /// </summary>
-        private async void PLSConnectOnPLSConnectPropertyChanged(object? sender, PropertyChangedExtendedEventArgs e)
+        private async void PLSConnectOnPLSConnectPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {

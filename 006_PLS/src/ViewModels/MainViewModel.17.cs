@@ -42,7 +42,7 @@ namespace PLS.ViewModels
         {         
             if (vin == null)
                 return;
-            // Captured before HandleVinChange and TransitionVehicleStateAsync can replace
+            // Captured before HandleVinChange and ClearMeasurements can replace
             // CurrentModel.
             PrevModel = CurrentModel;               
             AddVinToVinTrackingTable(vin, isScanned);
@@ -130,8 +130,7 @@ namespace PLS.ViewModels
                     {
                         if (vin == measure.Vin)
                         {
-                            // When several linked entries match, the last one's ModelId wins. The
-                            // id is later passed to the state transition.
+                            // When several linked entries match, the last one's ModelId wins.
                             id = measure.ModelId;
                             deletePrevValues = true;
                             idToRemove.Add(measure);
@@ -183,7 +182,7 @@ namespace PLS.ViewModels
 
                 // The transition runs on the UI thread, and the returned task is awaited so that
                 // operation lookup sees its result.
-                await Application.Current.Dispatcher.Invoke(() => TransitionVehicleStateAsync(id, vin, rensarenCycle, mercedesModelId));
+                await Application.Current.Dispatcher.Invoke(() => ClearMeasurements(vin, rensarenCycle, mercedesModelId));
 
                 // The "Unknown" placeholder model has no operations to configure.
                 if (CurrentModel != null && CurrentModel.Id != "Unknown")
@@ -260,6 +259,42 @@ namespace PLS.ViewModels
             {
                 ControlStationConsoleLogger($"Error reconciling vehicle {buildNumber}: {ex.Message}");
             }
+        }
+
+        /// <summary>
+        /// The new vehicle becomes the current location (VIN, model, age, the doors being measured)
+        /// and the connected devices measure at it.
+        /// </summary>
+        private void CompleteVinReceived(string vin, string rensarenCycle, string modelId)
+        {
+            CurrentLocation = CreateLocation(vin, ActiveComponentSystem);
+            foreach (EZSimpleDevice device in PLSConnect.DevicesConnected)
+            {
+                device.Location = CurrentLocation;
+            }
+        }
+
+        /// <summary>
+        /// The views show the new vehicle and its recent-vehicle button is lit.
+        /// </summary>
+        private void CompleteVinReceivedOnScreen(string vin, string rensarenCycle, string modelId)
+        {
+            SetCurrentLocationOnUIItems();
+            TurnGreen(vin);
+        }
+
+        /// <summary>
+        /// Records the reconciled vehicle as missed (tracking row and placeholder measurements).
+        /// </summary>
+        private void ApplyReconciledVehicle(string buildNumber, DateTime productionDateTime, Plus.AssemblyData assemblyData, Model model, int expectedMeasurementCount)
+        {
+            new MissedVehicleContext
+            {
+                assemblyData = assemblyData,
+                expectedMeasurementCount = expectedMeasurementCount,
+                model = model,
+                vehicle = new VehicleContext { owner = this, buildNumber = buildNumber, productionDateTime = productionDateTime }
+            }.RecordMissedVehicle();
         }
 
         /// <summary>

@@ -113,6 +113,25 @@ namespace PLS.ViewModels
                 OnPropertyChanged(nameof(AutomationButtonText));
             }
         }
+        /// <summary>
+        /// True while an automated session runs (started and stopped by the automation button).
+        /// </summary>
+        public bool AutomatedSession { get; set; }
+
+        public void StartAuto()
+        {
+            AutomatedSession = true;
+            AutomationButtonText = "Stop";
+            PLSConnect.StartSession();
+        }
+
+        public void StopAuto()
+        {
+            AutomatedSession = false;
+            AutomationButtonText = "Start";
+            PLSConnect.EndSession();
+        }
+
         public bool AutoEnabled
         {
             get { return autoenabled; }
@@ -184,7 +203,7 @@ namespace PLS.ViewModels
             try
             {
                 // All devices reboot in parallel rather than one after another.
-                await Task.WhenAll(devices.Select(device => TryWaitRebootDeviceAsync(device)));
+                await Task.WhenAll(devices.Select(device => RebootDeviceAsync(device)));
 
                 Console.WriteLine("[RebootSchedule] All scheduled reboots complete.");
                 return true;
@@ -248,7 +267,7 @@ namespace PLS.ViewModels
 
         private void RensarenConsoleLogger(object message)
         {
-            Console.WriteLine(message);
+            Console.WriteLine(message?.ToString());
 
             // Add to file logger
             try
@@ -282,6 +301,14 @@ namespace PLS.ViewModels
                 this.RensarenIsInErrorState = false;
             else
                 this.RensarenIsInErrorState = true;
+        }
+
+        /// <summary>
+        /// The PLC has requests waiting: they are taken and handled in order.
+        /// </summary>
+        private void RensarenClient_RequestReceived(object sender, EventArgs e)
+        {
+            new StartupContext { owner = this }.OnRensarenRequestAvailable(sender, e);
         }
 
         public void RensarenDispose()
@@ -573,7 +600,7 @@ namespace PLS.ViewModels
             ControlStationConsoleLogger($"Vehicle {buildNumber} reached final station (MFTV) at {productionDateTime}.");
 
             // Fire-and-forget
-            _ = Task.Run(() => ReconcileMissedVehicleAsync(buildNumber, productionDateTime, productionPoint));
+            _ = Task.Run(() => ReconcileVehicleAsync(buildNumber, productionDateTime, productionPoint));
         }
 
         private void ControlStationConsoleLogger(string message)
@@ -614,6 +641,17 @@ namespace PLS.ViewModels
             {
                 ControlStationConsoleLogger("Error disposing ControlStation: " + ex.Message);
             }
+        }
+
+        /// <summary>
+        /// When the main window closes: the alert timer and the reboot schedule stop and the
+        /// Bradeto and control-station links are closed.
+        /// </summary>
+        public void Closing()
+        {
+            alertTimer?.Stop();
+            _rebootScheduleManager?.Dispose();
+            BradetoMode = false;
         }
         /*****************************************************************************************
          *
@@ -734,6 +772,18 @@ namespace PLS.ViewModels
         public void ScannerManagerAlerts(object sender, NotifyUserEventArgs e)
         {
             messagesToShowUser.Push(e.Message);
+        }
+
+        /// <summary>
+        /// A scanned barcode is the VIN of the next vehicle; it is handled on the UI thread, as
+        /// manual entry is.
+        /// </summary>
+        public void OnBarcodeScanned(object sender, BarcodeScannedEventArgs e)
+        {
+            VinReceivedFromAis = false;
+            barcode = true;
+            var scan = new VinScanContext { nvin = e.Barcode, scope = new bk { aea = this, isScanned = true } };
+            Application.Current.Dispatcher.Invoke(new Action(scan.RaiseVinReceived));
         }
 
         public void SimulateBarcodeScan(string customBarcode)

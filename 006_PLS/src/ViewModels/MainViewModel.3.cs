@@ -26,6 +26,7 @@ using System.Collections.Concurrent;
 using PLS.Extensions;
 using PLS.Data;
 using PLS.Data.Events;
+using PLS.Data.Constants;
 
 using CalvoMex;
 using CalvoMex.DRM;
@@ -39,6 +40,7 @@ using PLS;
 using GalaSoft.MvvmLight.Threading;
 using System.Windows.Media.Media3D;
 using PLS.Data.Models;
+using ProfileManager = CalvoMex.EZAnything.Data.SettingProfiles.Persistence.ProfileManager;
 using DevExpress.XtraPrinting;
 using CalvoMex.EZAnything.Data.Interfaces;
 using CalvoMex.EZAnything.Data.SettingProfiles.Persistence;
@@ -520,7 +522,7 @@ namespace PLS.ViewModels
         }
         #endregion
         #region Homemade DB Functions (Not used)
-        private bool Connect(string file, string password)
+        private bool ConnectDatabase(string file, string password)
         {
             DbConnection connection = null;
             string connectionString = GetConnectionString(file, password);
@@ -701,6 +703,9 @@ namespace PLS.ViewModels
 
 
         #region SystemEvents Code To Handle Power Changes ect
+        // Attempts to find the barcode scanner after a resume or unlock, as after a port change.
+        private const int NoConnectionRetries = 10;
+
         [SuppressMessage("Usage", "IDE0059: Unnecessary assignment of a value", Justification = "<Pending>")]
         private async void OnPowerChanged(object sender, Microsoft.Win32.PowerModeChangedEventArgs e)
         {

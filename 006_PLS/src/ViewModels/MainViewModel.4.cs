@@ -89,6 +89,18 @@ ServerConnectionText = "";
 }
 }
 
+        /// <summary>
+        /// Connects again the saved devices of the target device type that were connected when PLS
+        /// last ran.
+        /// </summary>
+        private void ConnectPLSDevices()
+        {
+            foreach (EZSimpleDevice device in PLSConnect.Devices.Where(d => d.PreviouslyConnected && d.Type == TargetDeviceType).ToList())
+            {
+                GetReadyToConnect(device);
+            }
+        }
+
         public void CreatePLSConnect()
         {
             PLSConnect.SavedDevicesLoad("C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "\\");
@@ -601,6 +613,37 @@ public async void Connect_OnMeasurement(object sender, MeasurementEventArgs e)
 
 
     }
+        /// <summary>
+        /// Stores the readings of a measurement: each goes to the day's data and the day is saved.
+        /// </summary>
+        private void SaveToDatabase(List<PLSMeasurements> measurements)
+        {
+            foreach (PLSMeasurements measurement in measurements)
+            {
+                dataContext.AddMeasToValues(measurement);
+            }
+            dataContext.SaveTodayOnly();
+        }
+
+        /// <summary>
+        /// Writes one line (CR-terminated) to the AIS box on its serial port; nothing is sent while
+        /// the port is closed.
+        /// </summary>
+        private void SendCommandToAis(string command)
+        {
+            try
+            {
+                if (AisSerialPort?.IsOpen ?? false)
+                {
+                    AisSerialPort.WriteLine(command);
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Error sending to AIS: " + ex.Message);
+            }
+        }
+
         /// <summary>
         /// Builds "Door_Type_Eval", for example "FrontLeft_Flush_Pass". Sill point profiles also
         /// add the point name before the verdict. A Verdict of 2 means Pass, 1 means Fail, and any

@@ -92,7 +92,7 @@ namespace PLS.ViewModels
         {
             // Device status events can arrive off the UI thread, and the handler updates bound
             // properties, so it is marshalled to the dispatcher.
-            Application.Current.Dispatcher.Invoke(()=>_Connect_OnPropertyChanged(e));
+            Application.Current.Dispatcher.Invoke(()=>PLSConnectOnPLSConnectPropertyChanged(sender, e));
         }
 
         #endregion
@@ -100,6 +100,17 @@ namespace PLS.ViewModels
         /*
          * Starts the connect/disconnect button disabled timer.
          */
+        private bool _deviceConnectionStateCanChange;
+
+        /// <summary>
+        /// False while a connect or disconnect is in progress, so the device state is not toggled
+        /// again meanwhile.
+        /// </summary>
+        public bool DeviceConnectionStateCanChange
+        {
+            get { return _deviceConnectionStateCanChange; }
+            set { SetValue(ref _deviceConnectionStateCanChange, value); }
+        }
      
         public async void StartDeviceConnectionButtonBlockOut()
         {
@@ -623,6 +634,22 @@ namespace PLS.ViewModels
         }
         #endregion
         #region Unit Conversion
+        /// <summary>
+        /// A reading as the export texts show it: converted to the unit and rounded as on the
+        /// measurement tiles, with the unit after it when includeUnit is set.
+        /// </summary>
+        public string FormatGaugeString(double value, MeasurementType measurementType, UnitsOfMeasurement_Legacy unit, bool includeUnit, double? radiusInMillimeters)
+        {
+            var converted = GetUnitStringAndConvertedValue(value, unit, measurementType, radiusInMillimeters ?? 0);
+            int decimalCount = GetDecimalCount(measurementType, unit);
+            if (decimalCount < 0)
+            {
+                decimalCount = converted.value >= 10 ? 2 : 3;
+            }
+            string text = Math.Round(double.IsNaN(converted.value) ? 0 : converted.value, decimalCount, MidpointRounding.AwayFromZero).ToString("F" + decimalCount);
+            return includeUnit ? text + " " + converted.unit : text;
+        }
+
         public double ConvertToBaseUnit(double value, UnitsOfMeasurement_Legacy fromUnit, MeasurementType measurementType, double radiusInMillimeters)
         {
             // Callers pass the radius in millimetres, so 500 mm becomes 0.5 m for the angular

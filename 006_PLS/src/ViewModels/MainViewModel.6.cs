@@ -252,6 +252,49 @@ namespace PLS.ViewModels
                 });
             }
         }
+        /// <summary>
+        /// The operation at the model's current index, or null when the model has none or the
+        /// sequence has run past its end.
+        /// </summary>
+        public Operation GetCurrentOperation(Model model)
+        {
+            if (model == null || !OperationDict.TryGetValue(model, out var operations) || !CurrentOperationListIndex.TryGetValue(model, out int index))
+                return null;
+            return index >= 0 && index < operations.Count ? operations[index] : null;
+        }
+
+        /// <summary>
+        /// Steps the model's index to its next operation: 1 when there is one, 0 when the current
+        /// operation is the last (the index is then left as it is).
+        /// </summary>
+        public int MoveToNextOperation(Model model)
+        {
+            if (model == null || !OperationDict.TryGetValue(model, out var operations) || !CurrentOperationListIndex.TryGetValue(model, out int index))
+                return 0;
+            if (index + 1 >= operations.Count)
+                return 0;
+            CurrentOperationListIndex[model] = index + 1;
+            return 1;
+        }
+
+        /// <summary>
+        /// True when every operation of the model has its required measurements; false for no
+        /// model or a model without operations.
+        /// </summary>
+        public bool AreAllOperationsFinished(Model model)
+        {
+            return model != null && OperationDict.TryGetValue(model, out var operations) && operations != null && operations.All(op => op.IsFinished());
+        }
+
+        /// <summary>
+        /// Registers the spec's operation sequence of a model, starting at its first operation.
+        /// </summary>
+        public void AddModelOperations(Model model, List<Operation> operations)
+        {
+            OperationDict[model] = operations;
+            CurrentOperationListIndex[model] = 0;
+        }
+
         public void NewLoadSpec()
         {
             string PLSInstMeasFol = (PLSInstancebasepath + "spec.xlsx");

@@ -465,6 +465,28 @@ namespace PLS.ViewModels
             return output;
         }
 
+        /// <summary>
+        /// A value in the unit shown for the model's door back to the base unit: speed doors as a
+        /// closing speed over the door radius, force doors as a force, energy unchanged.
+        /// </summary>
+        public double ConvertToBase(double value, Model model, DoorLocation location)
+        {
+            MeasurementType measurementType;
+            switch (GetDoorModeByModelAndLocation(model, location))
+            {
+                case DoorMode.Energy:
+                    measurementType = MeasurementType.ENERGY;
+                    break;
+                case DoorMode.Force:
+                    measurementType = MeasurementType.PUSH;
+                    break;
+                default:
+                    measurementType = MeasurementType.CLOSING_SPEED;
+                    break;
+            }
+            return ConvertToBaseUnit(value, GetUnitByModelLocationMode(model, location), measurementType, model.GetDoorRadiusByDoorLocation(location, 1));
+        }
+
         public PLSMeasurements CreateFakeMeasurementFromModel(Model model, string vin)
         {
             PLSMeasurements meas = new PLSMeasurements();

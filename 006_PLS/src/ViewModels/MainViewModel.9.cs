@@ -28,6 +28,8 @@ using DevExpress.Xpf.Bars;
 using Newtonsoft.Json;
 using CalvoMex.EZAnything.Utils;
 using PLS.Properties;
+using PLS.AIApplication;
+using PLS.ResultRow;
 using System.Runtime.Remoting.Messaging;
 
 namespace PLS.ViewModels
@@ -428,7 +430,7 @@ namespace PLS.ViewModels
             }
 
             // Export runs even when no placeholders were added.
-            ExportMeasurements();
+            ExportMeasurements(false);
 
             //send the results when the integration mode is active
             if (BradetoMode && bradetoClient != null)
@@ -507,6 +509,74 @@ namespace PLS.ViewModels
         }
         #endregion
         #region Vin Events
+        /// <summary>
+        /// The Rensaren cycle of the current vehicle as sent by the PLC, and as shown (five digits).
+        /// </summary>
+        public string CurrentRensarenCycle { get; set; }
+        public string RensarenCycle { get; set; } = "";
+
+        // The "Area Scan" placeholder VIN, which no can't-gage counts against.
+        private const string AreaScanText = "Area Scan";
+        private bool AlreadyCantGage;
+        private int CantGageCounter;
+        private bool ischangingvin;
+
+        /// <summary>
+        /// The record of the current vehicle; no lookup record is kept until one is set.
+        /// </summary>
+        public ModelLookup CurrentModelLookup { get; set; }
+
+        /// <summary>
+        /// True when the AI inspection application runs beside PLS.
+        /// </summary>
+        public bool AiisInstalled { get; set; }
+
+        /// <summary>
+        /// The option (setting CERCas1Enabled) to report a can't-gage once per vehicle change.
+        /// </summary>
+        public bool CERCas1Enabled => PLSSettings.GetSetting<bool>("CERCas1Enabled", false);
+
+        /// <summary>
+        /// The door system the gauge works on: the current operation's doors, else all four doors.
+        /// </summary>
+        public DoorLocation ActiveComponentSystem => CurrentOperation != null ? CurrentOperation.DoorLocation : DefaultDoorLocationByte;
+
+        /// <summary>
+        /// Raised to close an open widget when a Rensaren cycle starts.
+        /// </summary>
+        public event Action CloseWidget;
+
+        // Input from the COM scanner is taken only while enabled (see ConnectToComScanner).
+        private bool comInputEnabled = true;
+
+        private void COMEnable()
+        {
+            comInputEnabled = true;
+        }
+
+        private void COMDisable()
+        {
+            comInputEnabled = false;
+        }
+
+        /// <summary>
+        /// Takes the soft-close flag of the VIN from its tracking record (a vehicle recorded as
+        /// soft close stays so); a VIN without a record is not soft close.
+        /// </summary>
+        private void CheckVinForSoftClose(string vin)
+        {
+            CurrentVehicleSoftClose = dataContext.PLSVinTrackings.Local.FirstOrDefault(t => t.Vin == vin)?.IsSoftClose ?? false;
+        }
+
+        /// <summary>
+        /// Reports that the current vehicle can't be gauged. No link for this report is part of these
+        /// sources, so it goes to the log.
+        /// </summary>
+        private void SendCasCantGage()
+        {
+            Console.WriteLine("CAS can't gage: " + PrevVin);
+        }
+
         /// <summary>
         /// Empty strings are usually OCR misreads.
         /// </summary>
@@ -859,8 +929,7 @@ namespace PLS.ViewModels
                                 val.BubbleAngle = m.BubbleAngleMeasurementId;
                             }
                         }
-                        UpdateLedLights(m.PLSMeasurementType, m.DoorLocation, m.RawAverageValue, m.LedState, m.Verdict,null,true);
-                        UpdateScreenValue(m.PLSMeasurementType, m.DoorLocation, m.RawAverageValue);
+                        new bk { aea = this, vin = vin }.AddImportedMeasurement(m);
                     }
                 });
 
@@ -890,7 +959,7 @@ namespace PLS.ViewModels
                             break;
                         }
 
-                        switch (m.PLSMeasurementType)
+                        switch ((PLSMeasurementType)m.PLSMeasurementType)
                         {
                             case PLSMeasurementType.Detection:
                             case PLSMeasurementType.Appearance:
@@ -955,16 +1024,16 @@ namespace PLS.ViewModels
                                                         tempval = m.UpperTolerance;
                                                     }
 
-                                                    m.EvaluationString = ConvertToUnit(tempval.Value, m.PLSMeasurementType, m.Radius);
+                                                    m.EvaluationString = ConvertToUnit(tempval.Value, ConvertToMeasurementType((PLSMeasurementType)m.PLSMeasurementType), m.Radius);
                                                 }
                                                 else
                                                 {
-                                                    m.EvaluationString = ConvertToUnit((m.LowerTolerance ?? 0), m.PLSMeasurementType, m.Radius);
+                                                    m.EvaluationString = ConvertToUnit((m.LowerTolerance ?? 0), ConvertToMeasurementType((PLSMeasurementType)m.PLSMeasurementType), m.Radius);
                                                 }
                                             }
                                             else
                                             {
-                                                m.EvaluationString = ConvertToUnit(m.RawAverageValue, m.PLSMeasurementType, m.Radius);
+                                                m.EvaluationString = ConvertToUnit(m.RawAverageValue, ConvertToMeasurementType((PLSMeasurementType)m.PLSMeasurementType), m.Radius);
                                             }
                                         }
                                         catch
@@ -1021,6 +1090,159 @@ namespace PLS.ViewModels
                 WaitScreenShown = false;
             }
         }
+        /// <summary>
+        /// A VIN from the AIS line, the VIN buttons or the fake scanner: a vehicle with stored
+        /// readings is imported again (as the recent-vehicle buttons do), any other VIN, or one
+        /// added anew, goes through OnVinReceived.
+        /// </summary>
+        public void ImportFromImport(string vin, bool added = false)
+        {
+            var stored = PLSValues.Where(m => m.Vin == vin).ToList();
+            if (added || stored.Count == 0)
+            {
+                OnVinReceived(vin, "", false);
+                return;
+            }
+            // Pairs of [RawAverageValue, LedState] per stored reading, as the recent-vehicle
+            // slots hold them.
+            var values = new double[stored.Count * 2];
+            for (int i = 0; i < stored.Count; i++)
+            {
+                values[i * 2] = stored[i].RawAverageValue;
+                values[i * 2 + 1] = stored[i].LedState;
+            }
+            onImport = true;
+            import(new Dictionary<string, double[]> { { vin, values } }, false);
+        }
+
+        /// <summary>
+        /// Fills the recent-vehicle slots from stored readings given newest first: a VIN that is not
+        /// listed yet takes the first empty slot (slot one is the newest) with the values in temp.
+        /// </summary>
+        public void ImportPriorVins(PLSMeasurements item)
+        {
+            string[] vins = { VinOneText, VinTwoText, VinThreeText, VinFourText, VinFiveText, VinSixText, VinSevenText, VinEightText, VinNineText, VinTenText,
+                VinElevenText, VinTwelveText, VinThirteenText, VinFourteenText, VinFifteenText, VinSixteenText, VinSeventeenText, VinEighteenText, VinNineteenText, VinTwentyText };
+            int slot = Array.IndexOf(vins, null);
+            if (item?.Vin == null || vins.Contains(item.Vin) || slot < 0)
+            {
+                return;
+            }
+            Action<string>[] setVin = { v => VinOneText = v, v => VinTwoText = v, v => VinThreeText = v, v => VinFourText = v, v => VinFiveText = v,
+                v => VinSixText = v, v => VinSevenText = v, v => VinEightText = v, v => VinNineText = v, v => VinTenText = v,
+                v => VinElevenText = v, v => VinTwelveText = v, v => VinThirteenText = v, v => VinFourteenText = v, v => VinFifteenText = v,
+                v => VinSixteenText = v, v => VinSeventeenText = v, v => VinEighteenText = v, v => VinNineteenText = v, v => VinTwentyText = v };
+            Dictionary<string, double[]>[] slots = { vinOne, vinTwo, vinThree, vinFour, vinFive, vinSix, vinSeven, vinEight, vinNine, vinTen,
+                vinEleven, vinTwelve, vinThirteen, vinFourteen, vinFifteen, vinSixteen, vinSeventeen, vinEighteen, vinNineteen, vinTwenty };
+            setVin[slot](item.Vin);
+            slots[slot][item.Vin] = temp;
+        }
+
+        /// <summary>
+        /// Imports the databases listed as DatabasePath in Settings.Data (kept by FilePathManager):
+        /// every database file in each folder is opened through the export copy and its readings
+        /// that are not stored yet are added and saved.
+        /// </summary>
+        public async void NewImportDBClick()
+        {
+            var folders = File.ReadAllLines(SettingsDataFilePath)
+                .Where(line => line.Contains("DatabasePath"))
+                .Select(line => line.Split('=').Last())
+                .Where(Directory.Exists)
+                .ToList();
+            WaitScreenShown = true;
+            try
+            {
+                await Task.Run(() =>
+                {
+                    var known = new HashSet<Guid>(dataContext.PLSValues.Local.Select(m => m.Id));
+                    foreach (string folder in folders)
+                    {
+                        foreach (string file in Directory.GetFiles(folder, "*.mdf"))
+                        {
+                            FireImportProgresschanged(this, new PLS.Data.Events.ImportProgressChanged("Importing " + file));
+                            File.Copy(file, Path.Combine(PLSInstancebasepath, "DummyExport.mdf"), true);
+                            using (var source = new PLSDataContext("DummyExport", false, true))
+                            {
+                                source.Database.Initialize(true);
+                                foreach (PLSMeasurements measurement in source.PLSValues.ToList().Where(m => known.Add(m.Id)))
+                                {
+                                    dataContext.AddMeasToValues(measurement);
+                                }
+                            }
+                        }
+                    }
+                    dataContext.SaveTodayOnly();
+                });
+                PLSValues = dataContext.PLSValues.Local;
+                OnPropertyChanged(nameof(PLSValues));
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("Database import failed: " + ex.Message);
+            }
+            finally
+            {
+                FireImportProgresschanged(this, new PLS.Data.Events.ImportProgressChanged(""));
+                WaitScreenShown = false;
+            }
+        }
+
+        /// <summary>
+        /// At start the newest stored vehicle's readings are put back on the views, as an import
+        /// adds them.
+        /// </summary>
+        public async Task GetLastMeasurement()
+        {
+            PLSMeasurements last = PLSLinked.FirstOrDefault(m => m.Vin != null);
+            if (last == null)
+            {
+                return;
+            }
+            var scope = new bk { aea = this, vin = last.Vin };
+            foreach (PLSMeasurements measurement in PLSValues.Where(m => m.Vin == last.Vin).ToList())
+            {
+                scope.AddImportedMeasurement(measurement);
+            }
+        }
+
+        // The results of the vehicle by measurement type and door (see CVGKey).
+        public Dictionary<string, MeasurementTypeResult> PLSMeasurementTypeResult = new Dictionary<string, MeasurementTypeResult>();
+
+        public Enums.ApplicationMode ActiveMode { get; set; }
+
+        private string CVGKey(int plsMeasurementType, DoorLocation doorLocation)
+        {
+            return (PLSMeasurementType)plsMeasurementType + "_" + doorLocation;
+        }
+
+        /// <summary>
+        /// The worse of two verdicts (Fail before Warning before Pass before none); the average is
+        /// rounded to a verdict first.
+        /// </summary>
+        private int GetWorstInt(double averageVerdict, int verdict)
+        {
+            int[] severity = { (int)Verdict.None, (int)Verdict.Pass, (int)Verdict.Warning, (int)Verdict.Fail };
+            int average = (int)Math.Round(averageVerdict);
+            return Array.IndexOf(severity, average) > Array.IndexOf(severity, verdict) ? average : verdict;
+        }
+
+        /// <summary>
+        /// How long readings are kept (setting DaysToKeepLocalData).
+        /// </summary>
+        public int DaysToKeepLocalData => PLSSettings.GetSetting<int>("DaysToKeepLocalData", 12);
+
+        /// <summary>
+        /// Drops the readings taken before the given time from the readings held here.
+        /// </summary>
+        private void DeleteOlderMeasurementsAction(DateTime olderThan)
+        {
+            foreach (PLSMeasurements old in PLSValues.Where(m => m.TimeStamp.ConvertUnixToDateTime() < olderThan).ToList())
+            {
+                Application.Current.Dispatcher.Invoke(() => PLSValues.Remove(old));
+            }
+        }
+
         public Location CreateLocation(string vinNumber, DoorLocation doorLocation)
         {
             // Without a current model, a single space and an empty name are used so the location

@@ -502,8 +502,28 @@ namespace PLS.ViewModels
         #endregion
 
         public Dictionary<Model, List<Data.Operation>> OperationDict; // a dictionary with model and operations.
+        public Dictionary<Model, int> CurrentOperationListIndex; // the index of each model's current operation in OperationDict.
         private Data.Operation currentOperation;
         private bool _isRetry;
+
+        public Data.Operation CurrentOperation
+        {
+            get { return currentOperation; }
+            set { SetValue(ref currentOperation, value); }
+        }
+
+        /// <summary>
+        /// Set when the user picks an operation again; the next reading then replaces its values.
+        /// </summary>
+        public bool IsRetry
+        {
+            get { return _isRetry; }
+            set { SetValue(ref _isRetry, value); }
+        }
+
+        // Front and rear left-versus-right tolerances of each model, keyed by model name (spec "FrontDif"/"RearDif").
+        public Dictionary<string, double> ModelFrontDifValue = new Dictionary<string, double>();
+        public Dictionary<string, double> ModelRearDifValue = new Dictionary<string, double>();
 
         public CalvoMex.EZAnything.Data.Models.ToleranceGroup LHFRToleranceGroup;
         public CalvoMex.EZAnything.Data.Models.ToleranceGroup LHRRToleranceGroup;

@@ -21,6 +21,10 @@ namespace PLS.ViewModels
     {
         partial class bk
         {
+            public MainViewModel aea;
+            public string vin;
+            public bool isScanned;
+
             internal void AddImportedMeasurement(PLSMeasurements measurement)
             {
                 var deviceMatch = new DeviceMatchContext { measurement = measurement, scope = this };

@@ -27,6 +27,7 @@ namespace PLS.ViewModels
         private DoorLocation _doorlocation;
         private bool _isAnyMeasurementTypeAllowed;
         private MainViewModel mainVM;
+        private Location _location;
 
         #region Properties
 
@@ -132,6 +133,16 @@ namespace PLS.ViewModels
         }
 
         public MainViewModel MainVM { get => mainVM; set => SetValue(ref mainVM, value); }
+
+        /// <summary>
+        /// The location whose readings this tile shows; null takes every reading.
+        /// </summary>
+        public Location Location { get => _location; set => SetValue(ref _location, value); }
+
+        /// <summary>
+        /// Called with the VIN when a Rensaren cycle starts, for a widget that follows the PLC.
+        /// </summary>
+        public System.Action<string> ChangeToRensarenMode { get; set; }
 
         /// <summary>
         /// A new command instance is created on every read. A null MainVM makes the click do

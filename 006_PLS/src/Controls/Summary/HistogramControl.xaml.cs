@@ -63,7 +63,7 @@ namespace PLS.Controls.Summary
         public ObservableCollection<Measurement> MeasurementCollection = new ObservableCollection<Measurement>();
 
         private string controlName = "Histogram";
-        string SettingsBaseFilePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((Application.App)System.Windows.Application.Current).StartupParam + "\\Settings\\";
+        string SettingsBaseFilePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "\\Settings\\";
         public bool first = true;
 
         private Window parentWindow;
@@ -263,7 +263,7 @@ namespace PLS.Controls.Summary
         public void AddMeasurements(List<Measurement> _measurementsAsList)
         {
             bool importing = false;
-            Application.App.Current.Dispatcher.Invoke(() =>
+            App.Current.Dispatcher.Invoke(() =>
             {
                 var vm = (PLS.ViewModels.MainViewModel)DataContext;
                 importing = vm.Importing;
@@ -375,7 +375,7 @@ namespace PLS.Controls.Summary
                 // The range is set on the dispatcher because the axis belongs to the UI thread.
                 // SetAuto comes first so the explicit minimum and maximum replace any earlier
                 // zoom.
-                Application.App.Current.Dispatcher.Invoke(() =>
+                App.Current.Dispatcher.Invoke(() =>
                 {
                     xyDiagram2D.ActualAxisX.ActualVisualRange.SetAuto();
                     xyDiagram2D.ActualAxisX.ActualWholeRange.SetAuto();
@@ -594,7 +594,7 @@ namespace PLS.Controls.Summary
         private void NewUpdateData(bool update = false)
         {
             PLS.ViewModels.MainViewModel mainVM = (PLS.ViewModels.MainViewModel)DataContext;
-            Application.App.Current.Dispatcher.Invoke(() =>
+            App.Current.Dispatcher.Invoke(() =>
             {
                 if (update == false)
                 {
@@ -713,7 +713,7 @@ namespace PLS.Controls.Summary
                     MaxPossibleUnit = UT2;
                     double LT2 = this.UT - (bars * (interval));
                     MinPossibleUnit = LT2;
-                    Application.App.Current.Dispatcher.Invoke(() =>
+                    App.Current.Dispatcher.Invoke(() =>
                     {
                         xyDiagram2D.ActualAxisX.ActualVisualRange.SetAuto();
                         xyDiagram2D.ActualAxisX.ActualWholeRange.SetAuto();
@@ -1300,7 +1300,7 @@ namespace PLS.Controls.Summary
             {
                 return;
             }
-            Application.App.Current?.Dispatcher?.Invoke(() =>
+            App.Current?.Dispatcher?.Invoke(() =>
             {
                 // Topmost is turned off so the maximized dialog is not kept beneath the parent
                 // window.
@@ -1438,14 +1438,14 @@ namespace PLS.Controls.Summary
                             }
                         }
                     }
-                    Application.App.Current.Dispatcher.Invoke(() =>
+                    App.Current.Dispatcher.Invoke(() =>
                     {
                         MessageBox.Show("Exporting Complete", "Success", MessageBoxButton.OK, MessageBoxImage.Warning);
                     });
                 }
                 catch (System.IO.IOException)
                 {
-                    Application.App.Current.Dispatcher.Invoke(() =>
+                    App.Current.Dispatcher.Invoke(() =>
                     {
                         return MessageBox.Show("Error writing to file. Please close file if file is open.", "Error Writing To File", MessageBoxButton.OK, MessageBoxImage.Error);
                     });
@@ -1474,7 +1474,7 @@ namespace PLS.Controls.Summary
                 var oldHeight = chart.Height;
                 chart.Width = 1000;
                 chart.Height = 620;
-                await Application.App.Current.Dispatcher.BeginInvoke(new Action(() =>
+                await App.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     chart.ExportToImage(s, new ImageExportOptions(ImageFormat.MemoryBmp));
                 }));

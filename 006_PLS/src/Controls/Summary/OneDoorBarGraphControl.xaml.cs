@@ -187,6 +187,15 @@ namespace PLS.Controls.Summary
         { doorLocation = _door; }
 
         /// <summary>
+        /// The bar look picked by ExtraDataHandler's second value: 0 keeps the series' own bars,
+        /// any other draws borderless bars.
+        /// </summary>
+        private void SetChartBar2DModel()
+        {
+            DoorSeries.Model = bar2DModelIndex == 0 ? null : new BorderlessSimpleBar2DModel();
+        }
+
+        /// <summary>
         /// In the default patterns, {A} is the argument (the time label) and {V} is the value (the
         /// average gap).
         /// </summary>

@@ -106,7 +106,7 @@ namespace PLS.Controls.Summary
         /// </summary>
         private void MainVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(((MainViewModel)this.DataContext).PLSValues))
+            if (e.PropertyName == nameof(MainViewModel.PLSValues))
             {
                 GetGraphData();
                 if (GraphBy == "Percent")

@@ -14,11 +14,11 @@ namespace PLS.Data.Models
     /// </summary>
     public class PLSProfileManager
     {
-        public ProfileManager PLSInstance { get; set; }
+        public CalvoMex.EZAnything.Data.SettingProfiles.Persistence.ProfileManager PLSInstance { get; set; }
 
         private Dictionary<SettingProfile.ID, Profile> Profiles { get; set; }
 
-        public PLSProfileManager(ProfileManager plsInstance)
+        public PLSProfileManager(CalvoMex.EZAnything.Data.SettingProfiles.Persistence.ProfileManager plsInstance)
         {
             PLSInstance = plsInstance;
             Profiles = new Dictionary<SettingProfile.ID, Profile>();
