@@ -1028,7 +1028,7 @@ namespace PLS.ViewModels
                                                 }
                                                 else
                                                 {
-                                                    m.EvaluationString = ConvertToUnit((m.LowerTolerance ?? 0), ConvertToMeasurementType((PLSMeasurementType)m.PLSMeasurementType), m.Radius);
+                                                    m.EvaluationString = ConvertToUnit(m.LowerTolerance, ConvertToMeasurementType((PLSMeasurementType)m.PLSMeasurementType), m.Radius);
                                                 }
                                             }
                                             else
