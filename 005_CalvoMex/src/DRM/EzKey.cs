@@ -329,7 +329,8 @@ namespace CalvoMex.DRM
 
         /// <summary>
         /// Writes an imported licence to this key and reads the key again. A licence is made for
-        /// one key: one whose KeyId isn't this key's id is refused, like a missing one.
+        /// one key: one whose KeyId isn't this key's id is refused, like a missing one, and so is
+        /// one that the key, read again, doesn't give back.
         /// </summary>
         public UpdateStatus ImportKeyData(EzKeyData _keyData)
         {
@@ -353,7 +354,8 @@ namespace CalvoMex.DRM
             bool drmIsStarted = true;
             KeyStatus = EzKeyStatus.Unknown;
             Read(ref drmIsStarted);
-            return UpdateStatus.Ok;
+            // The key read again decides, as at every start.
+            return KeyData == null ? UpdateStatus.BadV2C : UpdateStatus.Ok;
         }
 
         #endregion
