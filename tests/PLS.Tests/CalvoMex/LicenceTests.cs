@@ -5,8 +5,9 @@ using Xunit;
 
 namespace PLS.Tests.CalvoMex
 {
-    // The HASP stand-in finds no dongle, so the checker falls back to the software key of the
-    // machine, which holds no licence here.
+    // The HASP stand-in finds no dongle, so the key is the software key of the machine, which
+    // holds no licence here. (Under Mono its device-id file can't be read either, for that code
+    // reaches WPF; EzKey takes a software key it can't read as one without a licence.)
     public class LicenceTests
     {
         [Fact]
