@@ -6,8 +6,12 @@ using System.Xml.Linq;
 
 namespace CoreScanner
 {
+    public delegate void _ICoreScannerEvents_BarcodeEventEventHandler(short eventType, ref string pscanData);
+
     public interface CCoreScanner
     {
+        /// <summary>A scan from an attached scanner; with none attached it is never raised.</summary>
+        event _ICoreScannerEvents_BarcodeEventEventHandler BarcodeEvent;
         void Open(int appHandle, short[] scannerTypes, short numberOfScannerTypes, out int status);
         void Close(int appHandle, out int status);
         void GetScanners(out short numberOfScanners, int[] scannerIdList, out string outXml, out int status);
@@ -18,6 +22,8 @@ namespace CoreScanner
     {
         private const int Success = 0;
         private const int InvalidScannerId = 108;
+
+        public event _ICoreScannerEvents_BarcodeEventEventHandler BarcodeEvent { add { } remove { } }
 
         public void Open(int appHandle, short[] scannerTypes, short numberOfScannerTypes, out int status)
         {

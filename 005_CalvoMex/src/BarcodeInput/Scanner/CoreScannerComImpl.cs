@@ -16,6 +16,7 @@ namespace CalvoMex.BarcodeInput.Scanner
         public CoreScannerComImpl()
         {
             _cCoreScanner = new CoreScanner.CCoreScannerClass();
+            _cCoreScanner.BarcodeEvent += CCoreScannerOnBarcodeEvent;
         }
 
         /// <summary>

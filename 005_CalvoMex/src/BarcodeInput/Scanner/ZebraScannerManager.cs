@@ -32,6 +32,7 @@ namespace CalvoMex.BarcodeInput.Scanner
         {
             UserMessages = new List<string>();
             _cCoreScannerClass = new CoreScanner.CCoreScannerClass();
+            _cCoreScannerClass.BarcodeEvent += MotorolaBarcodeScanned;
             ApiOpen = OpenApi(ScannerTypes.All);
             if (ApiOpen)
             {
