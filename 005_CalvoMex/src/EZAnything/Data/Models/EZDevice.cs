@@ -1,7 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
+using CalvoMex.EZAnything.Communication;
 using CalvoMex.EZAnything.Data.DynamicSettings;
+using CalvoMex.EZAnything.Data.Errors.Messaging.Interfaces;
 using CalvoMex.EZAnything.Data.SettingProfiles;
+using CalvoMex.EZAnything.Data.SettingProfiles.Lazy;
 
 namespace CalvoMex.EZAnything.Data.Models
 {
@@ -68,6 +71,21 @@ namespace CalvoMex.EZAnything.Data.Models
         public SettingProfile ActiveProfile { get; set; }
 
         public SettingProfile DefaultProfile { get; set; }
+
+        /// <summary>
+        /// The link to the device.
+        /// </summary>
+        public MessagingService messagingService { get; set; }
+
+        /// <summary>
+        /// The profiles the device holds; null for a device that holds none (or is not connected).
+        /// </summary>
+        public LazySettingProfiles Profiles { get; set; }
+
+        /// <summary>
+        /// An error message the device sent (e.g. a battery warning); the sender is this device.
+        /// </summary>
+        public event EventHandler<IErrorMessageEventArgs> ReceivedErrorMessage;
 
         public EZDevice(string serialNumber, DeviceType devType = DeviceType.Unknown, int firmwareVersion = 0, string macAddress = "")
         {

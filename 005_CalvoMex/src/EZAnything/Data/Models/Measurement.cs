@@ -9,6 +9,11 @@ namespace CalvoMex.EZAnything.Data.Models
     {
         public Guid Id { get; set; } = Guid.NewGuid();
 
+        /// <summary>
+        /// The device that took it.
+        /// </summary>
+        public EZSimpleDevice Device { get; set; }
+
         public MeasurementType Type { get; set; }
 
         public Location Location { get; set; }
@@ -60,5 +65,55 @@ namespace CalvoMex.EZAnything.Data.Models
         public double Encoder1 { get; set; }
         public double Encoder2 { get; set; }
         public double Encoder3 { get; set; }
+
+        public Measurement()
+        {
+        }
+
+        /// <summary>
+        /// A reading of a device for a model at a location.
+        /// </summary>
+        public Measurement(double rawValue, Model model, MeasurementType type, EZSimpleDevice device, Location location)
+            : this(type, device, location)
+        {
+            RawValue = rawValue;
+            Model = model;
+        }
+
+        /// <summary>
+        /// A gap reading: the value, the highest value at which the door did not close, the lowest
+        /// at which it closed, and their average.
+        /// </summary>
+        public Measurement(double rawValue, double rawHighestUnclosedValue, double rawLowestClosedValue, double rawAverageValue,
+            MeasurementType type, EZSimpleDevice device, Location location, LedState ledState)
+            : this(type, device, location)
+        {
+            RawValue = rawValue;
+            RawHighestUnclosedValue = rawHighestUnclosedValue;
+            RawLowestClosedValue = rawLowestClosedValue;
+            RawAverageValue = rawAverageValue;
+            Leds = ledState;
+        }
+
+        /// <summary>
+        /// A reading with its average, lamp and the radius it was taken with.
+        /// </summary>
+        public Measurement(double rawValue, double rawAverageValue, MeasurementType type, EZSimpleDevice device, Location location,
+            LedState ledState, double? radius)
+            : this(type, device, location)
+        {
+            RawValue = rawValue;
+            RawAverageValue = rawAverageValue;
+            Leds = ledState;
+            Radius = radius;
+        }
+
+        private Measurement(MeasurementType type, EZSimpleDevice device, Location location)
+        {
+            Type = type;
+            Device = device;
+            EZDevice_Type = device?.Type ?? DeviceType.Unknown;
+            Location = location;
+        }
     }
 }

@@ -141,6 +141,9 @@ namespace CalvoMex.EZAnything.Data.Models
             ModelId = model?.Id;
             CarModel = model?.DisplayName;
             OperationName = operationName;
+            DeviceSerialNumber = measurement.Device?.SerialNumber;
+            ActiveProfileName = measurement.Device?.ActiveProfile?.Name;
+            GapTolerance = measurement.Device?.GapTolerance ?? 0;
             Location = measurement.Location;
             Age = Location?.Vehicle?.Age ?? 0;
             DoorLocation = Location?.Door ?? DoorLocation.None;
