@@ -24,8 +24,9 @@ namespace CalvoMex.EZAnything
     /// The measuring devices of a program: the known ones (Devices, kept in the saved-devices
     /// file), the connected ones and the selected ones. Select picks the device the calls after
     /// it act on, as in Select(device).StartSession(). A device is connected once it answers on
-    /// its link and the licence gives it one of its device slots (ProductChecker
-    /// .SaveSerialBeforeInit); Error tells why a device was not connected. Every measurement added
+    /// its link and the licence allows it: the licence holds the EZAnything Communication feature
+    /// and gives the device one of its device slots (ProductChecker.SaveSerialBeforeInit); Error
+    /// tells why a device was not connected. Every measurement added
     /// to the Measurements of a connected device is raised as Measurement. PropertyChanged names
     /// the steps: DeviceConnected, DeviceReady, DeviceDisconnected, SessionStart, SessionEnd, and
     /// Devices when the list of known devices changed.
@@ -195,9 +196,10 @@ namespace CalvoMex.EZAnything
                     ? new ErrorEventArgs($"{device.COMPortAddress} could not be opened.", "Failed to open COM port", nameof(Connect), null, device)
                     : new ErrorEventArgs($"No device answered at {device.Device.ConnectionString ?? device.Name}.", "No EZDevice found", nameof(Connect), null, device);
             }
-            else if (!productChecker.SaveSerialBeforeInit(device.SerialNumber))
+            else if (!productChecker.EnabledEZAFeatures.Contains((int)EZAnythingFeature.Communication)
+                || !productChecker.SaveSerialBeforeInit(device.SerialNumber))
             {
-                error = new ErrorEventArgs($"The license allows no further device ({device.SerialNumber}).", "Invalid License", nameof(Connect), null, device);
+                error = new ErrorEventArgs($"The license allows no connection to device {device.SerialNumber}.", "Invalid License", nameof(Connect), null, device);
             }
             if (error != null)
             {
