@@ -26,10 +26,10 @@ namespace CalvoMex.EZAnything
     /// it act on, as in Select(device).StartSession(). A device is connected once it answers on
     /// its link and the licence allows it: the licence holds the EZAnything Communication feature
     /// and gives the device one of its device slots (ProductChecker.SaveSerialBeforeInit); Error
-    /// tells why a device was not connected. Every measurement added
-    /// to the Measurements of a connected device is raised as Measurement. PropertyChanged names
-    /// the steps: DeviceConnected, DeviceReady, DeviceDisconnected, SessionStart, SessionEnd, and
-    /// Devices when the list of known devices changed.
+    /// tells why a device was not connected. Every measurement added to the Measurements of a
+    /// connected device is raised as Measurement. PropertyChanged names the steps: DeviceConnected,
+    /// DeviceReady, DeviceDisconnected, SessionStart, SessionEnd, and Devices when the list of
+    /// known devices changed.
     /// </summary>
     public class Connect : INotifyPropertyChanged
     {
