@@ -1,6 +1,4 @@
 using CalvoMex.DRM;
-using PLS.Data.Import_Holders;
-using PLS.Data.SqlCe;
 using System.Windows;
 
 namespace RendaBex

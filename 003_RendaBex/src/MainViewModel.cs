@@ -2,8 +2,6 @@ using CalvoMex.MVVM;
 using System;
 using CalvoMex.Data;
 using System.Data.SqlClient;
-using PLS.Data.SqlCe;
-using PLS.Data.Import_Holders;
 using System.Security.Cryptography;
 
 namespace RendaBex

@@ -20,19 +20,11 @@ using System.Windows.Media.Animation;
 using System.Xml.Serialization;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
-using CalvoMex.Gages;
 using Microsoft.Win32;
 using RendaBex.Core;
-using RendaBex.Core.Gages;
-using RendaBex.Core.ImportExport;
-using RendaBex.Core.Input;
 using RendaBex.Core.Interface;
-using RendaBex.Core.Models;
-using RendaBex.Core.Output;
-using RendaBex.Core.PLS;
 using RendaBex.Core.Profile;
 using RendaBex.Core.Tolerance;
-using RendaBex.Core.Window;
 using static System.Collections.Specialized.BitVector32;
 
 namespace RendaBex

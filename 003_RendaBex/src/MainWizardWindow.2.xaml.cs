@@ -7,20 +7,14 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Button = System.Windows.Controls.Button;
 using TextBox = System.Windows.Controls.TextBox;
-using PLS_Template.Models;
 using RendaBex.Views;
-using Core.DataManager;
-using Core.ExcelManager;
 using RendaBex.ViewModel;
 using RendaBex.Core.Interface.UserControls;
 using Microsoft.Win32;
-using Core;
-using RendaBex.Core.MessageBox;
 using DevExpress.Xpf.Core;
 using RendaBex.Model;
 using System.Net.NetworkInformation;
 using RendaBex.Core;
-using static RendaBex.Core.ToleranceManager;
 
 namespace RendaBex;
 

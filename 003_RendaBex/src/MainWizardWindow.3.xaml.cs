@@ -15,19 +15,10 @@ using RendaBex.Core;
 using RendaBex.Core.Tolerance;
 using RendaBex.Core.Interface;
 using RendaBex.Core.Interface.PLSControls;
-using RendaBex.Core.Profiles;
-using RendaBex.Core.Clouds;
-using RendaBex.Core.PLSLaunch;
 
 using System.Windows.Shell;
 using RendaBex.ViewModel;
 using RendaBex.Views;
-using CalvoMex.Measure;
-using RendaBex.Resources.Visuals.ControlListsButtons;
-using CalvoMex.ReferenceScheme;
-using CalvoMex.Reports;
-using MIDI_Manager;
-using RendaBex.Resources.Visuals;
 using DevExpress.Xpf.Grid;
 
 namespace RendaBex
@@ -38,6 +29,10 @@ namespace RendaBex
     /// </summary>
     public partial class MainWizardWindow : DXWindow
     {
+        private bool resetting;
+
+        private TextBox lostfocustxtbox;
+
         /// <summary>
         /// Whenever the no-door tab is shown it gets focus. Once it hides, each visible door tab is
         /// checked in turn, so the last visible one in the order LF, LR, RF, RR, HD, TK ends up

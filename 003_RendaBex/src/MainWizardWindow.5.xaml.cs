@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Core;
-using RendaBex.ViewModels;
 using System.Windows.Controls.Primitives;
 using SpinEdit = DevExpress.Xpf.Editors.SpinEdit;
 using DateEdit = DevExpress.Xpf.Editors.DateEdit;

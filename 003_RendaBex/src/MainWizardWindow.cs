@@ -1,8 +1,5 @@
 using DevExpress.Xpf.Bars;
 using DevExpress.Xpf.Core;
-using CalvoMex.EZMath;
-using CalvoMex.MeasurementValidation;
-using CalvoMex.ResultSubSystem;
 using RendaBex.Properties;
 using System;
 using System.IO;

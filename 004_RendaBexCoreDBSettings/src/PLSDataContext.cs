@@ -9,10 +9,12 @@ using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Model = CalvoMex.EZAnything.Data.Models.Model;
 
 namespace RendaBex.Core.DBSettings
 {
+    // Inside the namespace, so that it comes before the namespace RendaBex.Model.
+    using Model = CalvoMex.EZAnything.Data.Models.Model;
+
     /// <summary>
     /// Entity Framework context over the local PLS database, holding devices and gap/flush
     /// measurements. Any change to the mapped model makes the existing file mismatch, which the

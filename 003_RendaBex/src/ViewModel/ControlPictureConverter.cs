@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using RendaBex.Core.Helpers;
 using RendaBex.Core.Interface.PLSControls;
 using System.Windows.Media.Imaging;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using RendaBex.Model;
 using RendaBex.ViewModel;
-using CalvoMex.Logging;
 using DevExpress.Xpf.Charts;
 using RendaBex.Core.Interface.UserControls;
 

@@ -1,4 +1,4 @@
-using CalvoMex.Functions.PLSMath;
+using RendaBex.Core.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

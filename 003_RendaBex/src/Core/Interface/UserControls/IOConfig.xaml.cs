@@ -256,7 +256,7 @@ namespace RendaBex.Core.Interface.UserControls
             FolderBrowserDialog fbd = new FolderBrowserDialog();
             DialogResult result = fbd.ShowDialog();
 
-            if (result == DialogResult.OK)
+            if (result == System.Windows.Forms.DialogResult.OK)
             {
                 string path = fbd.SelectedPath;
                 TheViewModel.SettingManager.Setting.ExportPath = path;
