@@ -1250,7 +1250,7 @@ namespace RendaBex.Core.Profile
             {
                 List<string> lines = new List<string>();
                 lines.Add( "AisBoxSerialPort=" );
-                lines.Add("GapTolerance=100.0");
+                lines.Add("Gap Tolerance=100.0");
                 lines.Add("Device=Speed");
                 lines.Add("SpeedUnits=0");
                 lines.Add("ForceUnits=9");
