@@ -1,8 +1,8 @@
 namespace RendaBex.Core.Interface.PLSControls
 {
-    public class PopUpChartsButtonControl : PlsControls
+    public class PopupChartsButtonControl : PlsControls
     {
-        public PopUpChartsButtonControl() : base()
+        public PopupChartsButtonControl() : base()
         {
             Description = "Brings up a new predefined window of charts";
             DisplayName = "Graph UI Button";
