@@ -15,7 +15,7 @@ using System.Reflection;
 
 namespace RendaBex.ViewModel
 {
-    public class InspectStringBuilderViewModel : Core.Helpers.CommonBase
+    public class InspectStringBuilderViewModel : CommonBase
     {
         #region User-bound Fields
         string _finalInspectString;
@@ -201,11 +201,10 @@ namespace RendaBex.ViewModel
             //Replace all variables with examples
             foreach(InspectVariableItem variable in VariableItems)
             {
-                // The check uses ToString() but the replacement uses VariableName, so both must
-                // match the text inserted by AddVariableToString.
+                // The variable stands in the string as AddVariableToString inserted it.
                 if(currentString.Contains(variable.ToString()))
                 {
-                    currentString = currentString.Replace(variable.VariableName, variable.Example);
+                    currentString = currentString.Replace(variable.ToString(), variable.Example);
                 }
             }
 

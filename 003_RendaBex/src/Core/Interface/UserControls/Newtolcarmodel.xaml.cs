@@ -42,6 +42,25 @@ namespace RendaBex.Core.Interface.UserControls
                 thisWindow.Close();
         }
 
+        /// <summary>
+        /// Both names must be given and hold none of illegalChars (the tab name becomes a
+        /// worksheet name); a message says what is wrong.
+        /// </summary>
+        private bool CheckFieldNames()
+        {
+            if (string.IsNullOrWhiteSpace(txtTabName.Text) || string.IsNullOrWhiteSpace(txtCarModel.Text))
+            {
+                DevExpress.Xpf.Core.DXMessageBox.Show("Please enter a tab name and a model name");
+                return false;
+            }
+            if ((txtTabName.Text + txtCarModel.Text).IndexOfAny(illegalChars.ToCharArray()) >= 0)
+            {
+                DevExpress.Xpf.Core.DXMessageBox.Show("Names cannot hold any of these characters: " + illegalChars);
+                return false;
+            }
+            return true;
+        }
+
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             Window thisWindow = Window.GetWindow(this);
