@@ -1,6 +1,7 @@
 using DevExpress.Xpf.Core;
 using CalvoMex;
 using CalvoMex.EZAnything;
+using CalvoMex.EZAnything.Communication.Messages;
 using CalvoMex.EZAnything.Data;
 using CalvoMex.EZAnything.Data.Models;
 using CalvoMex.EZAnything.Utils;

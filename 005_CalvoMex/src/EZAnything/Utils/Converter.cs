@@ -15,6 +15,16 @@ namespace CalvoMex.EZAnything.Utils
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         /// <summary>
+        /// The date-time text of a measurement's CreatedDate; DateTime.Parse reads it back.
+        /// </summary>
+        public const string PLSdatePattern = "yyyy-MM-dd HH:mm:ss";
+
+        /// <summary>
+        /// The text as a whole number, or null when it holds none.
+        /// </summary>
+        public static int? ToInt(this string text) => int.TryParse(text, out var value) ? value : (int?)null;
+
+        /// <summary>
         /// Seconds since 1970-01-01 as a UTC DateTime.
         /// </summary>
         public static DateTime ConvertUnixToDateTime(this double unixTime) => UnixEpoch.AddSeconds(unixTime);

@@ -43,6 +43,19 @@ namespace CalvoMex.EZAnything.Data.Models
 
         public string Custom3 { get; set; }
 
+        /// <summary>
+        /// The model number and release data that the AIIS result rows carry; the spec sets none.
+        /// </summary>
+        public ModelNumberInfo ModelNumber { get; set; } = new ModelNumberInfo();
+        public string Year { get; set; }
+        public string ServerId { get; set; }
+        public string Version { get; set; }
+
+        public class ModelNumberInfo
+        {
+            public string ModelName { get; set; }
+        }
+
         public bool IsLHFREnabled { get; set; }
         public bool IsLHRREnabled { get; set; }
         public bool IsRHFREnabled { get; set; }
