@@ -50,6 +50,8 @@ namespace PLS
         {
             InitializeComponent();
             Console.WriteLine("User SettingsWindow InitializeComponent()");
+            // The window's DataContext is the one MainViewModel (the Locator binding in XAML).
+            MainViewModel = (MainViewModel)DataContext;
             if (EZDeviceList.Items.Count == 0)
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => { EZDeviceList.ItemsSource = MainViewModel.PLSConnect.Devices; }));
