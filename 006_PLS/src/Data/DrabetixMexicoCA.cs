@@ -14,8 +14,8 @@ namespace PLS.Data
         /// Both export folders are built once per instance from the app's StartupParam. This
         /// requires Application.Current to be an App instance when the object is created.
         /// </summary>
-        private readonly string ExportQDABasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "QDA\\";
-        private readonly string ExportInspectBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "Inspect\\";
+        private readonly string ExportQDABasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "\\QDA\\";
+        private readonly string ExportInspectBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + ((App)System.Windows.Application.Current).StartupParam + "\\Inspect\\";
         public DrabetixMexicoCA(MainViewModel m)
         {
             mainViewModel = m;

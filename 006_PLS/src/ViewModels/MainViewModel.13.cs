@@ -161,7 +161,7 @@ namespace PLS.ViewModels
 
             }
             // only export measurements if the setting is enabled
-            ExportMeasurements(true);
+            ExportMeasurements(false);
 
             // export to QDA
             if (Outputs.Contains("QDA"))

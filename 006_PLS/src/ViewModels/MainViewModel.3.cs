@@ -96,6 +96,8 @@ namespace PLS.ViewModels
         private int numchecks = 1;
         private List<string> Inputs = new List<string>();
         public List<string> Outputs = new List<string>();
+        // The site's client action (setting clientAction), which adds its own exports to a door's.
+        public ClientAction clientAction;
         public bool startup = true;
         private string PerMeasExportPath = "";
         private string LastMeasExportPath = "";
@@ -205,7 +207,9 @@ namespace PLS.ViewModels
             // long as the process runs, and its handlers fire on a system thread rather than the
             // UI thread.
             SystemEvents.SessionSwitch += new SessionSwitchEventHandler(OnSessionSwitch);
-            SerialPortService.PortsChanged += ScannerManager.SerialPortService_PortsChanged;
+            // The Zebra scanner manager joins the port changes once it is started (StartZebraScanner).
+            var startupContext = new StartupContext { owner = this };
+            SerialPortService.PortsChanged += startupContext.OnPortsChanged;
 
             //Assign file paths for PLSInstance specific things
 
@@ -269,6 +273,7 @@ namespace PLS.ViewModels
 
             // Settings.Data file creation is handled by the settings constructor if it does not exist, then a default file is created
             var ls = new CalvoMex.Data.Settings(new List<string>(new string[] { SettingsBaseFilePath }), "Settings");
+            startupContext.loadedSettings = ls;
             PLSSettings = new PLS.PLSSettings.PLSSettingsWrapper(ls);
 
             // PLSSettings has to exist before the connection is built, because the next lines hand
@@ -289,6 +294,19 @@ namespace PLS.ViewModels
 
             InitializeRebootSchedule();
             CheckExportPaths();
+            // The site's client action, as the wizard sets it.
+            switch (PLSSettings.GetSetting<string>("clientAction", "Demo"))
+            {
+                case "AisBox":
+                    clientAction = new AisBoxCA(this);
+                    break;
+                case "DrabetixMexico":
+                    clientAction = new DrabetixMexicoCA(this);
+                    break;
+                default:
+                    clientAction = new DemoCA(this);
+                    break;
+            }
 
             #region Client Logo Loading
             ClientLogoPath = PLSSettings.GetSetting<string>("ClientImage", "");
@@ -413,6 +431,9 @@ namespace PLS.ViewModels
                 }
             }
             #endregion
+            // Inputs and Outputs from Settings.data, the barcode scanner, software validation and
+            // the AIS box port; CheckServerStatus and the outputs below read them.
+            startupContext.LoadInputsAndOutputs();
             // This placeholder must be set before CheckServerStatus and the alert timer start,
             // since they run with the current location already assigned.
             AssignAutoLocation();
@@ -513,6 +534,8 @@ namespace PLS.ViewModels
             // The task is discarded, so an exception thrown in GetLastMeasurement is never
             // observed here.
             _ = Task.Run(async () => await GetLastMeasurement());
+            // The daily auto-export (settings AutoExport, ExportTime) checks the time from now on.
+            _ = Task.Run(startupContext.ExportAsync);
 
             if (ReplaceSpec)
             {

@@ -541,6 +541,12 @@ public async void Connect_OnMeasurement(object sender, MeasurementEventArgs e)
                 }
 
 
+                // The finished door goes to the outputs (server, QDA, Inspect, FIS, text files)
+                // and to the site's client action; neither reads a tolerance group.
+                List<Measurement> doorMeasurements = CurrentOperation.GetMostRecentMeasurements();
+                ExportDoor(doorMeasurements, null);
+                clientAction.ExportDoor(doorMeasurements, null);
+
                 // The 2-second wait happens before the step to the next operation. Readings that
                 // arrive during the wait still go to the finished operation.
                 await Task.Delay(2000);

@@ -748,6 +748,9 @@ namespace PLS.ViewModels
                 {
                     Thread.Sleep(125);
                 }
+                // The vehicle change itself: the previous vehicle's results, the model and
+                // operations of this VIN and its location on the devices.
+                VinRecieved(vin, rensarenCycle, isScanned);
                 TurnGreen(vin);
                 //add vin tracking entry
                 AddVinToVinTrackingTable(vin, isScanned, CurrentVehicleSoftClose.GetValueOrDefault());

@@ -273,6 +273,7 @@ namespace PLS.ViewModels
                 owner.ScannerManager = new ZebraScannerManager();
                 owner.ScannerManager.OnBarcodeScanned += owner.OnBarcodeScanned;
                 owner.ScannerManager.OnNotifyUser += owner.ScannerManagerAlerts;
+                SerialPortService.PortsChanged += owner.ScannerManager.SerialPortService_PortsChanged;
                 owner.CheckAndUpdateBarcodeIcon(1);
             }
 
