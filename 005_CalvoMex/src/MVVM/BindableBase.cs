@@ -137,7 +137,7 @@ namespace CalvoMex.MVVM
         internal static void OnPropertyChanged(BindableBase instance, System.ComponentModel.INotifyPropertyChanged sender, string propertyName, bool invokeToUiThread = false)
         {
             Dispatcher dispatcher = null;
-            try { dispatcher = Application.Current?.Dispatcher; }
+            try { dispatcher = ApplicationDispatcher(); }
             catch (Exception) { invokeToUiThread = false; }
             if (dispatcher == null) invokeToUiThread = false;
 
@@ -152,7 +152,7 @@ namespace CalvoMex.MVVM
             {
                 // Invoke is synchronous, so the caller blocks until handlers on the UI thread
                 // finish.
-                dispatcher.Invoke(() =>
+                InvokeOn(dispatcher, () =>
                     instance.PropertyChanged?.Invoke(sender,
                         new System.ComponentModel.PropertyChangedEventArgs(propertyName)));
             }
@@ -162,5 +162,13 @@ namespace CalvoMex.MVVM
                     .Invoke(sender, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
+    
+        /// <summary>
+        /// These two stand apart, so that on a platform without WPF only they fail (the first inside
+        /// the caller's try) and the caller itself still runs.
+        /// </summary>
+        private static Dispatcher ApplicationDispatcher() => Application.Current?.Dispatcher;
+
+        private static void InvokeOn(Dispatcher dispatcher, Action action) => dispatcher.Invoke(action);
     }
 }
