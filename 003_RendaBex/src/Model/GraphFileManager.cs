@@ -64,18 +64,15 @@ namespace RendaBex.Model
             }
         }
 
-        /// <summary>
-        /// Sets the chart lines in the file, keeping its other lines.
-        /// </summary>
         public bool Save()
         {
             try
             {
-                List<string> lines = File.Exists(SettingsGraphData)
-                    ? File.ReadAllLines(SettingsGraphData).Where(l => !graphs.Keys.Any(g => l.StartsWith(g + "="))).ToList()
-                    : new List<string>();
-                lines.AddRange(graphs.Select(g => g.Key + "=" + string.Join(",", g.Value)));
-                File.WriteAllLines(SettingsGraphData, lines);
+                CalvoMex.Data.Settings file = new CalvoMex.Data.Settings(new List<string> { Path.GetDirectoryName(SettingsGraphData) }, Path.GetFileNameWithoutExtension(SettingsGraphData));
+                foreach (KeyValuePair<string, string[]> graph in graphs)
+                {
+                    file.SetSetting(graph.Key, string.Join(",", graph.Value));
+                }
                 return true;
             }
             catch (Exception e)

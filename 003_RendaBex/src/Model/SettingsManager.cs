@@ -12,8 +12,8 @@ namespace RendaBex.Model
 {
     /// <summary>
     /// Reads PLS\Settings\Settings.data (name=value lines, through CalvoMex.Data.Settings) into the
-    /// bindable Setting and writes it back, in the same lines, under the names PLS reads. Lines it
-    /// does not know stay in the file.
+    /// bindable Setting and writes it back under the names PLS reads. Lines it does not know stay
+    /// in the file.
     /// </summary>
     public class SettingsManager : INotifyPropertyChanged
     {
@@ -233,11 +233,12 @@ namespace RendaBex.Model
             try
             {
                 Directory.CreateDirectory(TempFolder);
-                List<string[]> lines = File.Exists(SettingsPath)
-                    ? new CalvoMex.Data.Settings(new List<string> { SettingsFolder }, "Settings").AllSettings.Select(s => new[] { s.Name, s.Value }).ToList()
-                    : new List<string[]>();
-                Write(lines);
-                File.WriteAllLines(TempFolder + "Settings.data", lines.Select(l => l[0] + "=" + l[1]));
+                string temp = TempFolder + "Settings.data";
+                if (File.Exists(SettingsPath))
+                    File.Copy(SettingsPath, temp, true);
+                else
+                    File.Delete(temp);
+                Write(new CalvoMex.Data.Settings(new List<string> { TempFolder }, "Settings"));
                 return true;
             }
             catch (Exception e)
@@ -349,39 +350,31 @@ namespace RendaBex.Model
             }
         }
 
-        /// <summary>
-        /// Sets the values of Setting in the name=value lines of a settings file.
-        /// </summary>
-        private void Write(List<string[]> lines)
+        private void Write(CalvoMex.Data.Settings file)
         {
-            Action<string, object> set = (name, value) =>
-            {
-                string[] line = lines.FirstOrDefault(l => l[0] == name);
-                if (line == null) lines.Add(new[] { name, value.ToString() }); else line[1] = value.ToString();
-            };
-            set("Device", DeviceIsSpeedPod ? "SpeedPod" : DeviceIsEZEnergy ? "Energy" : "Speed");
+            file.SetSetting("Device", DeviceIsSpeedPod ? "SpeedPod" : DeviceIsEZEnergy ? "Energy" : "Speed");
             for (int i = 0; i < TextSettings.GetLength(0); i++)
             {
                 object value = typeof(WizardSettings).GetProperty(TextSettings[i, 1]).GetValue(Setting);
-                if (value != null) set(TextSettings[i, 0], value);
+                if (value != null) file.SetSetting(TextSettings[i, 0], value.ToString());
             }
-            set("SpeedUnits", UnitId(SpeedUnits, Setting.SelectedSpeedIndex));
-            set("EnergyUnits", UnitId(EnergyUnits, Setting.SelectedEnergyIndex));
-            set("ForceUnits", UnitId(ForceUnits, Setting.SelectedForceIndex));
-            set("KeepOldData", Setting.KeepOldDataIndex == 0 ? "Yes" : "No");
-            if (Setting.SelectedVinDisplay > 0) set("VinStart", 17 - Setting.SelectedVinDisplay);
-            set("DoorOrder", string.Join(",", DoorList));
+            file.SetSetting("SpeedUnits", UnitId(SpeedUnits, Setting.SelectedSpeedIndex));
+            file.SetSetting("EnergyUnits", UnitId(EnergyUnits, Setting.SelectedEnergyIndex));
+            file.SetSetting("ForceUnits", UnitId(ForceUnits, Setting.SelectedForceIndex));
+            file.SetSetting("KeepOldData", Setting.KeepOldDataIndex == 0 ? "Yes" : "No");
+            if (Setting.SelectedVinDisplay > 0) file.SetSetting("VinStart", 17 - Setting.SelectedVinDisplay);
+            file.SetSetting("DoorOrder", string.Join(",", DoorList));
             for (int i = 0; i < InputSettings.GetLength(0); i++)
             {
-                set("Input" + (i + 1), (bool)typeof(WizardSettings).GetProperty(InputSettings[i, 1]).GetValue(Setting) ? InputSettings[i, 0] : "");
+                file.SetSetting("Input" + (i + 1), (bool)typeof(WizardSettings).GetProperty(InputSettings[i, 1]).GetValue(Setting) ? InputSettings[i, 0] : "");
             }
             for (int i = 0; i < OutputSettings.GetLength(0); i++)
             {
-                set("Output" + (i + 1), (bool)typeof(WizardSettings).GetProperty(OutputSettings[i, 1]).GetValue(Setting) ? OutputSettings[i, 0] : "");
+                file.SetSetting("Output" + (i + 1), (bool)typeof(WizardSettings).GetProperty(OutputSettings[i, 1]).GetValue(Setting) ? OutputSettings[i, 0] : "");
             }
             try
             {
-                set("AisBoxSerialPort", Setting.ComPortsAvailable[Setting.SelectedComPort].Split(' ')[0]);
+                file.SetSetting("AisBoxSerialPort", Setting.ComPortsAvailable[Setting.SelectedComPort].Split(' ')[0]);
             }
             catch (Exception e)
             {
