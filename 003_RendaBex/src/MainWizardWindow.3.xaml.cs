@@ -452,12 +452,12 @@ namespace RendaBex
 
                 if (ImportSuccess == true)
                 {
-                    MainTabControl.SelectedIndex = 1;
+                    MainTabControl.SelectedIndex = 0;
                     this.profilesTab.SetPopup(PositiveColor, "Successfully imported visual settings file");
                 }
                 else
                 {
-                    MainTabControl.SelectedIndex = 1;
+                    MainTabControl.SelectedIndex = 0;
                     this.profilesTab.SetPopup(ErrorColor, "Could not import selected visual settings file");
                 }
             }

@@ -176,7 +176,7 @@ namespace RendaBex.Core.Interface.PLSControls
         public string ColumnSpan
         {
             get { return columnspan; }
-            set { columnspan = value; OnPropertyChanged("columnspan"); }
+            set { columnspan = value; OnPropertyChanged("ColumnSpan"); }
         }
 
         /// <summary>
