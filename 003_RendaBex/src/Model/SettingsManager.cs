@@ -33,7 +33,8 @@ namespace RendaBex.Model
             { "MaxAngle", "SelectedAngleTxt" },
             { "SpeedAngle", "SelectedSpeedAngleTxt" },
             { "CycleDoors", "CycleDoors" },
-            { "AutoExport", "AutoExportyes" },
+            // PLS's daily CSV export: the CSV output of the integration tab.
+            { "AutoExport", "OutputIsCSV" },
             { "ExportTime", "SelectedAutoExportTime" },
             { "AutoExportFileName", "AutoExportFileName" },
             { "ExportPath", "ExportPath" },
@@ -186,9 +187,10 @@ namespace RendaBex.Model
                 }
                 try
                 {
-                    // The AIS box port is kept as its name; the list offers "COM3 - caption".
+                    // The AIS box and scanner ports are kept as their names; the list offers "COM3 - caption".
                     string port = value("AisBoxSerialPort") ?? "";
                     read.SelectedComPort = Math.Max(0, read.ComPortsAvailable.FindIndex(p => p.StartsWith(port + " ")));
+                    read.SelectedScannerComString = read.ComPortsAvailable.FirstOrDefault(p => p.StartsWith(read.SelectedScannerComString + " ")) ?? read.SelectedScannerComString;
                 }
                 catch (Exception e)
                 {
@@ -372,6 +374,8 @@ namespace RendaBex.Model
             {
                 file.SetSetting("Output" + (i + 1), (bool)typeof(WizardSettings).GetProperty(OutputSettings[i, 1]).GetValue(Setting) ? OutputSettings[i, 0] : "");
             }
+            // PLS opens the scanner port by its name.
+            if (Setting.SelectedScannerComString != null) file.SetSetting("ScannerCOM", Setting.SelectedScannerComString.Split(' ')[0]);
             try
             {
                 file.SetSetting("AisBoxSerialPort", Setting.ComPortsAvailable[Setting.SelectedComPort].Split(' ')[0]);

@@ -76,5 +76,26 @@ namespace PLS.Tests.Wizard
             Assert.Equal(new[] { "Barcode" }, lines.Where(l => l.Contains("Input")).Select(l => l.Split('=').Last()).Where(v => v != ""));
             Assert.Equal(new[] { "QDA" }, lines.Where(l => l.Contains("Output")).Select(l => l.Split('=').Last()).Where(v => v != ""));
         }
+
+        [Fact]
+        public void TheCsvOutputTurnsOnPlsDailyExportAndTheScannerPortIsWrittenByItsName()
+        {
+            string settingsFolder = Path.Combine(folder, "Settings") + "/";
+            Directory.CreateDirectory(settingsFolder);
+            File.WriteAllLines(settingsFolder + "Settings.data", new[] { "AutoExport=False" });
+
+            SettingsManager manager = new SettingsManager { SettingsFolder = settingsFolder, TempFolder = Path.Combine(folder, "Temp") + "/" };
+            Assert.True(manager.ReReadSettingsFile());
+            // As the integration tab sets them: the CSV "Out" box and an entry of the port list.
+            manager.Setting.OutputIsCSV = true;
+            manager.Setting.SelectedScannerComString = "COM3 - USB Serial Device (COM3)";
+            Assert.True(manager.CreateTempFile());
+            Assert.True(manager.CopyOver());
+
+            // PLS reads AutoExport for its daily CSV export and opens ScannerCOM as a port name.
+            var file = new global::CalvoMex.Data.Settings(new List<string> { settingsFolder }, "Settings");
+            Assert.True(file.GetSetting<bool>("AutoExport", false));
+            Assert.Equal("COM3", file.GetSetting<string>("ScannerCOM", "COM1"));
+        }
     }
 }
