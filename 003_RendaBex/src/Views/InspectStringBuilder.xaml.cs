@@ -36,6 +36,8 @@ namespace RendaBex.Views
             // The cast assumes the DataContext is an InspectStringBuilderViewModel; otherwise it
             // throws.
             InspectStringBuilderViewModel viewModel = (InspectStringBuilderViewModel)DataContext;
+            // The variable is the one of the button clicked.
+            viewModel.SelectedVariable = (InspectVariableItem)((Button)sender).DataContext;
             InspectVariableItem item = viewModel.SelectedVariable;
 
             // The caret position in the text box is where the selected variable is inserted.
