@@ -37,8 +37,9 @@ namespace RendaBex.Views
         }
 
         /// <summary>
-        /// Wired to both Checked and Unchecked. Each tick or untick asks to flip the startup state
-        /// for the serial shown in that row's label.
+        /// Wired to the box's Click (the box shows the current state, so its Checked would fire on
+        /// load). Each tick or untick asks to flip the startup state for the serial shown in that
+        /// row's label.
         /// </summary>
         private void IconChecked(object sender, RoutedEventArgs e)
         {
