@@ -1261,7 +1261,7 @@ namespace RendaBex.Core.Profile
                 lines.Add("VinStart=12");
                 lines.Add("Output1=CSV");
                 lines.Add("AutoExport=True");
-                lines.Add("ExportTime=06:00 PM");
+                lines.Add("ExportTime=6:00 PM/18:00");
                 lines.Add("ExportPath=C:\\Users\\Public\\Documents\\CalvoMex\\PLS\\Export");
                 lines.Add("DoorOrder=Left Front,Left Rear,Right Front,Right Rear,Hood,Trunk");
                 try
