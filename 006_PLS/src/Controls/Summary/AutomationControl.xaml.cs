@@ -44,8 +44,8 @@ namespace PLS.Controls.Summary
         }
 
         /// <summary>
-        /// The label decides the action: "Start" starts, any other text stops. Nothing here changes
-        /// the label, so unless other code updates it, every click calls StartAuto.
+        /// The label decides the action: "Start" starts, any other text stops. The label is the view
+        /// model's AutomationButtonText, which StartAuto sets to "Stop" and StopAuto back to "Start".
         /// </summary>
         public void BtnAuto_Clicked(object sender, RoutedEventArgs e)
         {
