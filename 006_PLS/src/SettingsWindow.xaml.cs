@@ -46,6 +46,11 @@ namespace PLS
 
         private bool? lastHelpToolTipShowOnDisabled;
 
+        /// <summary>
+        /// The refresh tick of the device list (deviceListRefresh) while the window is open.
+        /// </summary>
+        private readonly System.Timers.Timer deviceListTimer = new System.Timers.Timer(1000);
+
         public SettingsWindow()
         {
             InitializeComponent();
@@ -56,6 +61,8 @@ namespace PLS
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => { EZDeviceList.ItemsSource = MainViewModel.PLSConnect.Devices; }));
             }
+            deviceListTimer.Elapsed += deviceListRefresh;
+            deviceListTimer.Start();
         }
 
         public SettingsWindow(MainViewModel main)
@@ -69,6 +76,8 @@ namespace PLS
             {
                 Application.Current.Dispatcher.Invoke(new Action(() => { EZDeviceList.ItemsSource = MainViewModel.PLSConnect.Devices; }));
             }
+            deviceListTimer.Elapsed += deviceListRefresh;
+            deviceListTimer.Start();
 
             CheckExpectedDeviceType();
             Help.IsEnabled = false;
@@ -405,6 +414,7 @@ namespace PLS
 
         private void DXWindow_Closed(object sender, EventArgs e)
         {
+            deviceListTimer.Stop();
             Close();
         }
 

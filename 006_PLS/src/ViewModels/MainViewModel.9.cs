@@ -1144,10 +1144,17 @@ namespace PLS.ViewModels
         /// <summary>
         /// Imports the databases listed as DatabasePath in Settings.Data (kept by FilePathManager):
         /// every database file in each folder is opened through the export copy and its readings
-        /// that are not stored yet are added and saved.
+        /// that are not stored yet, taken at or after the time chosen in the ImportWindow, are
+        /// added and saved.
         /// </summary>
         public async void NewImportDBClick()
         {
+            var importWindow = new ImportWindow();
+            if (importWindow.ShowDialog() != true)
+            {
+                return;
+            }
+            DateTime from = importWindow.Result;
             var folders = File.ReadAllLines(SettingsDataFilePath)
                 .Where(line => line.Contains("DatabasePath"))
                 .Select(line => line.Split('=').Last())
@@ -1168,7 +1175,7 @@ namespace PLS.ViewModels
                             using (var source = new PLSDataContext("DummyExport", false, true))
                             {
                                 source.Database.Initialize(true);
-                                foreach (PLSMeasurements measurement in source.PLSValues.ToList().Where(m => known.Add(m.Id)))
+                                foreach (PLSMeasurements measurement in source.PLSValues.ToList().Where(m => Converter.ConvertUnixToDateTime(m.TimeStamp) >= from && known.Add(m.Id)))
                                 {
                                     dataContext.AddMeasToValues(measurement);
                                 }
