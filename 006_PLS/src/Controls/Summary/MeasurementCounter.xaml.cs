@@ -26,6 +26,9 @@ namespace PLS.Controls.Summary
       var mainWindow = (MainWindow)Application.Current.MainWindow;
       MainViewModel viewmodel = (MainViewModel)mainWindow.DataContext;
       DataContext = viewmodel;
+      // The count saved by AddMeasurements carries on from where it stood.
+      if (File.Exists(DataContext.SettingsBaseFilePath + "Count.data"))
+        this.lblCounter.Content = File.ReadAllText(DataContext.SettingsBaseFilePath + "Count.data");
     }
 
     /// <summary>
