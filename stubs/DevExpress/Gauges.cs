@@ -48,7 +48,10 @@ namespace DevExpress.Xpf.Gauges
 
     public class DigitalGaugeControl : Control
     {
-        public string Text { get; set; }
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
+            nameof(Text), typeof(string), typeof(DigitalGaugeControl));
+
+        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     }
 
     public class StateIndicatorControl : Control
