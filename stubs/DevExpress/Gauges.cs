@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.Xpf.Gauges (DevExpress 22.1): the gauges that the project's XAML and code
-// set, as inert WPF controls that hold their scales, bars, needles and text (no drawing).
+// set, as inert WPF controls that hold their scales, bars, needles, text and state (no drawing).
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -56,5 +56,9 @@ namespace DevExpress.Xpf.Gauges
 
     public class StateIndicatorControl : Control
     {
+        public static readonly DependencyProperty StateIndexProperty = DependencyProperty.Register(
+            nameof(StateIndex), typeof(int), typeof(StateIndicatorControl));
+
+        public int StateIndex { get => (int)GetValue(StateIndexProperty); set => SetValue(StateIndexProperty, value); }
     }
 }
