@@ -9,7 +9,7 @@ namespace PLS.Controls.Summary
   public partial class MessageDisplayControl : UserControl
   {
     /// <summary>
-    /// Only loads an empty layout.
+    /// Only loads its layout, which shows the view model's UserMessageTxt while ShowMessageTxt is set.
     /// </summary>
     public MessageDisplayControl()
     {
