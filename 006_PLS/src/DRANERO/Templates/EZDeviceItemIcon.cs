@@ -21,8 +21,9 @@ namespace PLS.Templates
             {
                DeviceType type = (DeviceType)values[2];
                // A device counts as connected only when the first value reads "Connected" and the
-               // second reads "Initialized".
-               bool connected = values[0].ToString() == "Connected" && values[1].ToString() == "Initialized" ? true : false;
+               // second is Initialized (INITIALIZED is the same value under another name, so the
+               // value is compared, not its name).
+               bool connected = values[0].ToString() == "Connected" && Equals(values[1], InitializationStatus.Initialized) ? true : false;
 
                BitmapImage bitmap = Utility.GetDeviceImage((DeviceType)type, connected);
 
@@ -52,7 +53,7 @@ namespace PLS.Templates
             {
                Console.WriteLine("Possible cause of error with image : " + values[2].ToString());
                DeviceType type = (DeviceType)values[2];
-               bool connected = values[0].ToString() == "Connected" && values[1].ToString() == "Initialized" ? true : false;
+               bool connected = values[0].ToString() == "Connected" && Equals(values[1], InitializationStatus.Initialized) ? true : false;
 
                Console.WriteLine("Error attempting to get and draw image to the device template " + " DeviceType :" + type.ToString() + " Connection Status: " + connected.ToString() + " Error: " + ex.ToString());
             }
