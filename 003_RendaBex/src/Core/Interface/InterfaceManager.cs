@@ -1,6 +1,5 @@
 using RendaBex.Core.Interface.PLSControls;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -26,12 +25,11 @@ namespace RendaBex.Core.Interface
         private readonly Layout main = new Layout();
         private readonly Layout graphs = new Layout();
 
-        // The catalogue entries hold WPF pictures; they are made when first asked for and are kept
-        // untyped here so that the file work runs where WPF does not.
-        private IList availablecontrols;
-        private IList availablegraphscontrols;
-        private object selectedcontrol;
-        private object selectedgraph;
+        // The catalogue entries hold WPF pictures; they are made when first asked for.
+        private List<PlsControls> availablecontrols;
+        private List<PlsControls> availablegraphscontrols;
+        private PlsControls selectedcontrol;
+        private PlsControls selectedgraph;
 
         public InterfaceManager()
         {
@@ -40,18 +38,18 @@ namespace RendaBex.Core.Interface
 
         #region Properties
 
-        public List<PlsControls> AvailableControls => (List<PlsControls>)(availablecontrols ?? (availablecontrols = Catalogue(main)));
-        public List<PlsControls> AvailableGraphsControls => (List<PlsControls>)(availablegraphscontrols ?? (availablegraphscontrols = Catalogue(graphs)));
+        public List<PlsControls> AvailableControls => availablecontrols ?? (availablecontrols = Catalogue(main));
+        public List<PlsControls> AvailableGraphsControls => availablegraphscontrols ?? (availablegraphscontrols = Catalogue(graphs));
 
         public PlsControls SelectedControl
         {
-            get { return (PlsControls)selectedcontrol; }
+            get { return selectedcontrol; }
             set { selectedcontrol = value; OnPropertyChanged("SelectedControl"); }
         }
 
         public PlsControls SelectedGraph
         {
-            get { return (PlsControls)selectedgraph; }
+            get { return selectedgraph; }
             set { selectedgraph = value; OnPropertyChanged("SelectedGraph"); }
         }
 
@@ -142,9 +140,8 @@ namespace RendaBex.Core.Interface
             return controls;
         }
 
-        private static void Use(IList catalogue, Layout layout)
+        private static void Use(List<PlsControls> controls, Layout layout)
         {
-            List<PlsControls> controls = catalogue.Cast<PlsControls>().ToList();
             controls.ForEach(c => c.IsUsed = false);
             foreach (string[] entry in layout.Controls.Select(c => c.Split(',').Select(f => f.Trim()).ToArray()))
             {
@@ -163,10 +160,10 @@ namespace RendaBex.Core.Interface
         /// <summary>
         /// The lines of the used controls; a position not set yet is the first cell.
         /// </summary>
-        private static List<string> Entries(IList catalogue)
+        private static List<string> Entries(List<PlsControls> catalogue)
         {
             List<string> entries = new List<string>();
-            foreach (PlsControls control in catalogue.Cast<PlsControls>().Where(c => c.IsUsed))
+            foreach (PlsControls control in catalogue.Where(c => c.IsUsed))
             {
                 List<string> fields = new List<string> { control.GetType().Name, control.Column ?? "0", control.Row ?? "0", control.ColumnSpan ?? "1", control.RowSpan ?? "1" };
                 if (control.HasAdditional1) fields.Add(control.Additional1);
