@@ -1,7 +1,6 @@
 using ClosedXML.Excel;
 using RendaBex.Core.Tolerance;
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
@@ -93,22 +92,9 @@ namespace RendaBex.Model
             {
                 if (door != location)
                 {
-                    DoorSet(carmodel, door).Clear();
+                    carmodel.DoorSet(door).Clear();
                     carmodel.CopyToFrom(door, location);
                 }
-            }
-        }
-
-        private static List<NewToleranceSet> DoorSet(CarModelSheet carmodel, string door)
-        {
-            switch (door)
-            {
-                case "LF": return carmodel.LFDoorSet;
-                case "LR": return carmodel.LRDoorSet;
-                case "RF": return carmodel.RFDoorSet;
-                case "RR": return carmodel.RRDoorSet;
-                case "HD": return carmodel.HoodSet;
-                default: return carmodel.TrunkSet;
             }
         }
 

@@ -188,6 +188,11 @@ namespace RendaBex.Core.Tolerance
         public List<NewToleranceSet> HoodSet => doorsets[4];
         public List<NewToleranceSet> TrunkSet => doorsets[5];
 
+        /// <summary>
+        /// The sets of a door, by its code (Doors).
+        /// </summary>
+        public List<NewToleranceSet> DoorSet(string door) => doorsets[Array.IndexOf(Doors, door)];
+
         public ObservableCollection<WindowTolHolderVM> LFWindowSet => windowsets[0];
         public ObservableCollection<WindowTolHolderVM> LRWindowSet => windowsets[1];
         public ObservableCollection<WindowTolHolderVM> RFWindowSet => windowsets[2];
@@ -329,7 +334,7 @@ namespace RendaBex.Core.Tolerance
         {
             foreach (string door in Doors)
             {
-                List<NewToleranceSet> set = doorsets[Array.IndexOf(Doors, door)];
+                List<NewToleranceSet> set = DoorSet(door);
                 set.Clear();
                 int count = Types.Max(t => lists[door + t + "Age"].Count);
                 for (int i = 0; i < count; i++)
