@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -48,12 +49,22 @@ namespace RendaBex.Core.Interface.UserControls
         /// </summary>
         private bool CheckFieldNames()
         {
-            if (string.IsNullOrWhiteSpace(txtTabName.Text) || string.IsNullOrWhiteSpace(txtCarModel.Text))
+            return CheckNames(illegalChars, "Please enter a tab name and a model name", txtTabName.Text, txtCarModel.Text);
+        }
+
+        /// <summary>
+        /// Each name must be given (else the message <paramref name="missing"/>) and hold none of
+        /// <paramref name="illegalChars"/>; a message says what is wrong. The new-model dialogs and
+        /// the rename dialog check their names here.
+        /// </summary>
+        internal static bool CheckNames(string illegalChars, string missing, params string[] names)
+        {
+            if (names.Any(string.IsNullOrWhiteSpace))
             {
-                DevExpress.Xpf.Core.DXMessageBox.Show("Please enter a tab name and a model name");
+                DevExpress.Xpf.Core.DXMessageBox.Show(missing);
                 return false;
             }
-            if ((txtTabName.Text + txtCarModel.Text).IndexOfAny(illegalChars.ToCharArray()) >= 0)
+            if (string.Concat(names).IndexOfAny(illegalChars.ToCharArray()) >= 0)
             {
                 DevExpress.Xpf.Core.DXMessageBox.Show("Names cannot hold any of these characters: " + illegalChars);
                 return false;

@@ -48,17 +48,7 @@ namespace RendaBex.Core.Interface.UserControls
         /// </summary>
         private bool CheckFieldNames()
         {
-            if (string.IsNullOrWhiteSpace(txtTabName.Text) || string.IsNullOrWhiteSpace(txtCarModel.Text))
-            {
-                DevExpress.Xpf.Core.DXMessageBox.Show("Please enter a tab name and a model name");
-                return false;
-            }
-            if ((txtTabName.Text + txtCarModel.Text).IndexOfAny(illegalChars.ToCharArray()) >= 0)
-            {
-                DevExpress.Xpf.Core.DXMessageBox.Show("Names cannot hold any of these characters: " + illegalChars);
-                return false;
-            }
-            return true;
+            return NewCarModelWindow.CheckNames(illegalChars, "Please enter a tab name and a model name", txtTabName.Text, txtCarModel.Text);
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)

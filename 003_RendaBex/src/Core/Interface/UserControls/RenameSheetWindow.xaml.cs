@@ -37,14 +37,8 @@ namespace RendaBex.Core.Interface.UserControls
         /// </summary>
         private void btnRename_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(txtNewName.Text))
+            if (!NewCarModelWindow.CheckNames(illegalChars, "Please enter a tab name", txtNewName.Text))
             {
-                DevExpress.Xpf.Core.DXMessageBox.Show("Please enter a tab name");
-                return;
-            }
-            if (txtNewName.Text.IndexOfAny(illegalChars.ToCharArray()) >= 0)
-            {
-                DevExpress.Xpf.Core.DXMessageBox.Show("Names cannot hold any of these characters: " + illegalChars);
                 return;
             }
             NewName = txtNewName.Text;
