@@ -189,8 +189,9 @@ namespace RendaBex.Model
                 {
                     // The AIS box and scanner ports are kept as their names; the list offers "COM3 - caption".
                     string port = value("AisBoxSerialPort") ?? "";
-                    read.SelectedComPort = Math.Max(0, read.ComPortsAvailable.FindIndex(p => p.StartsWith(port + " ")));
-                    read.SelectedScannerComString = read.ComPortsAvailable.FirstOrDefault(p => p.StartsWith(read.SelectedScannerComString + " ")) ?? read.SelectedScannerComString;
+                    List<string> ports = read.ComPortsAvailable;
+                    read.SelectedComPort = Math.Max(0, ports.FindIndex(p => p.StartsWith(port + " ")));
+                    read.SelectedScannerComString = ports.FirstOrDefault(p => p.StartsWith(read.SelectedScannerComString + " ")) ?? read.SelectedScannerComString;
                 }
                 catch (Exception e)
                 {
