@@ -96,10 +96,6 @@ namespace PLS.ViewModels
         }
 
         #endregion
-        #region Starts clicking button disabled timer
-        /*
-         * Starts the connect/disconnect button disabled timer.
-         */
         private bool _deviceConnectionStateCanChange;
 
         /// <summary>
@@ -111,6 +107,11 @@ namespace PLS.ViewModels
             get { return _deviceConnectionStateCanChange; }
             set { SetValue(ref _deviceConnectionStateCanChange, value); }
         }
+
+        #region Starts clicking button disabled timer
+        /*
+         * Starts the connect/disconnect button disabled timer.
+         */
      
         public async void StartDeviceConnectionButtonBlockOut()
         {
