@@ -271,24 +271,16 @@ namespace CalvoMex.DRM
             {
                 status = hasp.Login(EzVendorcode);
             }
+            loginStatus = EzKeyManager.LoginStatusOf(status);
             if (status == HaspStatus.StatusOk)
             {
                 keyData = EzKeyConverter.String2KeyData(DRM_Utils.ReadHaspMemory(ref hasp));
                 hasp.Logout();
-                loginStatus = keyData == null ? LoginStatusType.BadData : LoginStatusType.LoggedIn;
+                if (keyData == null)
+                {
+                    loginStatus = LoginStatusType.BadData;
+                }
                 keyId = keyData?.LicenseData.KeyId ?? 0;
-            }
-            else if (status == HaspStatus.HaspNotFound)
-            {
-                loginStatus = LoginStatusType.KeyMissing;
-            }
-            else if ((int)status == 652 || (int)status == 400)
-            {
-                loginStatus = LoginStatusType.HaspDllBrokenOrMissing;
-            }
-            else
-            {
-                loginStatus = LoginStatusType.Locked;
             }
             return status;
         }

@@ -138,6 +138,17 @@ namespace CalvoMex.DRM
             if (ret == Aladdin.HASP.HaspStatus.StatusOk)
             {
                 UpdateDataFromKey();
+            }
+            return LoginStatusOf(ret);
+        }
+
+        /// <summary>
+        /// The login status of a dongle login that answered with the given status.
+        /// </summary>
+        public static EzKey.LoginStatusType LoginStatusOf(HaspStatus ret)
+        {
+            if (ret == Aladdin.HASP.HaspStatus.StatusOk)
+            {
                 return EzKey.LoginStatusType.LoggedIn;
             }
             else if (ret == Aladdin.HASP.HaspStatus.HaspNotFound)
