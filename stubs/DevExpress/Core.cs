@@ -1,6 +1,6 @@
 // Stand-in for DevExpress.Xpf.Core (DevExpress 22.1): the windows, tab control, message box, theme
 // manager and splash screen that the project uses, as plain WPF types. Themes are not drawn: the
-// theme name set on an element is kept and can be read back.
+// theme name set on an element is kept.
 using System;
 using System.Threading;
 using System.Windows;
@@ -53,11 +53,6 @@ namespace DevExpress.Xpf.Core
             return MessageBox.Show(messageBoxText, caption, button, icon);
         }
 
-        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
-        {
-            return MessageBox.Show(messageBoxText, caption, button, icon, defaultResult);
-        }
-
         public static MessageBoxResult Show(Window owner, string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             return owner == null
@@ -66,14 +61,12 @@ namespace DevExpress.Xpf.Core
         }
     }
 
-    /// <summary>A theme: its name, the assembly that would hold its resources, and its category.</summary>
+    /// <summary>A theme, known by its name (the assembly of its resources and its category are not kept).</summary>
     public class Theme
     {
         public Theme(string name, string assemblyName, string category)
         {
             Name = name;
-            AssemblyName = assemblyName;
-            Category = category;
         }
 
         public Theme(string name, string assemblyName, string category, Uri smallGlyph, Uri largeGlyph, Uri svgGlyph)
@@ -82,8 +75,6 @@ namespace DevExpress.Xpf.Core
         }
 
         public string Name { get; }
-        public string AssemblyName { get; }
-        public string Category { get; }
     }
 
     /// <summary>Keeps the theme name set on an element (an inherited attached property).</summary>
@@ -92,11 +83,6 @@ namespace DevExpress.Xpf.Core
         public static readonly DependencyProperty ThemeNameProperty = DependencyProperty.RegisterAttached(
             "ThemeName", typeof(string), typeof(ThemeManager),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
-
-        public static string GetThemeName(DependencyObject element)
-        {
-            return (string)element.GetValue(ThemeNameProperty);
-        }
 
         public static void SetThemeName(DependencyObject element, string themeName)
         {

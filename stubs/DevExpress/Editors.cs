@@ -27,15 +27,10 @@ namespace DevExpress.Xpf.Editors
 
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public EditValueChangedEventArgs(RoutedEvent routedEvent, object oldValue, object newValue)
+        public EditValueChangedEventArgs(RoutedEvent routedEvent)
             : base(routedEvent)
         {
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        public object OldValue { get; }
-        public object NewValue { get; }
     }
 
     /// <summary>A text editor: EditValue and Text follow each other.</summary>
@@ -67,8 +62,6 @@ namespace DevExpress.Xpf.Editors
         public bool MaskUseAsDisplayFormat { get; set; }
         public CultureInfo MaskCulture { get; set; }
 
-        public UIElement EditCore => this;
-
         protected CultureInfo Culture => MaskCulture ?? CultureInfo.CurrentCulture;
 
         /// <summary>The value the typed text stands for.</summary>
@@ -92,7 +85,7 @@ namespace DevExpress.Xpf.Editors
                 edit.Text = edit.FormatValue(e.NewValue);
                 edit.syncing = false;
             }
-            edit.RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, e.OldValue, e.NewValue));
+            edit.RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent));
         }
 
         protected override void OnTextChanged(TextChangedEventArgs e)
@@ -192,7 +185,7 @@ namespace DevExpress.Xpf.Editors
             var edit = (ComboBoxEdit)d;
             if (e.NewValue == null || edit.Items.Contains(e.NewValue))
                 edit.SelectedItem = e.NewValue;
-            edit.RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, e.OldValue, e.NewValue));
+            edit.RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent));
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
