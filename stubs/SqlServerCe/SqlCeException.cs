@@ -40,10 +40,6 @@ namespace System.Data.SqlServerCe
             this.errors = new List<SqlCeError>(errors);
         }
 
-        public int Count => errors.Count;
-
-        public SqlCeError this[int index] => errors[index];
-
         public IEnumerator GetEnumerator()
         {
             return errors.GetEnumerator();
