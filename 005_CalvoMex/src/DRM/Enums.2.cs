@@ -100,13 +100,14 @@ namespace CalvoMex.DRM
     {
         Base,
         Vin,
-        // The modes and features the line program (PLS) uses.
-        Enabled,
+        // The modes and features the line program (PLS) uses. The licensed state it sets
+        // (Enabled) is the base feature of the licence, which its readers check as Base and On.
         Disabled,
-        On,
         Pro,
         POUpload,
-        PerformWeld
+        PerformWeld,
+        Enabled = Base,
+        On = Base
     }
 
     public enum AuditFeature
