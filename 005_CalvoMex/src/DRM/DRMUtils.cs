@@ -355,9 +355,9 @@ namespace CalvoMex.DRM
 						throw new Exception(ex.Message);
 					}
 					string[] array = EzKey.DecryptAndSplit(text2, EzKey.EzVendorcode, CalvoMex.Data.Settings.StringSeparator);
-					// The first field is the device id; a field that does not parse leaves
-					// deviceId at 0.
-					int.TryParse(array[0], out deviceId);
+					// The first field is the device id; a file that does not decrypt or a field
+					// that does not parse leaves deviceId at 0.
+					int.TryParse(array?[0], out deviceId);
 					if (array != null && array.Length > 1)
 					{
 						int.TryParse(array[1], out int num);

@@ -37,9 +37,10 @@ namespace CalvoMex.DRM
             TimeExpired,
             UseExpired,
             TooManyInstances,
-            // The names the line program (PLS) uses; the first four stand for statuses above.
+            // The names the line program (PLS) uses; the first four stand for statuses above
+            // (MissingKey for the key with no licence, as it is without a dongle or licence file).
             OK = Ok,
-            MissingKey = KeyMissing,
+            MissingKey = EmptyKey,
             Invalid = InvalidLicense,
             ToManyInstances = TooManyInstances,
             TrustedTime,
@@ -83,9 +84,11 @@ namespace CalvoMex.DRM
         }
 
         // Hidden values: the vendor code of the dongle (also the secret of every licence file) and
-        // the header that starts the key data. They are not part of these sources.
-        public static readonly string EzVendorcode = "VENDORCODE_PLACEHOLDER";
-        public static readonly string EzKeyHeader = "KEYHEADER_PLACEHOLDER";
+        // the header that starts the key data. They are not part of these sources and nothing
+        // supplies them: without them the dongle login, every encryption and decryption and every
+        // header check fail, so no licence file, request or key can be made or read.
+        public static readonly string EzVendorcode = null;
+        public static readonly string EzKeyHeader = null;
 
         public static readonly object AllKeysLock = new object();
         public static readonly object HardwareKeyLock = new object();
@@ -373,7 +376,7 @@ namespace CalvoMex.DRM
             return Decrypt(encryptedMessage, key)?.Split(separator, StringSplitOptions.None);
         }
 
-        public static bool HasValidHeader(string m) => EzKeyManager.HasValidHeader(m);
+        public static bool HasValidHeader(string m) => EzKeyHeader != null && EzKeyManager.HasValidHeader(m);
 
         public static string StripHeader(string m) => EzKeyManager.StripHeader(m);
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using CalvoMex.DRM;
+using CalvoMex.Utils;
 using Xunit;
 
 namespace PLS.Tests.CalvoMex
@@ -25,24 +26,29 @@ namespace PLS.Tests.CalvoMex
             Assert.Empty(changes);
         }
 
-        [Fact]
-        public void LicenceFileThatIsNotAnEncryptedLicenceIsRefused()
+        // The vendor code and the key header are not in the sources: a licence file made without
+        // them (in plain text, or encrypted with a string the sources hold) is refused.
+        [Theory]
+        [InlineData(null, "")]
+        [InlineData("VENDORCODE_PLACEHOLDER", "KEYHEADER_PLACEHOLDER")]
+        [InlineData("SALT_PLACEHOLDER", "VENDORCODE_PLACEHOLDER")]
+        public void LicenceFileMadeWithoutTheVendorCodeIsRefused(string secret, string header)
         {
             var checker = new ProductChecker(Product.PLS, 0);
             string file = Path.GetTempFileName();
             try
             {
-                // The licence in plain text, as it would be without the vendor's encryption.
                 var licence = new EzKeyData(new V2CData(EzKey.EzKeyType.Software, checker.DeviceId, "Org", "User", "user@example.com",
                     licType: LicenseType.Permanent,
                     licenses: new Dictionary<Product, List<int>> { { Product.PLS, new List<int> { (int)Pl5Feature.Enabled } } }));
-                File.WriteAllText(file, licence.ToString());
+                File.WriteAllText(file, secret == null ? licence.ToString() : Crypto.EncryptStringAES(header + licence, secret));
 
                 EzKeyData imported = EzKeyConverter.EncryptedString2KeyData(File.ReadAllText(file));
 
+                Assert.Null(imported);
                 Assert.Equal(EzKey.UpdateStatus.BadV2C, checker.ImportKeyData(imported));
                 Assert.Empty(checker.EnabledFeatures);
-                Assert.NotEqual(EzKey.EzKeyStatus.Ok, checker.CheckProductLicense());
+                Assert.Equal(EzKey.EzKeyStatus.EmptyKey, checker.CheckProductLicense());
             }
             finally
             {
