@@ -11,10 +11,12 @@ namespace CalvoMex.EZAnything.Data
         NotInitialized = None,
         NotYetTested = None,
         NoPns50 = None,
-        Pass = 1,
-        GOOD = Pass,
-        Fail = 2,
+        // PLS reads the stored number as 2 = pass, 1 = fail (the AIS result string, the
+        // Rensaren result, the trend's pass/fail series).
+        Fail = 1,
         BAD = Fail,
+        Pass = 2,
+        GOOD = Pass,
         Warning = 3,
     }
 }
