@@ -177,12 +177,13 @@ namespace CalvoMex.EZAnything
 
         /// <summary>
         /// Disconnects the selected device as the program closes: it is connected again at the
-        /// next start.
+        /// next start. It stays in DevicesConnected, which the closing program walks to
+        /// disconnect each device.
         /// </summary>
         public void OnCloseDisconnect()
         {
             foreach (var device in DevicesSelected.ToList())
-                DisconnectDevice(device);
+                DisconnectDevice(device, false);
         }
 
         private bool ConnectDevice(EZSimpleDevice device, bool silent)
@@ -223,7 +224,7 @@ namespace CalvoMex.EZAnything
             return true;
         }
 
-        private void DisconnectDevice(EZSimpleDevice device)
+        private void DisconnectDevice(EZSimpleDevice device, bool removeFromDevicesConnected = true)
         {
             Send(device, "Disconnect");
             // An EZAnything licence counts the devices: the device's slot is given back.
@@ -233,7 +234,8 @@ namespace CalvoMex.EZAnything
             device.DeviceReady = DeviceReadyStatus.NotReady;
             device.Status = InitializationStatus.Uninitialized;
             device.ConnectionStatus = ConnectionStatuses.Disconnected;
-            OnContext(() => DevicesConnected.Remove(device));
+            if (removeFromDevicesConnected)
+                OnContext(() => DevicesConnected.Remove(device));
             Disconnected?.Invoke(this, new DisconnectedEventArgs());
             OnPropertyChanged("DeviceDisconnected");
         }

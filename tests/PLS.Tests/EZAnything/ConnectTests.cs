@@ -60,6 +60,29 @@ namespace PLS.Tests.EZAnything
         }
 
         [Fact]
+        public void ClosingDisconnectsEveryConnectedDeviceToBeConnectedAgain()
+        {
+            var connect = NewConnect();
+            var devices = new[] { FakeDevice(), FakeDevice() };
+            foreach (var device in devices)
+            {
+                device.ConnectionStatus = ConnectionStatuses.Connected;
+                device.PreviouslyConnected = true;
+                connect.DevicesConnected.Add(device);
+            }
+
+            // PLS's DeviceShutDownProcedure, as the program closes.
+            foreach (var d in connect.DevicesConnected)
+            {
+                var disc = connect.Select(d);
+                disc.OnCloseDisconnect();
+            }
+
+            Assert.All(devices, d => Assert.Equal(ConnectionStatuses.Disconnected, d.ConnectionStatus));
+            Assert.All(devices, d => Assert.True(d.PreviouslyConnected));
+        }
+
+        [Fact]
         public void ConnectingWithNoDeviceReachableRaisesError()
         {
             var connect = NewConnect();
