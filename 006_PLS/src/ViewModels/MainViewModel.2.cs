@@ -482,10 +482,10 @@ namespace PLS.ViewModels
                 // closing-effort measurement leaves its slot unset, and the rest are still sent.
                 var doorLocationMapping = new Dictionary<DoorLocation, Action<Bradeto.Measurement>>
                     {
-                        { DoorLocation.Left, m => vehicleResults.FrontLeft = m },
-                        { DoorLocation.Right, m => vehicleResults.FrontRight = m },
-                        { DoorLocation.Rear, m => vehicleResults.RearLeft = m },
-                        { DoorLocation.Front, m => vehicleResults.RearRight = m }
+                        { DoorLocation.LHFR, m => vehicleResults.FrontLeft = m },
+                        { DoorLocation.RHFR, m => vehicleResults.FrontRight = m },
+                        { DoorLocation.LHRR, m => vehicleResults.RearLeft = m },
+                        { DoorLocation.RHRR, m => vehicleResults.RearRight = m }
                     };
 
                 foreach (var doorLocation in doorLocationMapping.Keys)

@@ -12,6 +12,9 @@ namespace CalvoMex.EZAnything.Data
         NONE = None,
         CLOSING_SPEED = 1,
         ClosingSpeed = CLOSING_SPEED,
+        // The closing effort PLS sends to the PLUS line system is the closing speed a speed pod
+        // measures, the type its rows store.
+        ClosingEffort = CLOSING_SPEED,
         SPRING = 2,
         Spring = SPRING,
         FRICTION = 3,
@@ -49,7 +52,6 @@ namespace CalvoMex.EZAnything.Data
         ChildGate,
         Speed,
         Normal,
-        ClosingEffort,
         DoorGapFlush,
         DoorGapDrivenFlush,
         DoorGapHeight,
