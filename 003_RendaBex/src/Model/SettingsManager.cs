@@ -185,12 +185,14 @@ namespace RendaBex.Model
                 {
                     DoorList.Add(door);
                 }
+                // No AIS box port is selected (-1) unless the list holds the one the file names.
+                read.SelectedComPort = -1;
                 try
                 {
                     // The AIS box and scanner ports are kept as their names; the list offers "COM3 - caption".
                     string port = value("AisBoxSerialPort") ?? "";
                     List<string> ports = read.ComPortsAvailable;
-                    read.SelectedComPort = Math.Max(0, ports.FindIndex(p => p.StartsWith(port + " ")));
+                    read.SelectedComPort = ports.FindIndex(p => p.StartsWith(port + " "));
                     read.SelectedScannerComString = ports.FirstOrDefault(p => p.StartsWith(read.SelectedScannerComString + " ")) ?? read.SelectedScannerComString;
                 }
                 catch (Exception e)
@@ -379,11 +381,12 @@ namespace RendaBex.Model
             if (Setting.SelectedScannerComString != null) file.SetSetting("ScannerCOM", Setting.SelectedScannerComString.Split(' ')[0]);
             try
             {
-                file.SetSetting("AisBoxSerialPort", Setting.ComPortsAvailable[Setting.SelectedComPort].Split(' ')[0]);
+                // With no port selected, or without the port list (no COM ports, or no WMI), the
+                // port named in the file stays, and none is written where the file names none.
+                if (Setting.SelectedComPort >= 0) file.SetSetting("AisBoxSerialPort", Setting.ComPortsAvailable[Setting.SelectedComPort].Split(' ')[0]);
             }
             catch (Exception e)
             {
-                // Without the port list (no COM ports, or no WMI) the port named in the file stays.
                 Console.WriteLine(e.Message);
             }
         }

@@ -78,7 +78,7 @@ namespace PLS.Tests.Wizard
         }
 
         [Fact]
-        public void TheCsvOutputTurnsOnPlsDailyExportAndTheScannerPortIsWrittenByItsName()
+        public void TheCsvOutputTurnsOnPlsDailyExportAndOnlyTheChosenPortsAreWrittenByName()
         {
             string settingsFolder = Path.Combine(folder, "Settings") + "/";
             Directory.CreateDirectory(settingsFolder);
@@ -86,6 +86,9 @@ namespace PLS.Tests.Wizard
 
             SettingsManager manager = new SettingsManager { SettingsFolder = settingsFolder, TempFolder = Path.Combine(folder, "Temp") + "/" };
             Assert.True(manager.ReReadSettingsFile());
+            // The file names no AIS box port, so none is selected (the port list is a WMI query,
+            // which Mono lacks; on Windows the list would offer the machine's ports).
+            Assert.Equal(-1, manager.Setting.SelectedComPort);
             // As the integration tab sets them: the CSV "Out" box and an entry of the port list.
             manager.Setting.OutputIsCSV = true;
             manager.Setting.SelectedScannerComString = "COM3 - USB Serial Device (COM3)";
@@ -96,6 +99,8 @@ namespace PLS.Tests.Wizard
             var file = new global::CalvoMex.Data.Settings(new List<string> { settingsFolder }, "Settings");
             Assert.True(file.GetSetting<bool>("AutoExport", false));
             Assert.Equal("COM3", file.GetSetting<string>("ScannerCOM", "COM1"));
+            // PLS would open any AisBoxSerialPort as the AIS box.
+            Assert.DoesNotContain(file.AllSettings, s => s.Name == "AisBoxSerialPort");
         }
     }
 }
