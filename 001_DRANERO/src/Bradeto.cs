@@ -131,7 +131,7 @@ namespace DRANERO
                     {
                         new Plus.ProcessValue(processValue)
                         {
-                            Value = pair.Value.ClosingSpeed.ToString("F2")
+                            Value = pair.Value.ClosingSpeed.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)
                         }
                     }
                 }
@@ -476,8 +476,8 @@ namespace DRANERO
                 builder.Append("US"); builder.AppendLeftJustify(group.UserId, 8);
                 // Date and time come from the same DateTime value, so the DA and ZT fields are
                 // always consistent with each other.
-                builder.Append("DA"); builder.Append(group.DateTime.ToString("yyyy-MM-dd"));
-                builder.Append("ZT"); builder.Append(group.DateTime.ToString("HH:mm:ss"));
+                builder.Append("DA"); builder.Append(group.DateTime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+                builder.Append("ZT"); builder.Append(group.DateTime.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                 builder.Append("AP"); builder.Append(group.ProcessValues.Length.ToString("D2"));
                 foreach (var value in group.ProcessValues)
                 {
@@ -557,8 +557,8 @@ namespace DRANERO
                 builder.Append("IT"); builder.AppendLeftJustify("PNR", 12);
                 // The untrimmed production number is sent, padded to 48 characters.
                 builder.Append("IW"); builder.AppendLeftJustify(productionNumber, 48);
-                builder.Append($"DA{DateTime.Now:yyyy-MM-dd}");
-                builder.Append($"ZT{DateTime.Now:HH:mm:ss}");
+                builder.Append("DA" + DateTime.Now.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
+                builder.Append("ZT" + DateTime.Now.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
                 // Unlike Send, the three header characters are given explicitly here.
                 integra.Send('N', 'S', 'R', amdv, encoding.GetBytes(builder.ToString()));

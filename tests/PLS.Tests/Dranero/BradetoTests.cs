@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using DRANERO;
 using Xunit;
@@ -21,12 +22,15 @@ namespace PLS.Tests.Dranero
                 Assert.Equal("Q00000000ARSSYNS", peer.Read());
 
                 var when = new DateTime(2024, 1, 2, 3, 4, 5);
+                // A station whose culture writes "1,23" and "03.04.05" sends the wire's "1.23" and "03:04:05".
+                CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
                 bradeto.Send(new Bradeto.VehicleResults
                 {
                     ProductionNumber = new Bradeto.ProductionNumber(12345678),
                     FrontLeft = new Bradeto.Measurement { IsPass = true, DateTime = when, ClosingSpeed = 1.234 },
                     RearRight = new Bradeto.Measurement { IsPass = false, DateTime = when, ClosingSpeed = 2 },
                 });
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
                 string Group(string door, string verdict, string speed) =>
                     "QI" + door.PadRight(24) + "QA" + verdict.PadRight(4) + "FE0000QS00US00000000DA2024-01-02ZT03:04:05AP01PITAPW" + speed.PadRight(12);
                 Assert.Equal("000100296ISRMQDVFP000042IT" + "PNR".PadRight(12) + "IW" + "12345678".PadRight(48) + "TLJ TN01AASDAW02"
