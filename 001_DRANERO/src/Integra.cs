@@ -195,10 +195,11 @@ namespace DRANERO
                 {
                     var count = HEADER_LENGTH - offset;
                     this.OnLog(Text.Format("Attempting to read {0} byte(s) from stream...", count));
-                    // A single Read may return fewer bytes than asked for. Any shortfall,
-                    // including 0 at end of stream, is treated as fatal below rather than read
-                    // again.
-                    var read = stream.Read(bytes, offset, count);
+                    // Read is repeated until the header is complete; only the end of the stream
+                    // leaves a shortfall, which is fatal below.
+                    int read = 0, part;
+                    while (read < count && (part = stream.Read(bytes, offset + read, count - read)) > 0)
+                        read += part;
                     if (read > 0)
                         this.OnLog(Text.Format("Read {0} byte(s) from stream.", read));
                     offset += read;
@@ -285,9 +286,12 @@ namespace DRANERO
                             throw new Integra.ExpectedException(Text.Format("Could not parse telegram length: \"{0}\" [{1}].", text, hex));
                         }
                         var user_data = new Byte[length - HEADER_LENGTH];
-                        // The user data is read with a single Read call. If the socket delivers it
-                        // in parts, the telegram is rejected even when the sender was correct.
-                        if (user_data.Length != (offset = stream.Read(user_data, 0, user_data.Length)))
+                        // The user data is read until complete or until the stream ends, so it may
+                        // arrive in several parts.
+                        offset = 0;
+                        while (offset < user_data.Length && (read = stream.Read(user_data, offset, user_data.Length - offset)) > 0)
+                            offset += read;
+                        if (user_data.Length != offset)
                         {
                             var text = ASCII.GetString(user_data, 0, offset);
                             var hex = BitConverter.ToString(user_data, 0, offset);

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Text;
+using System.Threading;
 using DRANERO;
 using Xunit;
 
@@ -34,6 +35,16 @@ namespace PLS.Tests.Dranero
                 Assert.Equal("Q00000001ISRTEST", peer.Read());
                 Assert.True(received.TryTake(out var item, 5000));
                 Assert.Equal("TESThello", item);
+
+                // A telegram whose header and user data arrive in parts is read whole.
+                peer.Write("00020002");
+                Thread.Sleep(200);
+                peer.Write("1ISRTESTwo");
+                Thread.Sleep(200);
+                peer.Send("rld");
+                Assert.Equal("Q00000002ISRTEST", peer.Read());
+                Assert.True(received.TryTake(out item, 5000));
+                Assert.Equal("TESTworld", item);
             }
         }
 

@@ -82,6 +82,13 @@ namespace PLS.Tests.Dranero
             stream.Write(bytes, 0, bytes.Length);
         }
 
+        /// <summary>Writes part of a frame, with no terminator.</summary>
+        public void Write(string part)
+        {
+            var bytes = Encoding.ASCII.GetBytes(part);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
         public string Read()
         {
             var bytes = new List<byte>();
