@@ -106,11 +106,11 @@ namespace DRANERO
 					// A new listener is created on each pass because the one before is stopped
 					// once its connection loop ends.
 					var tcp = TcpListener.Create(port);
-					// A zero backlog keeps pending connections to a minimum, since only one client
-					// is served at a time.
-					tcp.Start(backlog: 0);
 					try
 					{
+						// A zero backlog keeps pending connections to a minimum, since only one client
+						// is served at a time.
+						tcp.Start(backlog: 0);
 						this.Log($"{nameof(Rensaren)} listening for connections on port {port}...");
 						// Execution target will reliably cancel, but compiler can't know that.
 						// ReSharper disable once AccessToDisposedClosure
@@ -119,14 +119,22 @@ namespace DRANERO
 							await KeepAlive(() => tcp.AcceptTcpClientAsync());
 						}
 					}
-					catch (OperationCanceledException) when (this.cancellation.IsCancellationRequested)
+					catch (Exception) when (this.cancellation.IsCancellationRequested)
 					{
 						break;
 					}
 					catch (Exception ex)
 					{
 						this.Log($"{nameof(Rensaren)} listening failed: {ex}");
-						continue;
+						// A port that cannot be listened on is tried again after a pause, not in a busy loop.
+						try
+						{
+							await Task.Delay(TimeSpan.FromSeconds(5), this.cancellation.Token);
+						}
+						catch (OperationCanceledException)
+						{
+							break;
+						}
 					}
 					finally
 					{
@@ -423,7 +431,7 @@ namespace DRANERO
 									}
 									this.tags[state.Tag] = state.Value;
 									break;
-								case Start start:
+								case Start start when this.tags[Tag.PpState] is bool start_state && start_state:
 									start.VIN = $"{this.tags[Tag.PpSerialNumber]}";
 									start.Cycle = $"{this.tags[Tag.PpPset]}";
 									this.requests.Writer.TryWrite(start);

@@ -54,5 +54,24 @@ namespace PLS.Tests.Dranero
             }
             listener.Stop();
         }
+
+        [Fact]
+        public void CycleCancelledWithinTheStartDelayLeavesTheAbandon()
+        {
+            var listener = Peer.Listen(out var port);
+            using (var rensaren = new Rensaren(IPAddress.Loopback, port))
+            using (var plc = Peer.Accept(listener))
+            {
+                for (var i = 0; i < 17; i++)
+                    plc.ReadTag();
+                plc.SendTag("PpState", new byte[] { 1 });
+                plc.SendTag("PpState", new byte[] { 0 });
+
+                Thread.Sleep(TimeSpan.FromSeconds(2));
+                Assert.True(rensaren.TryGetRequest(out var request));
+                Assert.IsType<Rensaren.Abandon>(request);
+            }
+            listener.Stop();
+        }
     }
 }
