@@ -127,7 +127,7 @@ namespace RendaBex.Core.Interface.UserControls
             //Export Output
             if (TheViewModel.SettingManager.Setting.OutputIsExport == true)
                 outputascsv.Visibility = Visibility.Visible;
-            else
+            else if (TheViewModel.SettingManager.Setting.OutputIsCSV == false)
                 outputascsv.Visibility = Visibility.Collapsed;
 
             //Qda output
@@ -220,16 +220,19 @@ namespace RendaBex.Core.Interface.UserControls
                 if (scanners.Count > 0)
                 {
                     Scanners = scanners;
+                    stackNotFound.Visibility = Visibility.Collapsed;
                     stackFound.Visibility = Visibility.Visible;
                 }
                 else
                 {
+                    stackFound.Visibility = Visibility.Collapsed;
                     stackNotFound.Visibility = Visibility.Visible;
                 }
             }
             catch (Exception ex)
             {
                 Console.WriteLine(ex.ToString());
+                stackFound.Visibility = Visibility.Collapsed;
                 stackNotFound.Visibility = Visibility.Visible;
             }
 
