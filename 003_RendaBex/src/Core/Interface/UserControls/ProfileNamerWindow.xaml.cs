@@ -98,7 +98,7 @@ namespace RendaBex.Core.Interface.UserControls
 
             
             //don't allow certain profile names
-            if(ProfileManager.DefaultProfileNames.Select(pn => pn.ToLower()).Contains(newname.ToLower()))
+            if(ProfileManager.DefaultProfileNames.Select(pn => pn.ToLower()).Contains(newname.TrimEnd(' ').ToLower()))
             {
                 DevExpress.Xpf.Core.DXMessageBox.Show(newname + " is a protected profile name");
                 return;
