@@ -59,10 +59,11 @@ namespace PLS.Tests.Wizard
 
             Assert.True(manager.ExportProfile(exported));
             Assert.Equal(File.ReadAllBytes(Zip("Line A")), File.ReadAllBytes(exported));
+            File.WriteAllText(manager.DefaultSettingsPath, "Device=Energy\r\n");
             Assert.True(manager.ImportProfile(exported));
 
             Assert.Equal("Line B", manager.SelectedProfileName);
-            Assert.Equal("Line B", manager.CurrentLoadedProfile);
+            Assert.Equal(Settings, File.ReadAllText(manager.DefaultProfilePath + "Line B\\Settings.data"));
             Assert.Equal(1, manager.AvailableProfiles.Count(p => p == "Line B"));
             using (ZipFile zip = ZipFile.Read(Zip("Line B")))
             {

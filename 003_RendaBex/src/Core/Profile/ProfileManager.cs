@@ -297,26 +297,26 @@ namespace RendaBex.Core.Profile
                     char digit = CurrentLoadedProfile[CurrentLoadedProfile.Length - 1];
                     if (Char.IsDigit(digit))
                     {
-                        int i = Convert.ToInt32(digit);
+                        int i = (int)Char.GetNumericValue(digit);
                         if (i == 9)
                         {
                             lastdigit = CurrentLoadedProfile[CurrentLoadedProfile.Length - 2];
                             if (Char.IsDigit(lastdigit))
                             {
                                 lastdigit++;
-                                i = 0;
+                                i = -1;
                             }
                         }
                         i++;
                         if (lastdigit != 0)
                         {
                             newprofilename = CurrentLoadedProfile.Remove(CurrentLoadedProfile.Length - 2, 2);
-                            newprofilename = newprofilename + lastdigit + digit;
+                            newprofilename = newprofilename + lastdigit + i;
                         }
                         else
                         {
                             newprofilename = CurrentLoadedProfile.Remove(CurrentLoadedProfile.Length - 1, 1);
-                            newprofilename += digit;
+                            newprofilename += i;
                         }
                     }
                     else
@@ -569,7 +569,7 @@ namespace RendaBex.Core.Profile
             {
                 try
                 {
-                    Resources.FrontRightWindow.Save(rearrightwindow);
+                    Resources.RearRightWindow.Save(rearrightwindow);
                 }
                 catch (Exception)
                 {
@@ -667,7 +667,7 @@ namespace RendaBex.Core.Profile
             {
                 // Profile zips store their entries under a folder named after the profile, so
                 // extraction lands in Temp\<profile>\. The later steps read from that path.
-                ZipFile zip = ZipFile.Read(DefaultProfilePath + SelectedProfileName + "\\" + SelectedProfileName + ".zip");
+                using ZipFile zip = ZipFile.Read(DefaultProfilePath + SelectedProfileName + "\\" + SelectedProfileName + ".zip");
                 string extractFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\CalvoMex\\PLS\\Temp\\";
                 foreach (ZipEntry entry in zip)
                 {
@@ -1144,26 +1144,25 @@ namespace RendaBex.Core.Profile
             bool profilebackup = BackUpSpec();
             try
             {
-                ZipFile zip = ZipFile.Read(filename);
+                using ZipFile zip = ZipFile.Read(filename);
                 // The profile name is the file name without its extension. For example, "D:\x\Line
                 // A.zip" gives "Line A".
                 string newname = filename.Substring(filename.LastIndexOf("\\") + 1, filename.LastIndexOf(".") - filename.LastIndexOf("\\") - 1);
                 Directory.CreateDirectory(DefaultProfilePath + newname);
-                foreach (ZipEntry entry in zip)
+                foreach (ZipEntry entry in zip.Entries.ToList())
                 {
+                    // The entries' profile folder prefix becomes the new name, so a file exported
+                    // under another name lands in this profile's folder and zip.
+                    entry.FileName = newname + entry.FileName.Substring(entry.FileName.IndexOf('/'));
                     if (!EntryStaysInside(DefaultProfilePath, entry))
                     {
                         continue;
                     }
-                    // Extraction goes to the Profiles root because the entries already carry their
+                    // Extraction goes to the Profiles root because the entries carry their
                     // profile folder prefix.
                     entry.Extract(DefaultProfilePath, ExtractExistingFileAction.OverwriteSilently);
                 }
-                File.Copy(filename, DefaultProfilePath + newname + "\\" + newname + ".zip", true);
-                // This copies the current shared files over the extracted ones and rezips. The
-                // folder already exists, so that call does not add the name to the list; the next
-                // line does.
-                CreateProfileFromCurrent(newname);
+                zip.Save(DefaultProfilePath + newname + "\\" + newname + ".zip");
                 AvailableProfiles.Add(newname);
                 SelectedProfileName = newname;
                 return true;
