@@ -256,9 +256,10 @@ namespace RendaBex.Core.Settings
             {
                 // Each read runs a fresh WMI and serial-port scan and indexes it with
                 // SelectedComPort. An index that is out of range, or a port that was unplugged,
-                // throws ArgumentOutOfRangeException. The stored text is always overwritten, so
-                // values set through the setter never survive a read.
-                _selectedcomporttext = ComPortsAvailable[SelectedComPort];
+                // leaves the stored text as it was. Otherwise the stored text is overwritten, so
+                // values set through the setter do not survive such a read.
+                var ports = ComPortsAvailable;
+                if (SelectedComPort >= 0 && SelectedComPort < ports.Count) _selectedcomporttext = ports[SelectedComPort];
                 return _selectedcomporttext;
             }
             set
@@ -733,9 +734,9 @@ namespace RendaBex.Core.Settings
                 {
                     var times = new List<string>();
 
-                    // Midnight is parsed with the current culture. The date part is today's, but
+                    // Midnight of the current day. The date part is today's, but
                     // only the time of day is used.
-                    var now = Convert.ToDateTime("12:00 AM");
+                    var now = DateTime.Today;
 
                     for (DateTime i = now; i < now.AddHours(24); i = i.AddMinutes(15))
                     {
@@ -1381,9 +1382,8 @@ namespace RendaBex.Core.Settings
                     var portnames = SerialPort.GetPortNames();
                     var ports = searcher.Get().Cast<ManagementBaseObject>().ToList().Select(p => p["Caption"].ToString());
                     // One entry per port name the serial API reports, in the form "COM3 - <device
-                    // caption>". With no WMI match the caption part is empty. Contains can match a
-                    // longer name, so COM1 may pick up the caption of COM10.
-                    var portList = portnames.Select(n => n + " - " + ports.FirstOrDefault(s => s.Contains(n))).ToList();
+                    // caption>". With no WMI match the caption part is empty.
+                    var portList = portnames.Select(n => n + " - " + ports.FirstOrDefault(s => s.Contains("(" + n + ")"))).ToList();
                     foreach (string res in portList)
                     {
                         results.Add(res);
