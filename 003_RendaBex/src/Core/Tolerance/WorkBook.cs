@@ -214,9 +214,11 @@ namespace RendaBex.Core.Tolerance
             {
                 if (DXMessageBox.Show("PLS-Wizard was unable to recognize your spreadsheet, \n\n would you like to load a default profile?", "Error", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
-                    // Moving the file aside lets the restarted application start without it; the
-                    // move throws if a file with that name already exists.
-                    File.Move(ToleranceDataPath, Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\CalvoMex\PLS\Unreadablespec.xlsx");
+                    // Moving the file aside lets the restarted application start without it; an
+                    // earlier file with that name is replaced.
+                    string unreadablePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + @"\CalvoMex\PLS\Unreadablespec.xlsx";
+                    File.Delete(unreadablePath);
+                    File.Move(ToleranceDataPath, unreadablePath);
                     System.Windows.Forms.Application.Restart();
                 }
                 else
