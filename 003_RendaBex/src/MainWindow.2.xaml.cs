@@ -719,7 +719,7 @@ namespace RendaBex
             // Only the first run of digits in the name is used as the row number.
             string num = Regex.Match(nameofthebox, @"\d+").Value;
             string ageentered = thetextbox.Text;
-            // This runs for every box that loses focus, whether it holds an age or a limit.
+            // Only the age boxes built by AddTolStack and AddExistingStack are hooked to this handler.
             // SetAllAgeInType then changes only the age boxes.
             SetAllAgeInType(type, num, ageentered);
         }
@@ -738,10 +738,11 @@ namespace RendaBex
                     {
                         foreach (TextBox thebox in FindVisualChildren<TextBox>(grid))
                         {
-                            // Row numbers are matched by substring, so boxnum "1" also matches a
-                            // box numbered "11". Boxes that already hold the value are skipped,
-                            // which avoids setting Text again to the same value.
-                            if (thebox.Name.Contains(boxnum) && thebox.Name.Contains("Age") && thebox.Text != ageentered)
+                            // Row numbers are matched against the first run of digits in the name,
+                            // so boxnum "1" does not match a box numbered "11". Boxes that already
+                            // hold the value are skipped, which avoids setting Text again to the
+                            // same value.
+                            if (Regex.Match(thebox.Name, @"\d+").Value == boxnum && thebox.Name.Contains("Age") && thebox.Text != ageentered)
                             {
                                 thebox.Text = ageentered;
                             }
