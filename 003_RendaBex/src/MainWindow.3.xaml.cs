@@ -404,12 +404,15 @@ namespace RendaBex
             Console.WriteLine("Shift data successfully saved");
         }
 
+        private bool saveAllSucceeded;
+
         /// <summary>
         /// Shift data is saved first and no matter what the checks give. If CheckSamples fails, the
         /// handler stops here and shows no feedback.
         /// </summary>
         private void btnSaveAll_Click(object sender, RoutedEventArgs e)
         {
+            saveAllSucceeded = false;
             GetShiftData();
             bool prerequisite = CheckSamples();
             if (prerequisite == false)
@@ -419,8 +422,8 @@ namespace RendaBex
             {
                 if (SaveValues())
                 {
-                    // A failed tolerance save plays the failure animation but does not return, so
-                    // SaveAll and the profile save still run afterwards.
+                    // A failed tolerance save plays the failure animation and returns, so SaveAll
+                    // and the profile save do not run.
                     bool savesuccessful = TheViewModel.TolManager.Save();
                     if (savesuccessful)
                     {
@@ -431,12 +434,13 @@ namespace RendaBex
                         Console.WriteLine("Failed to save tolerance sheets");
                         Storyboard AnimStoryBoard = Resources["sbFailure"] as Storyboard;
                         AnimStoryBoard.Begin();
+                        return;
                     }
                 }
                 else
                 {
-                    // If SaveValues fails, this is the only branch that returns early, which skips
-                    // SaveAll and the profile save.
+                    // If SaveValues fails, this branch returns early, which skips SaveAll and the
+                    // profile save.
                     Storyboard AnimStoryBoard = Resources["sbFailure"] as Storyboard;
                     AnimStoryBoard.Begin();
                     Console.WriteLine("Tolerance values did not pass prerequisite, user notified");
@@ -448,6 +452,7 @@ namespace RendaBex
                 {
                     // The profile is saved only after SaveAll succeeds.
                     profilesTab.SaveProfile();
+                    saveAllSucceeded = true;
                     Storyboard AnimStoryBoard = Resources["sbSuccess"] as Storyboard;
                     AnimStoryBoard.Begin();
                 }
@@ -489,12 +494,16 @@ namespace RendaBex
             Environment.Exit(0);
         }
         /// <summary>
-        /// This saves everything through btnSaveAll_Click, whatever that reports, then writes to a
+        /// This saves everything through btnSaveAll_Click and, if that succeeds, writes to a
         /// non-default profile before exiting.
         /// </summary>
         private void btnSaveClose_Click(object sender, RoutedEventArgs e)
         {
             btnSaveAll_Click(this, new RoutedEventArgs());
+            if (!saveAllSucceeded)
+            {
+                return;
+            }
 
             // Default profiles are not overwritten. The user is asked to create a new profile
             // instead, and the wizard exits only if the loaded profile is no longer a default one.
