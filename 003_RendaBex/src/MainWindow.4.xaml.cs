@@ -160,9 +160,6 @@ namespace RendaBex
             CloseBlock.Visibility = Visibility.Hidden;
             _stateIndicator = 2;
             Next.Content = "Next";
-            // The port saved to Settings.data is whatever is selected in the combo box at the
-            // moment this page opens. The Serial Port page itself does not save.
-            SetAisBoxSerialPort();
         }
 
         #endregion
@@ -445,11 +442,14 @@ namespace RendaBex
             {
                 string filepath = dlg.FileName;
                 var savedFilename = @"C:\Users\Public\Documents\CalvoMex\DRANERO\Settings\VisualSettings.data"; //where we want to paste our file
-                if (File.Exists(savedFilename))
+                if (!System.String.Equals(savedFilename, filepath, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    File.Delete(savedFilename);
+                    if (File.Exists(savedFilename))
+                    {
+                        File.Delete(savedFilename);
+                    }
+                    File.Copy(filepath, savedFilename);
                 }
-                File.Copy(filepath, savedFilename);
                 Filepaths[1] = "VisualSettings.DATA," + filepath;
                 VisualSettingBlock.Visibility = Visibility.Hidden;
                 VisualImportedBlock.Visibility = Visibility.Visible;
@@ -471,11 +471,14 @@ namespace RendaBex
                 string filepath = dlg.FileName;
                 var savedFilename = @"C:\Users\Public\Documents\CalvoMex\DRANERO\spec.xlsx"; //where we want to paste our file
 
-                if (File.Exists(savedFilename))
+                if (!System.String.Equals(savedFilename, filepath, System.StringComparison.OrdinalIgnoreCase))
                 {
-                    File.Delete(savedFilename);
+                    if (File.Exists(savedFilename))
+                    {
+                        File.Delete(savedFilename);
+                    }
+                    File.Copy(filepath, savedFilename);
                 }
-                File.Copy(filepath, savedFilename);
                 // This entry has a space after the comma, unlike slots 0 and 1.
                 Filepaths[2] = "spec.xlsx, " + filepath;
                 DataBlock.Visibility = Visibility.Hidden;
@@ -590,6 +593,9 @@ namespace RendaBex
             }
             else if (_stateIndicator == 5)
             {
+                // The port saved to Settings.data is whatever is selected in the combo box when
+                // Finish is pressed.
+                SetAisBoxSerialPort();
                 Close(sender, e);
             }
         }
