@@ -427,9 +427,9 @@ namespace RendaBex
                     for (int i = 0; i < num; i++)
                     {
 
-                        // The mask is one "?" per character with no separators. For example, 3
-                        // characters give "???".
-                        vin += "?";
+                        // The mask is one "?" per character, each followed by "-". For example, 3
+                        // characters give "?-?-?-".
+                        vin += "?-";
                         ColumnDefinition gridC = new ColumnDefinition();
                         gridC.Width = new GridLength(1, GridUnitType.Auto);
                         GridVinPattern.ColumnDefinitions.Add(gridC);
@@ -634,7 +634,7 @@ namespace RendaBex
             if (newage > WindowSet.Count())
             {
                 var difference = newage - WindowSet.Count();
-                for (int i = difference - 1; i < (newage - 1); i++)
+                for (int i = newage - difference; i < newage; i++)
                 {
                     int x = i + 1;
                     // Each new window holder is named with its number as text.
@@ -697,9 +697,8 @@ namespace RendaBex
             if (match.Success)
             {
                 index = match.Index;
-                // The grid name starts one character after the first digit, so this pattern
-                // expects a single-digit row number.
-                gridName = test.Substring(index + 1).Trim();  // Substring from the position of numbers + 1 to cut out spaces
+                // The grid name starts right after the row number digits.
+                gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
             }
             else
             {
@@ -756,7 +755,7 @@ namespace RendaBex
                 if (match.Success)
                 {
                     index = match.Index;
-                    gridName = test.Substring(index + 1).Trim();  // Substring from the position of numbers + 1 to cut out spaces
+                    gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
                 }
                 else
                 {
