@@ -464,12 +464,12 @@ public partial class MainWizardWindow : DXWindow
 
 
         // ContentVerticalOffset is in logical rows when the list scrolls by item. The wheel event
-        // is passed to the parent only at the top while scrolling up, or at the fixed offset 15
-        // while scrolling down, so the outer view scrolls when the list cannot.
+        // is passed to the parent only at the top while scrolling up, or at the bottom while
+        // scrolling down, so the outer view scrolls when the list cannot.
         var sv = GetDescendantByType(LSBAvailable, typeof(ScrollViewer)) as ScrollViewer;
         var offset = sv.ContentVerticalOffset;
 
-        if (offset == 15 && e.Delta < 0 || offset == 0 && e.Delta > 0)
+        if (offset >= sv.ScrollableHeight && e.Delta < 0 || offset == 0 && e.Delta > 0)
         {
             e.Handled = true;
             // A new event is raised on the parent and the original is marked handled, because
@@ -493,7 +493,7 @@ public partial class MainWizardWindow : DXWindow
         var sv = GetDescendantByType(LSBAvailablechart, typeof(ScrollViewer)) as ScrollViewer;
         var offset = sv.ContentVerticalOffset;
 
-        if (offset == 0 && e.Delta < 0 || offset == 0 && e.Delta > 0)
+        if (offset >= sv.ScrollableHeight && e.Delta < 0 || offset == 0 && e.Delta > 0)
         {
             e.Handled = true;
             var eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
