@@ -98,10 +98,10 @@ namespace RendaBex
                 FileName = fileDialog.FileName;
             }
 
-            // This is still called when the dialog is cancelled, and FileName is then an empty
-            // string. The reset button below passes "Default" instead, so the view model receives
-            // different values for a cancel and a reset.
-            TheViewModel.ParseDoorImage(SenderPrefix, FileName);
+            // A cancelled dialog does not call the view model, since an empty file name blanks the
+            // door image.
+            if (dr == System.Windows.Forms.DialogResult.OK)
+                TheViewModel.ParseDoorImage(SenderPrefix, FileName);
         }
 
         private void btnSetDoorImageDefault(object sender, RoutedEventArgs e)
@@ -134,17 +134,17 @@ namespace RendaBex
                 FileName = fileDialog.FileName;
             }
 
-            // As with door images, a cancelled dialog still calls the view model with an empty
-            // file name.
-            TheViewModel.ParseWindowImage(SenderName, FileName);
+            // A cancelled dialog does not call the view model, since an empty file name asks for
+            // the default window image.
+            if (dr == System.Windows.Forms.DialogResult.OK)
+                TheViewModel.ParseWindowImage(SenderName, FileName);
         }
 
         private void btnSetWindowImageDefault(object sender, RoutedEventArgs e)
         {
             Button button = (Button)sender;
             string SenderName = button.Tag.ToString();
-            // Here an empty string asks for the default window image. This is the same value a
-            // cancelled selection sends in btnSetWindowImage.
+            // Here an empty string asks for the default window image.
             TheViewModel.ParseWindowImage(SenderName, "");
         }
 
@@ -470,7 +470,9 @@ namespace RendaBex
         /// </summary>
         private void lsbItem_Selected(object sender, SelectionChangedEventArgs e)
         {
-            // When the selection is cleared, SelectedItem is null and this line throws.
+            // When the selection is cleared, SelectedItem is null and there is nothing to check.
+            if (LSBAvailable.SelectedItem == null)
+                return;
             String targetText = LSBAvailable.SelectedItem.ToString();
             foreach (StackPanel child in FindVisualChildren<StackPanel>(LSBAvailable))
             {
