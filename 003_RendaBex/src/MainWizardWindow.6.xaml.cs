@@ -182,7 +182,7 @@ namespace RendaBex
 
                 // The left pan runs and is awaited before the bottom pan starts, so the two moves
                 // are applied in that order.
-                await Task.Run(() =>
+                await Dispatcher.InvokeAsync(() =>
                 {
                     BottomRightCoordinateGraph.CoordinateGraph.PanLeft();
                     BottomLeftCoordinateGraph.CoordinateGraph.PanLeft();
@@ -190,7 +190,7 @@ namespace RendaBex
                     TopRightCoordinateGraph.CoordinateGraph.PanLeft();
                 });
 
-                await Task.Run(() =>
+                await Dispatcher.InvokeAsync(() =>
                 {
                     BottomRightCoordinateGraph.CoordinateGraph.PanBottom();
                     BottomLeftCoordinateGraph.CoordinateGraph.PanBottom();
