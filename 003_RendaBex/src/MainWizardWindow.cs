@@ -539,7 +539,7 @@ namespace RendaBex
         #endregion
         #region TabTol_GotFocus
         //This event will either be fired after the Tab Control shows up from gotFocus event from tab_results_GotFocus() or after Open_Scratch_Click()
-        private void TabTol_GotFocus(object sender, RoutedEventArgs e) //has access to the final page arrays for uploading existing and determining the mask to be used
+        private async void TabTol_GotFocus(object sender, RoutedEventArgs e) //has access to the final page arrays for uploading existing and determining the mask to be used
         {
             //If a new tolerance gotfocus if hit will set to car index and select the first tab
             if (profilesTab.UserLoaded && newTolerance)
@@ -557,13 +557,13 @@ namespace RendaBex
                 {
                     newTolerance = false;
                     // CycleTols runs on a worker thread and marshals each tab change through
-                    // Dispatcher.Invoke. The Wait holds this handler until every model and tab has
-                    // been visited, so SelectActiveTolTab runs on the final state.
+                    // Dispatcher.Invoke. The await holds the rest of this handler until every model
+                    // and tab has been visited, so SelectActiveTolTab runs on the final state.
                     Task task = Task.Factory.StartNew(() =>
                     {
                         bool check = CycleTols();
                     });
-                    task.Wait();
+                    await task;
                     SelectActiveTolTab();
                 }
 
@@ -608,6 +608,12 @@ namespace RendaBex
         /// </summary>
         private void SelectActiveTolTab()
         {
+            // At start-up the handler that calls this runs on a pool thread; the tabs are read on the UI thread.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.Invoke(new Action(SelectActiveTolTab));
+                return;
+            }
             //for 4 Doors - Upload Existing Models Specific
             if (NoDoorTab != null)
             {
@@ -747,7 +753,7 @@ namespace RendaBex
             ClearGridsList();
             AddGridsToGridList();
             //Get count of the items for the dropdown 
-            int ItemCount = CarCmbBox.Items.Count;
+            int ItemCount = Application.Current.Dispatcher.Invoke(() => CarCmbBox.Items.Count);
 
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -767,7 +773,7 @@ namespace RendaBex
 
                 System.Threading.Thread.Sleep(DelayTime);
 
-                for (int j = 0; j < ToleranceTabs.Items.Count; j++)
+                for (int j = 0; j < Application.Current.Dispatcher.Invoke(() => ToleranceTabs.Items.Count); j++)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
