@@ -23,12 +23,13 @@ namespace RendaBex.Model
                 // Materialized while the searcher is still open.
                 var ports = searcher.Get().Cast<ManagementBaseObject>().ToList();
                 // Only ports reported both by the OS and by WMI with a matching DeviceID are
-                // listed, as "name - caption" lines written to the console.
+                // considered; the caption of this port becomes the device name.
                 var tList = (from n in portnames
                              join p in ports on n equals p["DeviceID"].ToString()
-                             select n + " - " + p["Caption"]).ToList();
+                             where n == PortName
+                             select p["Caption"]?.ToString()).ToList();
 
-                tList.ForEach(Console.WriteLine);
+                DeviceName = tList.FirstOrDefault();
             }
         }
         public override string ToString()
