@@ -154,12 +154,16 @@ namespace RendaBex.ViewModel
             FailString = failString;
             NullString = nullString;
 
-            // A blank format leaves FinalInspectString null, and AddVariableToString would then
-            // throw when it calls Insert on it.
+            // A blank format starts FinalInspectString as an empty string, so AddVariableToString
+            // can always call Insert on it.
             if (!string.IsNullOrWhiteSpace(inspectFormatString))
             {
                 FinalInspectString = inspectFormatString;
                 UpdateExampleString();
+            }
+            else
+            {
+                FinalInspectString = inspectFormatString ?? string.Empty;
             }
         }
         #endregion
