@@ -205,12 +205,12 @@ namespace RendaBex.ViewModel
         }
 
         /// <summary>
-        /// The order matters: folders must exist before the migration check and profile copying,
-        /// and the default profile must exist before images and the modified flag are read.
+        /// The order matters: CheckForFirstTimeStartUp checks for the old layout and then creates the
+        /// folders, which must exist before profile copying, and the default profile must exist
+        /// before images and the modified flag are read.
         /// </summary>
         public ViewModel()
         {
-            CreateDefaultFolders();
             CheckForFirstTimeStartUp();
             ProfMan.CopyDefaultProfiles();
             CheckForDefaultProfile();
@@ -238,10 +238,10 @@ namespace RendaBex.ViewModel
         // Checks to see if we are starting up with the new file path format
         public void CheckForFirstTimeStartUp()
         {
-            // A missing Settings folder counts as the old layout. The constructor calls
-            // CreateDefaultFolders first, which creates that folder, so when this runs from the
-            // constructor it is false unless the create failed.
+            // A missing Settings folder counts as the old layout. The check is made before the
+            // default folders are created, since the copy below needs the Settings folder.
             FirstTimeStartUp = HasOldFileFormat();
+            CreateDefaultFolders();
             if (FirstTimeStartUp)
             {
                 try
