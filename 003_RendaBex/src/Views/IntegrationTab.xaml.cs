@@ -94,14 +94,14 @@ namespace RendaBex.Views
                             break;
                     }
                 }
-                // Only the matching panel is shown; the other keeps whatever visibility it had.
+                // Only the matching panel is shown; the other is collapsed.
                 if (scanners > 0)
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() => { stackFound.Visibility = Visibility.Visible; }));
+                    Application.Current.Dispatcher.Invoke(new Action(() => { stackNotFound.Visibility = Visibility.Collapsed; stackFound.Visibility = Visibility.Visible; }));
                 }
                 else
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() => { stackNotFound.Visibility = Visibility.Visible; }));
+                    Application.Current.Dispatcher.Invoke(new Action(() => { stackFound.Visibility = Visibility.Collapsed; stackNotFound.Visibility = Visibility.Visible; }));
                 }
             }
             catch (Exception er)
@@ -109,6 +109,7 @@ namespace RendaBex.Views
                 Console.WriteLine(er.ToString());
                 // The not-found panel is set here directly on the click thread rather than through
                 // the dispatcher.
+                stackFound.Visibility = Visibility.Collapsed;
                 stackNotFound.Visibility = Visibility.Visible;
             }
         }
