@@ -28,9 +28,13 @@ namespace RendaBex.Views
 
         private ViewModel.ViewModel TheViewModel;
 
+        // Selected door index as it was before the list handled the last key press.
+        private int doorIndexBeforeKey = -1;
+
         public SettingsTab()
         {
             InitializeComponent();
+            LVDoorOrder.PreviewKeyDown += (s, ev) => doorIndexBeforeKey = LVDoorOrder.SelectedIndex;
             // Read once here, so a DataContext assigned after construction is never seen by the
             // handlers below.
             TheViewModel = this.DataContext as ViewModel.ViewModel;
@@ -368,6 +372,8 @@ namespace RendaBex.Views
             }
 
             //Shift the index
+            if (LVDoorOrder.SelectedIndex >= LVDoorOrder.Items.Count - 1)
+                return;
             LVDoorOrder.SelectedIndex++;
 
             //Shift the doors down (yes, this is manual). 
@@ -412,7 +418,7 @@ namespace RendaBex.Views
             int x = 0;
             if (e.Key == System.Windows.Input.Key.Up)
             {
-                if (LVDoorOrder.SelectedIndex >= 0)
+                if (LVDoorOrder.SelectedIndex >= 0 && LVDoorOrder.SelectedIndex < doorIndexBeforeKey)
                 {
                     o = LVDoorOrder.Items.GetItemAt(LVDoorOrder.SelectedIndex + 1);
                     x = TheViewModel.SettingManager.DoorList.IndexOf(o.ToString());
@@ -423,7 +429,7 @@ namespace RendaBex.Views
             }
             else if (e.Key == System.Windows.Input.Key.Down)
             {
-                if (LVDoorOrder.SelectedIndex <= LVDoorOrder.Items.Count - 1)
+                if (doorIndexBeforeKey >= 0 && LVDoorOrder.SelectedIndex > doorIndexBeforeKey)
                 {
                     o = LVDoorOrder.Items.GetItemAt(LVDoorOrder.SelectedIndex - 1);
                     x = TheViewModel.SettingManager.DoorList.IndexOf(o.ToString());
