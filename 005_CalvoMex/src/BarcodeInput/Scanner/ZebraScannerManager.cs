@@ -160,11 +160,10 @@ namespace CalvoMex.BarcodeInput.Scanner
 
                     // Resetting
                     string outXML = "";
-                    // The scannerID sent here is the loop index, not the ScannerId from
-                    // GetScanners, so it matches a device only when the IDs happen to line up with
-                    // the list positions.
+                    // The scannerID sent here is the ScannerId reported by GetScanners for this
+                    // list position.
                     string inXML = "<inArgs>" +
-                                        "<scannerID>" + scannerIndex + "</scannerID>" +
+                                        "<scannerID>" + scanners[scannerIndex].ScannerId + "</scannerID>" +
                                             "<cmdArgs>" +
                                                 "<arg-string>" + cmdAsync + "</arg-string>" +
                                                 "<arg-bool>TRUE</arg-bool>" +
