@@ -33,15 +33,15 @@ namespace CalvoMex.Collections
 			{
 				// Start index of the batch, taken before anything is appended.
 				int index = Count;
-				foreach (var item in items)
+				var added = items.ToList();
+				foreach (var item in added)
 				{
 					Items.Add(item);
 				}
 				OnPropertyChanged(new PropertyChangedEventArgs("Count"));
 				OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-				// The sequence is enumerated again here, so it must yield the same items each time
-				// it is walked.
-				OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items.ToList().AsReadOnly(), index));
+				// The notice reports the same instances that were stored.
+				OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, added.AsReadOnly(), index));
 			}
 		}
 		
@@ -49,16 +49,19 @@ namespace CalvoMex.Collections
 		{
 			if (items.Any())
 			{
-				// The reported index is the position of the first given item before removal; the
+				// Each removed item is reported at the position it held when it was removed; the
 				// items need not be contiguous.
-				int index = Items.IndexOf(items.FirstOrDefault());
-				foreach (var item in items)
+				foreach (var item in items.ToList())
 				{
-					Items.Remove(item);
+					int index = Items.IndexOf(item);
+					if (index >= 0)
+					{
+						Items.RemoveAt(index);
+						OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
+					}
 				}
 				OnPropertyChanged(new PropertyChangedEventArgs("Count"));
 				OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
-				OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, items.ToList().AsReadOnly(), index));
 			}
 		}
 
