@@ -106,9 +106,9 @@ namespace CalvoMex.Collections
 		{
 			if (PostRequired)
 			{
-				// The event is raised later on the context's thread; by then the collection may
-				// already have changed again, so the args can be stale.
-				SynchronizationContext.Post(delegate
+				// The event is raised on the context's thread and the caller waits for it, so
+				// the args match the collection when handlers see them.
+				SynchronizationContext.Send(delegate
 				{
 					// The lock serializes posted notifications against changes to the context
 					// itself.
