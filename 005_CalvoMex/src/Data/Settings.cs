@@ -354,9 +354,9 @@ namespace CalvoMex.Data
         public Settings(List<string> subFolders, string fileName, string parentSettingFileName, string fileType = "data")
         {
             var fileNameSettingsPath = fileType == "xml" ? $"{fileName}.xml" : $"{fileName}.data";
-            // The subfolders are not created here; if they are missing under AppFullPath, creating
-            // the file fails.
+            // The subfolders are created under AppFullPath if they are missing.
             _settingsFilePath = Path.Combine(AppFullPath, Path.Combine(subFolders.ToArray()), fileNameSettingsPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(_settingsFilePath));
             Logger.Log("Opening Settings File: " + _settingsFilePath);
 
             // create settings file if it doesn't already exist

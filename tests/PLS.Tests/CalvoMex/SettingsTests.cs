@@ -10,23 +10,26 @@ namespace PLS.Tests.CalvoMex
         [Fact]
         public void SettingsFileKeepsDefaultsAndSetValues()
         {
-            string path = Path.Combine(Settings.AppFullPath, "SettingsTests.data");
-            File.Delete(path);
+            // The file lies in a subfolder that does not exist yet, as at a station's first start.
+            string folder = Path.Combine(Settings.AppFullPath, "SettingsTests");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            var subFolders = new List<string> { "SettingsTests" };
             try
             {
-                var settings = new Settings(new List<string>(), "SettingsTests");
+                var settings = new Settings(subFolders, "SettingsTests");
                 Assert.Equal(7, settings.GetSetting("Doors", 7));
                 settings.SetSetting("Station", "Rear left");
                 settings.SaveSettings();
 
-                var reread = new Settings(new List<string>(), "SettingsTests");
+                var reread = new Settings(subFolders, "SettingsTests");
                 Assert.Equal(7, reread.GetSetting("Doors", 4));
                 Assert.Equal("Rear left", reread.GetSetting("Station", ""));
                 Assert.Equal(2.5, reread.GetSetting("Gap", 2.5));
             }
             finally
             {
-                File.Delete(path);
+                Directory.Delete(folder, true);
             }
         }
     }
