@@ -100,7 +100,7 @@ namespace CalvoMex.DataTypes.String
       var other = obj as NullTerminatedStringASCII;
       // Compares element by element, so two instances with the same characters are equal even
       // though their arrays differ.
-      return other != null && StructuralComparisons.StructuralEqualityComparer.Equals(_charString, other._charString);
+      return !ReferenceEquals(other, null) && StructuralComparisons.StructuralEqualityComparer.Equals(_charString, other._charString);
     }
     public override int GetHashCode()
     {
@@ -109,13 +109,14 @@ namespace CalvoMex.DataTypes.String
     }
     public static bool operator ==(NullTerminatedStringASCII lhs, NullTerminatedStringASCII rhs)
     {
-      // Dereferences both operands, so comparing against null with == or != throws
-      // NullReferenceException.
+      // Two nulls are equal; a null and a non-null instance are not.
+      if (ReferenceEquals(lhs, rhs)) { return true; }
+      if (ReferenceEquals(lhs, null) || ReferenceEquals(rhs, null)) { return false; }
       return lhs._charString.SequenceEqual(rhs._charString);
     }
     public static bool operator !=(NullTerminatedStringASCII lhs, NullTerminatedStringASCII rhs)
     {
-      return !(lhs._charString.SequenceEqual(rhs._charString));
+      return !(lhs == rhs);
     }
     public override string ToString()
     {
