@@ -23,6 +23,7 @@ namespace CalvoMex.Debugging
 			{
 				// Entries are grouped by log name, and each group is appended to a per-day file
 				// such as General_24_03_05.log.
+				lock (Queue)
 				while (Queue.Any())
 				{
 					string currentonsideration = Queue.First().Key;
@@ -54,12 +55,12 @@ namespace CalvoMex.Debugging
 		}
 
 		/// <summary>
-		/// The queue is shared with the timer thread without a lock.
+		/// The queue is shared with the timer thread under a lock on the queue.
 		/// </summary>
 		public static void Log(string stringToLog, string logFile = "General")
 		{
 			KeyValuePair<string, string> toLog = new KeyValuePair<string, string>(logFile, stringToLog);
-			Queue.Add(toLog);
+			lock (Queue) Queue.Add(toLog);
 		}
 	}
 }
