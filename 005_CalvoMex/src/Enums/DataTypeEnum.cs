@@ -204,10 +204,10 @@ namespace CalvoMex.Enums
 		{
 			typeCode = (TypeCode) dataType;
 
-			// The cast back is checked against DataType, not TypeCode. So a defined DataType with
-			// no matching TypeCode, such as UnixTime32, still returns true unless its number falls
-			// outside the values both enums share.
-			return Enum.IsDefined (typeof (DataType), (DataType) typeCode);
+			// The cast is checked against both enums, so a defined DataType with no matching
+			// TypeCode, such as UnixTime32, returns false.
+			return Enum.IsDefined (typeof (DataType), dataType) &&
+				Enum.IsDefined (typeof (TypeCode), typeCode);
 		}
 
 		#endregion // Conversions.
