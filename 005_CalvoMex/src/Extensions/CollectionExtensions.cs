@@ -87,7 +87,7 @@ namespace CalvoMex.Extensions
         /// </summary>
         public static int EnsureContains<T>(this ICollection<T> collection, T item, int count)
         {
-            if ((count > 0) && collection.Contains(item))
+            if ((count >= 0) && collection.Contains(item))
             {
                 count -= collection.Count(item);
             }
