@@ -21,9 +21,9 @@ namespace CalvoMex.MVVM.Behaviors
 
 		static void SelectedItems_PropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			// Only an assignment from null is accepted. Any later change while a list is held
-			// throws.
-			if (e.OldValue != null)
+			// Only an assignment from null, or a reset to null, is accepted. Any other change
+			// while a list is held throws.
+			if (e.OldValue != null && e.NewValue != null)
 				throw new InvalidOperationException("SelectedItems DependencyProperty is read-only!");
 		}
 
