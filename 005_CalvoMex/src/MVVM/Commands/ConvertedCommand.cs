@@ -166,11 +166,10 @@ namespace CalvoMex.MVVM.Commands
 		public void Execute() { this.Execute(this.Parameter); }
 
 		/// <summary>
-		/// A non-null incoming parameter replaces the stored one before use, and null keeps it. A
-		/// repeated equal parameter changes nothing, so the event raised during a query does not
-		/// repeat.
+		/// A non-null incoming parameter is used in place of the stored one, and null uses the stored
+		/// one. Only Execute replaces the stored parameter, so a query raises no event.
 		/// </summary>
-		bool ICommand.CanExecute(object parameter) { if (parameter != null) this.Parameter = parameter; return this.CanExecute(); }
+		bool ICommand.CanExecute(object parameter) { return this.CanExecute(parameter ?? this.Parameter); }
 		void ICommand.Execute(object parameter) { if (parameter != null) this.Parameter = parameter; this.Execute(); }
 	}
 }
