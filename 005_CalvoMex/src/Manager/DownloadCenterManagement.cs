@@ -97,11 +97,11 @@ namespace CalvoMex.Manager
 
             if (!String.IsNullOrWhiteSpace(productName))
             {
-                args.Add("/n " + productName);
+                args.Add("/n \"" + productName + "\"");
             }
             if (!String.IsNullOrWhiteSpace(exePath))
             {
-                args.Add("/p " + exePath);
+                args.Add("/p \"" + exePath + "\"");
             }
 
             return String.Join(" ", args);
