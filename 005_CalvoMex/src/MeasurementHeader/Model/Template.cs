@@ -117,7 +117,7 @@ namespace CalvoMex.MeasurementHeader.Model
                 {
                     // Each field line has the form "Label: value". A line with no colon throws
                     // FormatException. The label is not trimmed.
-                    var lLabelField = new List<string>(lArray[0].Split(':'));
+                    var lLabelField = new List<string>(lArray[0].Split(new[] { ':' }, 2));
                     if (lLabelField.Count() <= 1)
                     {
                         throw new FormatException();
