@@ -288,6 +288,7 @@ namespace CalvoMex.MeasurementHeader.ViewModel
                             else
                             {
                                 OnCloseRequested();
+                                return;
                             }
 
                         }
@@ -309,6 +310,7 @@ namespace CalvoMex.MeasurementHeader.ViewModel
                             else
                             {
                                 OnCloseRequested();
+                                return;
                             }
                         }
                     }
