@@ -134,20 +134,29 @@ namespace CalvoMex.Net
                 while (!cancellation.IsCancellationRequested)
                 {
                     var listener = TcpListener.Create(port);
-                    listener.Start();
                     try
                     {
+                        listener.Start();
                         Listening?.Invoke(port);
                         using (cancellation.Token.Register(listener.Stop))
                             await KeepAlive(listener.AcceptTcpClientAsync);
                     }
-                    catch (OperationCanceledException) when (cancellation.IsCancellationRequested)
+                    catch (Exception) when (cancellation.IsCancellationRequested)
                     {
                         break;
                     }
                     catch (Exception exception)
                     {
                         ListeningFailed?.Invoke(exception);
+                        // A port that cannot be listened on is tried again after a pause, not in a busy loop.
+                        try
+                        {
+                            await Task.Delay(TimeSpan.FromSeconds(5), cancellation.Token);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            break;
+                        }
                     }
                     finally
                     {
