@@ -23,16 +23,16 @@ namespace CalvoMex.UI.Controls
 
 		public string Source
 		{
-			get { return (string)GetValue(ImageSourceProperty); }
-			set { SetValue(ImageSourceProperty, value); }
+			get { return GetValue(ImageSourceProperty)?.ToString(); }
+			set { SetValue(ImageSourceProperty, value == null ? null : new ImageSourceConverter().ConvertFromString(value)); }
 		}
 
 
 
 		public string ImageMargin
 		{
-			get { return (string)GetValue(ImageMarginProperty); }
-			set { SetValue(ImageMarginProperty, value); }
+			get { return GetValue(ImageMarginProperty)?.ToString(); }
+			set { SetValue(ImageMarginProperty, new ThicknessConverter().ConvertFromString(value)); }
 		}
 
 
