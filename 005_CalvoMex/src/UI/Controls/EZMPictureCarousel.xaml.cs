@@ -12,9 +12,8 @@ namespace CalvoMex.UI.Controls
     public partial class EZMPictureCarousel : UserControl
     {
         /// <summary>
-        /// Replacing the whole collection selects its first item, but CollectionChanged stays
-        /// hooked only to the collection created in the constructor, so edits to a replacement
-        /// collection no longer refresh the view.
+        /// Replacing the whole collection selects its first item, and CollectionChanged is moved
+        /// to the replacement collection, so its edits refresh the view too.
         /// </summary>
         public static readonly DependencyProperty PictureContentsProperty =
        DependencyProperty.Register(
@@ -57,10 +56,9 @@ namespace CalvoMex.UI.Controls
         public EZMPictureCarousel()
         {
             InitializeComponent();
-            // Assigning here also runs the property-changed callback; the collection is still
-            // empty, so nothing is selected yet.
+            // Assigning here also runs the property-changed callback, which hooks CollectionChanged;
+            // the collection is still empty, so nothing is selected yet.
             this.PictureContents = new ObservableCollection<EZMCarouselImage>();
-            this.PictureContents.CollectionChanged += ContentsChanged;
             // CurrentImage in the XAML binds against this control itself.
             this.DataContext = this;
         }
@@ -84,6 +82,17 @@ namespace CalvoMex.UI.Controls
         private static void PictureCollectionPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             EZMPictureCarousel Sender = (EZMPictureCarousel)sender;
+            ObservableCollection<EZMCarouselImage> oldContents = e.OldValue as ObservableCollection<EZMCarouselImage>;
+            if (oldContents != null)
+            {
+                oldContents.CollectionChanged -= Sender.ContentsChanged;
+            }
+            ObservableCollection<EZMCarouselImage> newContents = e.NewValue as ObservableCollection<EZMCarouselImage>;
+            if (newContents != null)
+            {
+                newContents.CollectionChanged -= Sender.ContentsChanged;
+                newContents.CollectionChanged += Sender.ContentsChanged;
+            }
             Sender.RefreshCarouselImages();
         }
 
@@ -98,7 +107,7 @@ namespace CalvoMex.UI.Controls
             // IndexOf returns -1 when CurrentImage is not in the list, and index -1 minus 1 would
             // be out of range.
             int desired_index = this.PictureContents.IndexOf(this.CurrentImage);
-            if (desired_index == 0)
+            if (desired_index <= 0)
             {
                 this.CurrentImage = this.PictureContents.Last();
             }
