@@ -126,6 +126,10 @@ namespace CalvoMex.UI.Controls
             // the current views placed into it.
             base.OnApplyTemplate();
 
+            //// release the views from the grids of any previous template
+            if (this.partBoolGrid != null) this.partBoolGrid.Children.Clear();
+            if (this.partSettingGrid != null) this.partSettingGrid.Children.Clear();
+
             //// get references to the named objects in the control template
             this.partBoolGrid = this.GetTemplateChild("PART_BoolGrid") as Grid;
             // The as-casts give null when a part is missing or is not a Grid; the code below then
