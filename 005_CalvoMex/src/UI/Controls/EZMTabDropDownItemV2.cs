@@ -78,6 +78,9 @@ namespace CalvoMex.UI.Controls
             partTabButton.PreviewMouseUp += Button_MouseUp;
             // Copies in an image that was set before the template existed.
             partTabImage.Source = IdleImage;
+            // Copies in an enabled state that was set before the template existed.
+            partTabImage.IsEnabled = ButtonEnabled;
+            if (partDisabledBorder is not null) { SetDisabledBorder(ButtonEnabled, this); }
         }
 
         /// <summary>
