@@ -92,6 +92,9 @@ namespace CalvoMex.UI.Controls
             // IdleImage may have been set before the template existed, when its callback had no
             // image to update, so it is copied here.
             partTabImage.Source = IdleImage;
+            // ButtonEnabled may also have been set before the template existed.
+            partTabButton.IsEnabled = ButtonEnabled;
+            SetDisabledBorder(ButtonEnabled, this);
         }
 
         private static void ButtonIdleImagePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -106,8 +109,8 @@ namespace CalvoMex.UI.Controls
         public static void ButtonEnabledPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             EZMTabDropDownV2 owner = (EZMTabDropDownV2)sender;
-            // Before the template is applied there is no button yet, so the change is ignored
-            // here.
+            // Before the template is applied there is no button yet. OnApplyTemplate copies the
+            // value later.
             if (owner.partTabButton is null) { return; }
             owner.partTabButton.IsEnabled = (bool)e.NewValue;
             SetDisabledBorder((bool)e.NewValue, owner);
@@ -133,7 +136,7 @@ namespace CalvoMex.UI.Controls
 
             // Opening the flyout on press, rather than on click, shows the menu without waiting
             // for the button to be released.
-            partFlyout.IsOpen = true;
+            if (partFlyout is not null) { partFlyout.IsOpen = true; }
         }
 
         /// <summary>
