@@ -53,10 +53,10 @@ namespace CalvoMex.UI.Controls
         static EZMTabGroupV2() { DefaultStyleKeyProperty.OverrideMetadata(typeof(EZMTabGroupV2), new FrameworkPropertyMetadata(typeof(EZMTabGroupV2))); }
 
         /// <summary>
-        /// Writes the new value back to the same property. That sets the value locally, which
-        /// replaces any binding or style value.
+        /// Writes the new value back to the same property. That uses SetCurrentValue, which
+        /// keeps any binding or style value in place.
         /// </summary>
-        private static void ShowTabSeperatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) => ((EZMTabGroupV2)sender).HideTabSeperator = (bool)e.NewValue;
+        private static void ShowTabSeperatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) => ((EZMTabGroupV2)sender).SetCurrentValue(HideTabSeperatorProperty, (bool)e.NewValue);
 
         public override void OnApplyTemplate()
         {
