@@ -94,7 +94,7 @@ namespace CalvoMex.UI.Controls
             DependencyPropertyChangedEventArgs e)
         {
             var Sender = (EZMTabItemGroup)sender;
-            Sender.HideTabSeperator = (bool)e.NewValue;
+            Sender.SetCurrentValue(HideTabSeperatorProperty, (bool)e.NewValue);
         }
     }
 }
