@@ -94,8 +94,8 @@ namespace CalvoMex.UI.Controls
         public EZMTabToggleV2()
         {
             // partBorder is still null at this point, so this call returns without doing anything.
-            // The overlay only takes the ButtonEnabled value when that property changes after the
-            // template is applied.
+            // The overlay takes the ButtonEnabled value when the template is applied and whenever
+            // that property changes afterwards.
             SetDisabledBorder(true, this);
         }
 
@@ -122,8 +122,8 @@ namespace CalvoMex.UI.Controls
         public static void ButtonEnabledPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var _this = (EZMTabToggleV2)sender;
-            // A ButtonEnabled value set before the template is applied never reaches the inner
-            // button or the overlay.
+            // A ButtonEnabled value set before the template is applied is passed to the inner
+            // button and the overlay by OnApplyTemplate.
             if (_this.partButton == null) return;
 
             _this.partButton.IsEnabled = (bool)e.NewValue;
@@ -261,6 +261,8 @@ namespace CalvoMex.UI.Controls
             // began outside the button.
             partButton.PreviewMouseUp += buttonItem_MouseUp;
             partButton.Loaded += ButtonLoaded;
+            partButton.IsEnabled = ButtonEnabled;
+            SetDisabledBorder(ButtonEnabled, this);
             // This starting image stays until the button's Loaded handler picks the image for the
             // current state.
             partImage.Source = HooverImageOff;
