@@ -159,11 +159,12 @@ namespace CalvoMex.UI.Windows
         }
 
         /// <summary>
-        /// With zero bytes received the division yields infinity or NaN rather than throwing, and
-        /// TimeSpan.FromSeconds then throws.
+        /// With zero bytes received no rate is known yet, so zero is returned.
         /// </summary>
         private double CalculateRemainingTime(long total, long receieved)
         {
+            if (receieved <= 0)
+                return 0;
             double timeElapsed = (DateTime.Now - _startTime).TotalSeconds;
             return ((timeElapsed * total) / receieved) - timeElapsed;
         }
