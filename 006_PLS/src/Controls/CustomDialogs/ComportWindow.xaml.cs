@@ -49,9 +49,9 @@ namespace PLS.Controls.CustomDialogs
             {
                 foreach (EZSimpleDevice device in devListRef ?? Enumerable.Empty<EZSimpleDevice>())
                 {
-                    // Reuses a known device whose COM address appears in the selected port text,
+                    // Reuses a known device whose COM address matches the selected port,
                     // instead of creating a new one.
-                    if(device.COMPortAddress is not null &&  viewModel.ComPort.Contains(device.COMPortAddress))
+                    if(device.COMPortAddress is not null &&  string.Equals(viewModel.ComPort, device.COMPortAddress, StringComparison.OrdinalIgnoreCase))
                     {
                         // Waits at most 300 ms for the attempt, then closes the dialog whether or
                         // not it has finished.
