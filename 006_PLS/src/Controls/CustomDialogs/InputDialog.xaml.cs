@@ -77,9 +77,9 @@ public partial class InputDialog : DXWindow
         // and the empty piece then fails the integer parse below.
         Values = valuesTextbox.Text.Split('.').ToList();
 
-        foreach (string value in Values)
+        for (int i = 0; i < Values.Count; i++)
         {
-            value.Trim();
+            Values[i] = Values[i].Trim();
         }
 
         // Only one empty string is removed, and only when the input begins with a dot; ".1.2.3.4"
