@@ -89,6 +89,12 @@ namespace PLS.Controls {
             
             List<string> AllTheErrors = new List<string>();
 
+            // The controls of the last build leave the main window's list before they are cleared.
+            foreach (UIElement child in DynamicGridControl.Children)
+            {
+                if (child is IExtensibleUI extensible)
+                    ((MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext).MeasurementQueryables.Remove(extensible);
+            }
             DynamicGridControl.Children.Clear();
             DynamicGridControl.ColumnDefinitions.Clear();
             DynamicGridControl.RowDefinitions.Clear();
@@ -112,6 +118,9 @@ namespace PLS.Controls {
             else {
                 //Read in all the stuff
                 d = new Settings(new List<string>() { SettingsBaseFilePath }, windowName);
+            }
+            if (d == null) {
+                return;
             }
 
             // Mode is matched by substring: "test" adds the Refresh menu item, "auto" also watches
@@ -193,7 +202,7 @@ namespace PLS.Controls {
                 // A nested window entry opens another DynamicWindow when field 3 is "show" or "1";
                 // its settings file name comes from field 6.
                 if (optionArray[0] == "DynamicWindow") {
-                    if (optionArray.Length >= 4 && (optionArray[3] == "show" || optionArray[3] == "1")) {
+                    if (optionArray.Length >= 7 && (optionArray[3] == "show" || optionArray[3] == "1")) {
                         var w = new Settings(new List<string>() { SettingsBaseFilePath }, optionArray[1]);
                         Application.Current?.Dispatcher.Invoke(
                         () => {
@@ -221,7 +230,7 @@ namespace PLS.Controls {
                             requestedType = types.FirstOrDefault(t => t.FullName== optionArray[0]);
                         }
                     }
-                    if(requestedType?.IsSubclassOf(typeof(UIElement)) == true) {
+                    if(requestedType?.IsSubclassOf(typeof(UIElement)) == true && optionArray.Skip(1).Take(4).All(f => int.TryParse(f, out _))) {
                         Application.Current?.Dispatcher.Invoke(() => AddLoadedUI(requestedType, optionArray));
                     }
                     else {
@@ -396,8 +405,8 @@ namespace PLS.Controls {
 
         /// <summary> Creates the requested control and places it in the grid. </summary>
         private void AddLoadedUI(Type requestedType, string[] optionArray) {
-            // The type needs a public parameterless constructor; the position fields must be
-            // integers or int.Parse throws.
+            // The type needs a public parameterless constructor; the caller has checked that the
+            // position fields are integers.
             UIElement c = (UIElement)Activator.CreateInstance(requestedType);
             Grid.SetColumn(c, int.Parse(optionArray[1]));
             Grid.SetRow(c, int.Parse(optionArray[2]));
