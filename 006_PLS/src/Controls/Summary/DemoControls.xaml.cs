@@ -174,8 +174,7 @@ namespace PLS.Controls.Summary
             if (!File.Exists(PLSPath + @"Settings\" + windowName + ".data"))
             {
                 List<string> preloadFileValues = new List<string>();
-                // The popup default puts 4 controls at columns 0, 2, 4 and 6, each spanning 2.
-                // Only 4 columns are defined here, so the later ones fall outside the grid.
+                // The popup default puts the 4 controls in the four 2x2 quarters of the 4x4 grid.
                 if (windowName.ToLower().Contains("popupwindow"))
                 {
                     preloadFileValues.Add("Columns=1;1;1;1;");
@@ -183,8 +182,8 @@ namespace PLS.Controls.Summary
                     preloadFileValues.Add("NumberOfControls=4");
                     preloadFileValues.Add("Control1=GlobalPieControl,0,0,2,2");
                     preloadFileValues.Add("Control2=HistogramControl,2,0,2,2");
-                    preloadFileValues.Add("Control3=TrendLineControl,4,0,2,2");
-                    preloadFileValues.Add("Control4=ShiftBarControl,6,0,2,2");
+                    preloadFileValues.Add("Control3=TrendLineControl,0,2,2,2");
+                    preloadFileValues.Add("Control4=ShiftBarControl,2,2,2,2");
 
                 }
                 else
@@ -329,7 +328,7 @@ namespace PLS.Controls.Summary
                     // is read from index 6, so the line needs at least 7 fields.
                     if (split[0] == "DynamicWindow") //have to open a new window
                     {
-                        if (split.Length >=4 && (split[3] == "show" || split[3] == "1"))
+                        if (split.Length >= 7 && (split[3] == "show" || split[3] == "1"))
                         {
                             Settings tempFileSettings = new Settings(new List<string>() { PLSPath }, split[1]);
 
@@ -381,10 +380,17 @@ namespace PLS.Controls.Summary
                                 }
                                 else
                                 {
-                                    Grid.SetRow(instance, int.Parse(split[2]));
-                                    Grid.SetColumn(instance, int.Parse(split[1]));
-                                    Grid.SetColumnSpan(instance, int.Parse(split[3]));
-                                    Grid.SetRowSpan(instance, int.Parse(split[4]));
+                                    int col, row, colSpan, rowSpan;
+                                    if (split.Length < 5 || !int.TryParse(split[1], out col) || !int.TryParse(split[2], out row)
+                                        || !int.TryParse(split[3], out colSpan) || !int.TryParse(split[4], out rowSpan))
+                                    {
+                                        AllTheErrors.Add("UI Element: " + controlString);
+                                        return;
+                                    }
+                                    Grid.SetRow(instance, row);
+                                    Grid.SetColumn(instance, col);
+                                    Grid.SetColumnSpan(instance, colSpan);
+                                    Grid.SetRowSpan(instance, rowSpan);
                                 }
 
                                 //All of these are special controls that are in a global container, just have to reference that container and add to the grid
