@@ -306,9 +306,9 @@ namespace PLS.Controls.Summary
 
 						for (int count = 0; count < DoorMeasurements.Count(); count++)
 						{
-							// The conversion radius comes from the view model's current location
-							// door, not from watchedDoors[i].
-							double value = mainVM.ConvertToUnit(DoorMeasurements[count].AverageValue, DoorMeasurements[count].Type, mainVM.CurrentModel.GetDoorRadiusByDoorLocation(mainVM.CurrentLocation.Door, 1));
+							// The conversion radius comes from the charted door, watchedDoors[i],
+							// on this control's current model.
+							double value = mainVM.ConvertToUnit(DoorMeasurements[count].AverageValue, DoorMeasurements[count].Type, CurrentModel.GetDoorRadiusByDoorLocation(watchedDoors[i], 1));
 
 							//Add that mean to all relevant graphs
 							if (i == 0)
