@@ -61,6 +61,7 @@ namespace PLS.Controls.Summary
             List<string> AllTheErrors = new List<string>();
             // Everything is cleared so each refresh rebuilds the layout from the file rather than
             // adding to the old one.
+            UnregisterControls();
             DynamicGridControl.Children.Clear();
             DynamicGridControl.ColumnDefinitions.Clear();
             DynamicGridControl.RowDefinitions.Clear();
@@ -87,8 +88,8 @@ namespace PLS.Controls.Summary
                     defaults.Add("NumberOfControls=4");
                     defaults.Add("Control1=GlobalPieControl,0,0,2,2");
                     defaults.Add("Control2=HistogramControl,2,0,2,2");
-                    defaults.Add("Control3=TrendLineControl,4,0,2,2");
-                    defaults.Add("Control4=ShiftBarControl,6,0,2,2");
+                    defaults.Add("Control3=TrendLineControl,0,2,2,2");
+                    defaults.Add("Control4=ShiftBarControl,2,2,2,2");
                 }
                 else
                 {
@@ -255,12 +256,21 @@ namespace PLS.Controls.Summary
                                 }
                                 else
                                 {
-                                    // Non-auto entries need all four numeric fields. int.Parse
-                                    // throws here rather than adding to AllTheErrors.
-                                    Grid.SetRow(newElement, int.Parse(options[2]));
-                                    Grid.SetColumn(newElement, int.Parse(options[1]));
-                                    Grid.SetColumnSpan(newElement, int.Parse(options[3]));
-                                    Grid.SetRowSpan(newElement, int.Parse(options[4]));
+                                    // Non-auto entries need all four numeric fields. A missing or
+                                    // non-numeric field is added to AllTheErrors and the control
+                                    // is skipped.
+                                    try
+                                    {
+                                        Grid.SetRow(newElement, int.Parse(options[2]));
+                                        Grid.SetColumn(newElement, int.Parse(options[1]));
+                                        Grid.SetColumnSpan(newElement, int.Parse(options[3]));
+                                        Grid.SetRowSpan(newElement, int.Parse(options[4]));
+                                    }
+                                    catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException || ex is OverflowException)
+                                    {
+                                        AllTheErrors.Add("UI Element: " + options[0]);
+                                        return;
+                                    }
                                 }
                                 DynamicGridControl.Children.Add(newElement);
                                 // InModalWindow is set before SetAdditionalWindowProperties so
@@ -313,6 +323,16 @@ namespace PLS.Controls.Summary
             if (AllTheErrors.Any())
             {
                 MessageBox.Show(string.Join(",\r\n", AllTheErrors), "Unable to parse the following:");
+            }
+        }
+
+        private void UnregisterControls()
+        {
+            var queryables = ((MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext).MeasurementQueryables;
+            foreach (UIElement child in DynamicGridControl.Children)
+            {
+                if (child is IExtensibleUI extensible)
+                    queryables.Remove(extensible);
             }
         }
 
@@ -375,6 +395,7 @@ namespace PLS.Controls.Summary
         /// </summary>
         private void DynWin_Closing(object sender, CancelEventArgs e)
         {
+            UnregisterControls();
             ((MainViewModel)DataContext).CurrentDynamicWindow = "";
             ((MainViewModel)DataContext).NumDynWindows--;
             // If this is the last open dynamic window, default the export margins back
