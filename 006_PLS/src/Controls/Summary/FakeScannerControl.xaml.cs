@@ -51,8 +51,8 @@ namespace PLS.Controls.Summary
             // With Pro and a wait screen showing, the click only re-enables the button.
             if (VM.pLS == Pl5Feature.Pro && !VM.WaitScreenShown)
             {
-                // When no device is connected, the simulated device is added so the later steps
-                // have a device to read.
+                // When no device is connected, the simulated device is added, if the collection
+                // exists, so the later steps have a device to read.
                 if (VM.PLSConnect.DevicesConnected == null || !VM.PLSConnect.DevicesConnected.Any())
                 {
                     // With the "Energy" speed setting, the simulated device reports as ENMU
@@ -60,7 +60,7 @@ namespace PLS.Controls.Summary
                     if (VM.PLSSettings.GetSetting<string>("Device", "Speed") == "Energy")
                         FakeEZSpeedDevice.Type = CalvoMex.EZAnything.Data.DeviceType.ENMU;
 
-                    VM.PLSConnect.DevicesConnected.Add(FakeEZSpeedDevice);
+                    VM.PLSConnect.DevicesConnected?.Add(FakeEZSpeedDevice);
                 }
 
                 // "1234" goes to the command handler instead of being treated as a vehicle number.
@@ -129,7 +129,7 @@ namespace PLS.Controls.Summary
                 VM.barcode = true;
 
                 // The model is taken from the first connected device, if there is one.
-                EZSimpleDevice sim = VM.PLSConnect.DevicesConnected.FirstOrDefault();
+                EZSimpleDevice sim = VM.PLSConnect.DevicesConnected?.FirstOrDefault();
                 if(sim != null)
                 SetCurrentModel(sim.CurrentModel);
             }
