@@ -24,7 +24,7 @@ namespace PLS.Controls.Summary
         /// <summary>
         /// Range we are on scale
         /// </summary>
-        private double Range = 100;
+        private double Range = 0;
 
         /// <summary>
         /// Difference between doors
@@ -441,9 +441,8 @@ namespace PLS.Controls.Summary
         /// <param name="data">The data to be handled</param>
         public void ExtraDataHandler(string data)
         {
-            // The tolerance is taken straight from ModelFrontDifValue, keyed by the model's
-            // AsString. Unlike ReCheckSettings, no unit default is applied, so Range stays 0 when
-            // there is no model or no matching entry.
+            // The tolerance is taken from ModelFrontDifValue, keyed by the model's AsString. As in
+            // ReCheckSettings, no model or no matching entry falls back to the unit default.
             double Diff = 0;
             if (((MainViewModel)DataContext).CurrentModel == null)
             {
@@ -463,6 +462,10 @@ namespace PLS.Controls.Summary
             else
             {
                 Diff = 0;
+            }
+            if (Diff == 0)
+            {
+                Diff = ((MainViewModel)DataContext).Units == UnitsOfMeasurement_Legacy.MM ? 1 : 100;
             }
             Range = Diff;
             // Redraws so that the new range bars and scale limits take effect at once.
