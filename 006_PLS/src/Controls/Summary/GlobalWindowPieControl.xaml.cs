@@ -274,13 +274,14 @@ namespace PLS.Controls.Summary
                         {
                             // When there is no second field, parameterList[1] throws, and the
                             // start count falls back to the maximum. In that case
-                            // WindowPieSamplesToGetFromDB is left unchanged.
+                            // WindowPieSamplesToGetFromDB is set to that maximum as well.
                             DataContext.WindowPieChartStartingSamples = int.Parse(parameterList[1]);
                             DataContext.WindowPieSamplesToGetFromDB = DataContext.WindowPieChartStartingSamples;
                         }
                         catch
                         {
                             DataContext.WindowPieChartStartingSamples = DataContext.WindowPieChartSamplesNumber;
+                            DataContext.WindowPieSamplesToGetFromDB = DataContext.WindowPieChartStartingSamples;
                         }
                     }
                     else
@@ -419,11 +420,10 @@ namespace PLS.Controls.Summary
         }
 
         /// <summary>
-        /// The ref parameters are in the order not finished, warning, in tolerance, out of
-        /// tolerance. Callers pass the Good counter in the second slot, so the Pass slice shows the
-        /// warning count and the Warn slice shows the in-tolerance count.
+        /// The ref parameters are in the order not finished, in tolerance, warning, out of
+        /// tolerance, matching the callers' Good and Warning counters in the second and third slots.
         /// </summary>
-        public void CountLedStatesNumber(List<PLSMeasurements> _measurements, ref int _notFinished, ref int _inWarn, ref int _inTol, ref int _outTol)
+        public void CountLedStatesNumber(List<PLSMeasurements> _measurements, ref int _notFinished, ref int _inTol, ref int _inWarn, ref int _outTol)
         {
             _notFinished = 0;  // RED
             _inWarn = 0;       // YELLOW
@@ -555,6 +555,10 @@ namespace PLS.Controls.Summary
 
         private async void ExportChartPNG()
         {
+            // Save the original sizes
+            double originalWidth = GlobalWindowPieChartControl.Width;
+            double originalHeight = GlobalWindowPieChartControl.Height;
+
             try
             {
                 // The image is drawn in the report-export theme at a fixed 1000 by 620 size, so
@@ -572,10 +576,6 @@ namespace PLS.Controls.Summary
                         ((XYDiagram2D)chart.Diagram).EnableAxisYNavigation = false;
                     }
 
-                    // Save the original sizes
-                    double originalWidth = chart.Width;
-                    double originalHeight = chart.Height;
-
                     // Set new, harcoded sizes, so graph export isn't dependent on current user screen size (chart is resized automatically)
                     chart.Width = 1000;
                     chart.Height = 620;
@@ -587,7 +587,7 @@ namespace PLS.Controls.Summary
                     // Update size and export image at the same time
                     await System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.MemoryBmp));
+                        chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.Png));
                     }));
 
                     // Re-apply return of the label hiding mode
@@ -620,6 +620,12 @@ namespace PLS.Controls.Summary
             }
             catch (Exception)
             {
+                Label.Loaded -= new System.Windows.RoutedEventHandler(CheckHeightWidth);
+                Label.Loaded += new System.Windows.RoutedEventHandler(CheckHeightWidth);
+                DevExpress.Xpf.Core.ThemeManager.SetThemeName(GlobalWindowPieChartControl, "EZ3D");
+                GlobalWindowPieChartControl.Width = originalWidth;
+                GlobalWindowPieChartControl.Height = originalHeight;
+
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
                     DevExpress.Xpf.Core.DXMessageBox.Show("There was an error exporting your graph to PNG", "PNG Error", MessageBoxButton.OK, MessageBoxImage.Error);
