@@ -126,7 +126,8 @@ namespace PLS.Controls.Summary
                         if (sam[2].Contains("."))
                         {
                             string replaced = sam[2].Replace('.', ',');
-                            interval = double.Parse(replaced);
+                            vm.HistoInterval = double.Parse(replaced);
+                            interval = vm.HistoInterval;
                         }
                     }
                     if (interval == 0)
@@ -188,6 +189,7 @@ namespace PLS.Controls.Summary
             }
             bars = vm.HistoBars;
             interval = vm.HistoInterval;
+            AllModels.Clear();
             SetUpChart();
             ExtraDataHandler(_samplesNumberStr);
         }
@@ -506,7 +508,7 @@ namespace PLS.Controls.Summary
                 LT = currentModel.LowerTolerance(currentDoor, VehicleAge);
                 LW = currentModel.LowerWarning(currentDoor, VehicleAge);
                 UW = currentModel.UpperWarning(currentDoor, VehicleAge);
-                if (((PLS.ViewModels.MainViewModel)DataContext).CurrentLocation != null)
+                if (((PLS.ViewModels.MainViewModel)DataContext).CurrentLocation?.Vehicle != null)
                 {
                     VehicleAge = ((PLS.ViewModels.MainViewModel)DataContext).CurrentLocation.Vehicle.Age;
                 }
@@ -856,8 +858,7 @@ namespace PLS.Controls.Summary
                         Measurement lastmeas = device.Measurements.Last();
 
                         device.CurSessionMeasurements.Where(x => x.Location == lastmeas.Location && x.IsClosed).ToList();
-
-                        
+                        if (lastmeas.IsClosed)
                         {
                             // Within a session only the lowest closed value stays on the chart.
                             // The first one is taken as is. A lower or equal one replaces it, and
@@ -1081,7 +1082,7 @@ namespace PLS.Controls.Summary
                     }
                     if (mainVM.HistogramSamplesNumberForBigScreen < incomingcount)
                     {
-                        mainVM.TrendLineSamplesNumberForBigScreen = incomingcount;
+                        mainVM.HistogramSamplesNumberForBigScreen = incomingcount;
                     }
                 }
                 // After the first pass, later calls with update true only add single measurements
@@ -1476,7 +1477,7 @@ namespace PLS.Controls.Summary
                 chart.Height = 620;
                 await App.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    chart.ExportToImage(s, new ImageExportOptions(ImageFormat.MemoryBmp));
+                    chart.ExportToImage(s, new ImageExportOptions(ImageFormat.Png));
                 }));
                 DevExpress.Xpf.Core.ThemeManager.SetThemeName(chart, "EZ3D");
                 if (chart.Diagram is XYDiagram2D)
