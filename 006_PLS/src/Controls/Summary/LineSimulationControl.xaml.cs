@@ -65,9 +65,10 @@ namespace PLS.Controls.Summary
           Console.WriteLine(model.DisplayName);
         }
         ForceStopSimulation();
+        return;
       }
 
-      // Runs even after the null branch above has stopped the simulation.
+      // Runs only when a model was picked.
       _selectedVin = CreateRandomVin(_selectedModel);
     }
 
@@ -130,6 +131,12 @@ namespace PLS.Controls.Summary
     /// </summary>
     private async void FakeVehicleRun(object sender, ElapsedEventArgs e)
     {
+      if (!this.Dispatcher.CheckAccess())
+      {
+        this.Dispatcher.Invoke(() => FakeVehicleRun(sender, e));
+        return;
+      }
+
       MainViewModel viewModel = (MainViewModel)this.DataContext;
 
       if (viewModel.PLSConnect?.DevicesConnected == null ||
@@ -214,7 +221,7 @@ namespace PLS.Controls.Summary
 
     /// <summary>
     /// Clears the flag and the timer before the button and session updates, so MeasurementTaken and
-    /// SetCurrentLocation stop acting on later calls. Calling this while no timer exists throws on
+    /// SetCurrentLocation stop acting on later calls. Calling this while no timer exists skips
     /// the Stop call.
     /// </summary>
     private void ForceStopSimulation()
@@ -222,7 +229,7 @@ namespace PLS.Controls.Summary
       MainViewModel viewModel = (MainViewModel)this.DataContext;
       viewModel.LineSimulationMode = false;
       _simulationActive = false;
-      _sendVinTimer.Stop();
+      _sendVinTimer?.Stop();
       _sendVinTimer = null;
       btnStart.IsEnabled = true;
       btnStop.IsEnabled = false;
