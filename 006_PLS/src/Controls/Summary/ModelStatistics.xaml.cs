@@ -26,6 +26,10 @@ namespace PLS.Controls.Summary
 
         public ObservableCollection<Measurement> MeasurementCollection = new ObservableCollection<Measurement>();
 
+        private Model chartModel;
+
+        private ObservableCollection<Measurement> chartModelCollection;
+
         public void ExtraDataHandler(string data)
         {
         }
@@ -54,13 +58,18 @@ namespace PLS.Controls.Summary
 
                 if (this.AccruedMeasurementDictionary.ContainsKey(m.Model))
                 {
-                    // These per-model lists are plain List instances, so a chart already bound to
-                    // one is not told about measurements added later.
+                    // These per-model lists are plain List instances; the chart's collection for the
+                    // current model is updated separately below.
                     this.AccruedMeasurementDictionary[m.Model].Add(m);
                 }
                 else
                 {
                     this.AccruedMeasurementDictionary.Add(m.Model, new List<Measurement> { m });
+                }
+
+                if (this.chartModelCollection != null && m.Model.Equals(this.chartModel))
+                {
+                    this.chartModelCollection.Add(m);
                 }
             });
 
@@ -77,13 +86,15 @@ namespace PLS.Controls.Summary
 
                 if (currentModel != null)
                 {
-                    // An empty list is registered for a model not yet seen, so the chart binds to
-                    // the same list that later measurements for that model are added to.
+                    // An empty list is registered for a model not yet seen; the chart binds to an
+                    // observable copy that later measurements for that model are added to.
                     if (!this.AccruedMeasurementDictionary.ContainsKey(currentModel))
                     {
                         this.AccruedMeasurementDictionary.Add(currentModel, new List<Measurement>());
                     }
-                    MyLineSeries.DataSource = this.AccruedMeasurementDictionary[currentModel];
+                    this.chartModel = currentModel;
+                    this.chartModelCollection = new ObservableCollection<Measurement>(this.AccruedMeasurementDictionary[currentModel]);
+                    MyLineSeries.DataSource = this.chartModelCollection;
                 }
 
                 // The summary panels are updated even when currentModel is null, while the chart
