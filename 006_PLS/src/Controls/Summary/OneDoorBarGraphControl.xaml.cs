@@ -110,12 +110,14 @@ namespace PLS.Controls.Summary
             => UpdateData();
 
         /// <summary>
-        /// DataContext must be a MainViewModel or the cast throws. Each connected device clears and
-        /// rebuilds the chart in turn, so only the last device's points stay visible.
+        /// DataContext must be a MainViewModel or the cast throws. The chart is cleared once, then
+        /// each connected device adds its points in turn.
         /// </summary>
         private void UpdateData()
         {
             MainViewModel mainViewModel = (MainViewModel)DataContext!;
+
+            bool firstDevice = true;
 
             foreach (var currentDevice in mainViewModel.PLSConnect.DevicesConnected)
             {
@@ -123,7 +125,11 @@ namespace PLS.Controls.Summary
                 // next device is processed.
                 Application.Current.Dispatcher.Invoke(() =>
               {
-                  DoorSeries.Points.Clear();
+                  if (firstDevice)
+                  {
+                      DoorSeries.Points.Clear();
+                      firstDevice = false;
+                  }
 
                   SetChartLegendTextPattern();
                   SetChartBar2DModel();
@@ -131,7 +137,7 @@ namespace PLS.Controls.Summary
 
                   // This query only decides whether to draw at all. It keeps the newest reading
                   // per location, without NoPns50 verdicts and non-gap readings. If nothing is
-                  // left, the chart stays cleared.
+                  // left, this device adds no points.
                   var nonOltBarMeasurements = currentDevice?.Measurements
                       .OrderByDescending(m => m.TimeStamp)
                       .DistinctBy(m => m.Location)
