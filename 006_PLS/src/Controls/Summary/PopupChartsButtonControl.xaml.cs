@@ -117,7 +117,7 @@ namespace PLS.Controls.Summary
                 // windows.
                 DemoControls demo = new DemoControls(settingsDataFileName, false);
 
-                demo.Title = windowTitle;
+                demo.Title = Properties.strings.ControlPanelText;
                 demo.Icon = BitmapFrame.Create(iconUri);
 
                 demo.Left = left;
@@ -151,8 +151,8 @@ namespace PLS.Controls.Summary
             {
                 if (wind is DemoControls de)
                 {
-                    // The match uses the localized title, not windowTitle, so a window opened by
-                    // ShowWindow is found here only when the two strings agree.
+                    // The match uses the localized title, which ShowWindow also gives the
+                    // window it opens.
                     if (de.Title == Properties.strings.ControlPanelText)
                     {
                         controlPanal = de;
