@@ -20,10 +20,10 @@ namespace PLS.Controls.Summary
     {
         private double Difference;
         /// <summary>
-        /// Half-width of the green tolerance band; the dial spans -2×Range to +2×Range, so the
-        /// default 100 gives -200 to 200.
+        /// Half-width of the green tolerance band; the dial spans -2×Range to +2×Range. It is set
+        /// by ReCheckSettings at construction.
         /// </summary>
-        private double Range = 100;
+        private double Range = 0;
 
         public bool InModalWindow { get; set; }
 
@@ -40,8 +40,7 @@ namespace PLS.Controls.Summary
             ((MainViewModel)((MainWindow)System.Windows.Application.Current.MainWindow).DataContext).PLSValues.CollectionChanged += OnCollectionChanged;
             ((MainViewModel)DataContext).ClearUI += Deregister;
 
-            // Range starts at 100 and nothing earlier changes it, so this lookup is skipped at
-            // construction.
+            // Range starts at 0, so the tolerance is looked up at construction.
             if (Range == 0)
             {
                 ReCheckSettings();
@@ -467,8 +466,8 @@ namespace PLS.Controls.Summary
         /// <param name="data"></param>
         public void ExtraDataHandler(string data)
         {
-            // With no current model Range becomes 0, which collapses every band and the scale to
-            // zero width.
+            // With no current model or no configured entry, Range falls back to the unit default
+            // so the bands and scale keep a usable width.
             double RangeTemp = 0.0;
             //set the range
             if (((MainViewModel)DataContext).CurrentModel == null)
@@ -483,8 +482,8 @@ namespace PLS.Controls.Summary
                 {
 
                     // Matches on AsString here, while ReCheckSettings matches on ToString; an
-                    // entry found by one may be missed by the other. No unit-based fallback is
-                    // applied here.
+                    // entry found by one may be missed by the other. A missing entry falls back
+                    // to the unit default below.
                     if (kvp.Key == ((MainViewModel)DataContext).CurrentModel.AsString)
                     {
                         RangeTemp = kvp.Value;
@@ -496,6 +495,18 @@ namespace PLS.Controls.Summary
             else
             {
                 Range = RangeTemp;
+            }
+
+            if (RangeTemp == 0)
+            {
+                if (((MainViewModel)DataContext).Units == UnitsOfMeasurement_Legacy.Millimeters) //Millimeters
+                {
+                    RangeTemp = 1;
+                }
+                else //inches
+                {
+                    RangeTemp = 100;
+                }
             }
 
             Range = RangeTemp;
