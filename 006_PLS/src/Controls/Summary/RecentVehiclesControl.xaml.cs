@@ -386,13 +386,13 @@ namespace PLS.Controls.Summary
                 // first twelve entries of the shared temp array is zero. The inner loop stops at
                 // the first difference it finds.
                 bool same = true;
-                // Each pass writes into the same shared temp array and adds that same array object
-                // under the VIN. The last measurement's values are therefore the ones left in it.
+                // Each pass writes into the same shared temp array and stores a copy of it under
+                // the VIN, replacing the previous copy. The last measurement's values are therefore the ones kept.
                 foreach (PLSMeasurements m in OrderedList)
                 {
                     ((MainViewModel)DataContext).temp[0] = m.RawAverageValue;
                     ((MainViewModel)DataContext).temp[1] = m.LedState;
-                    ((MainViewModel)DataContext).vinOne.Add(currentLocation.Vehicle.Vin, ((MainViewModel)DataContext).temp);
+                    ((MainViewModel)DataContext).vinOne[currentLocation.Vehicle.Vin] = (double[])((MainViewModel)DataContext).temp.Clone();
 
                     for (int j = 0; j < temp.Count(); j++)
                     {
@@ -441,9 +441,9 @@ namespace PLS.Controls.Summary
                         {
                             ((MainViewModel)DataContext).temp[0] = m.RawAverageValue;
                             ((MainViewModel)DataContext).temp[1] = m.LedState;
-                            // Every entry is added under the same VIN key, and each one holds the
-                            // same shared temp array.
-                            importer.Add(currentLocation.Vehicle.Vin, ((MainViewModel)DataContext).temp);
+                            // Every entry is stored under the same VIN key as a copy of the shared
+                            // temp array, so the last one is kept.
+                            importer[currentLocation.Vehicle.Vin] = (double[])((MainViewModel)DataContext).temp.Clone();
                         }
 
                         ((MainViewModel)DataContext).onImport = true;
