@@ -61,7 +61,7 @@ namespace PLS.Controls.Summary
 
         /// <summary>
         /// ShiftDetails is a struct, so code that writes to it (for example GetGraphData setting
-        /// ShiftDays or ShiftEndDate) changes this field in place, not a copy. LoadShiftGraphData
+        /// ShiftEndDate) changes this field in place, not a copy. LoadShiftGraphData
         /// fills it from the settings sheet before the first GetGraphData call.
         /// </summary>
         public ShiftDetails shiftDetails;
@@ -145,13 +145,13 @@ namespace PLS.Controls.Summary
 
             // A fixed range applies only when the sheet gives no day count and the start date is
             // not today. Otherwise the window is the last ShiftDays days ending now.
+            int days = shiftDetails.ShiftDays;
             if (shiftDetails.ShiftDays == 0 && shiftDetails.ShiftStartDate.ToString("dd/MM/yyyy") != DateTime.Now.ToString("dd/MM/yyyy"))
             {
                 // Set amount of Days to cover between shift Start and Stop time
                 int shiftdays = Convert.ToInt32((shiftDetails.ShiftEndDate - shiftDetails.ShiftStartDate).TotalDays);
-                // The count is written back. On later refreshes ShiftDays is non-zero, so they
-                // take the else branch and anchor the end to the current time.
-                shiftDetails.ShiftDays = shiftdays;
+                // The count is kept locally, so later refreshes still use the configured range.
+                days = shiftdays;
                 measurementsList = GetPLSMeasurementsByDate(GetPLSMeasurements(), shiftdays, shiftDetails.ShiftEndDate);
             }
             else
@@ -160,14 +160,19 @@ namespace PLS.Controls.Summary
                 measurementsList = GetPLSMeasurementsByDate(GetPLSMeasurements(), shiftDetails.ShiftDays, shiftDetails.ShiftEndDate);
             }
             DateTime EndDate = shiftDetails.ShiftEndDate;
-            // The start is derived from the end, so the window always covers ShiftDays days before
+            // The start is derived from the end, so the window always covers the day count before
             // EndDate's calendar day, plus that day itself.
-            DateTime StartDate = shiftDetails.ShiftEndDate.AddDays(-shiftDetails.ShiftDays);
+            DateTime StartDate = shiftDetails.ShiftEndDate.AddDays(-days);
 
             // The comparison uses dates only, so the end day is included whatever its time of day.
             for (var date = StartDate.Date; date.Date <= EndDate.Date; date = date.AddDays(1))
             {
                 AllDates.Add(date);
+            }
+            // A start date after the end date gives no days; the chart then stays empty.
+            if (AllDates.Count == 0)
+            {
+                return;
             }
 
             for (var dt = AllDates.First(); dt.Date <= AllDates.Last(); dt = dt.AddDays(1))
@@ -188,7 +193,7 @@ namespace PLS.Controls.Summary
                         if (!ShiftNameList.Contains(shiftDetails.shiftTimes[i].ShiftName)){ ShiftNameList.Add(shiftDetails.shiftTimes[i].ShiftName); }
                         // The counters are reset inside the call, so each ChartTable holds the
                         // counts for this one day and shift, not a running total.
-                        CountLedStatesNumber(PLSValues, ref NotFinishedSamplesNumber, ref GoodSamplesNumber, ref WarningSamplesNumber, ref OutOfToleranceSamplesNumber);
+                        CountLedStatesNumber(PLSValues, ref NotFinishedSamplesNumber, ref WarningSamplesNumber, ref GoodSamplesNumber, ref OutOfToleranceSamplesNumber);
 
                         ChartTable chartValue = new ChartTable();
                         chartValue.dt = dt;
@@ -765,7 +770,7 @@ namespace PLS.Controls.Summary
                 // Queued on the dispatcher so the export runs after the size and theme changes
                 // have been processed.
                 await Application.Current.Dispatcher.BeginInvoke(new Action(() => {
-                    chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.MemoryBmp));
+                    chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.Png));
                 }));
                 ThemeManager.SetThemeName(chart, "EZ3D");
                 if (chart.Diagram is XYDiagram2D)
@@ -847,10 +852,12 @@ namespace PLS.Controls.Summary
 
             try
             {
-                FileStream shiftstream = System.IO.File.Open(excelFilePathShift, FileMode.Open, FileAccess.Read);
-                IExcelDataReader excelShiftReader = ExcelReaderFactory.CreateOpenXmlReader(shiftstream);
-
-                DataSet resultShift = excelShiftReader.AsDataSet();
+                DataSet resultShift;
+                using (FileStream shiftstream = System.IO.File.Open(excelFilePathShift, FileMode.Open, FileAccess.Read))
+                using (IExcelDataReader excelShiftReader = ExcelReaderFactory.CreateOpenXmlReader(shiftstream))
+                {
+                    resultShift = excelShiftReader.AsDataSet();
+                }
 
                 // For each table read data
                 try
@@ -899,10 +906,9 @@ namespace PLS.Controls.Summary
 
                                 var formats = new[] { "M/d/yyyy", "MM/dd/yyyy", "dd/MM/yyyy", "M/dd/yyyy", "MM/d/yyyy" };
 
-                                // Missing or unreadable dates fall back to today for the start and
-                                // to a week ago for the end.
+                                // Missing or unreadable dates fall back to today.
                                 shiftDetails.ShiftStartDate = ParseDateCell(dataArr[rowId + 1][1], formats, DateTime.Today);
-                                shiftDetails.ShiftEndDate = ParseDateCell(dataArr[rowId + 2][1], formats, DateTime.Today.AddDays(-7));
+                                shiftDetails.ShiftEndDate = ParseDateCell(dataArr[rowId + 2][1], formats, DateTime.Today);
                                 shiftDetails.ThresholdNumber = ParseNullableDouble(dataArr, rowId + 3, 1);
                             }
                             catch(Exception)
