@@ -72,7 +72,7 @@ namespace PLS.Controls.Summary
                 // the value is used, so 8 gives 7.6 to 8.4; all zeros leave no padding.
                 double margin = (max - min) * 0.05;
                 if (margin == 0)
-                    margin = max * 0.05;
+                    margin = Math.Abs(max) * 0.05;
 
                 diagram.AxisY.VisualRange = new Range
                 {
