@@ -506,7 +506,7 @@ namespace PLS.Controls.Summary
         /// 4 and 2 enabled windows give six counts in all.
         /// </summary>
         public void CountLedStatesNumber(List<PLSMeasurements> _measurements,
-            ref int _notFinished, ref int _inWarn, ref int _inTol, ref int _outTol)
+            ref int _notFinished, ref int _inTol, ref int _inWarn, ref int _outTol)
         {
             _notFinished = _inWarn = _inTol = _outTol = 0;
             if (_measurements == null) _measurements = new List<PLSMeasurements>();
@@ -685,6 +685,8 @@ namespace PLS.Controls.Summary
         }
         async void ExportChartPNG()
         {
+            var originalWidth = this.GlobalWindowPieChartControl.Width;
+            var originalHeight = this.GlobalWindowPieChartControl.Height;
             try
             {
                 ReportPrintTool printTool;
@@ -699,8 +701,6 @@ namespace PLS.Controls.Summary
                         xyDiagram.EnableAxisYNavigation = false;
                     }
 
-                    var originalWidth = chart.Width;
-                    var originalHeight = chart.Height;
                     chart.Width = 1000;
                     chart.Height = 620;
                     // The size check is detached during export so the label's Loaded handler does
@@ -710,7 +710,7 @@ namespace PLS.Controls.Summary
                     // 1000x620 size.
                     await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.MemoryBmp));
+                        chart.ExportToImage(s, new ImageExportOptions(System.Drawing.Imaging.ImageFormat.Png));
                     }));
                     Label.Loaded += CheckHeightWidth;
                     ThemeManager.SetThemeName(chart, "EZ3D");
@@ -720,8 +720,7 @@ namespace PLS.Controls.Summary
                         xyDiagram.EnableAxisYNavigation = true;
                     }
                     // The preview opens only when the export wrote bytes. Either way, the chart
-                    // size is restored afterwards. If an exception is thrown before that point,
-                    // the theme, the size and the handler are not restored.
+                    // size is restored afterwards.
                     if (s.Length > 0)
                     {
                         // Create a report.
@@ -737,6 +736,11 @@ namespace PLS.Controls.Summary
             }
             catch (System.Exception)
             {
+                Label.Loaded -= CheckHeightWidth;
+                Label.Loaded += CheckHeightWidth;
+                ThemeManager.SetThemeName(this.GlobalWindowPieChartControl, "EZ3D");
+                this.GlobalWindowPieChartControl.Width = originalWidth;
+                this.GlobalWindowPieChartControl.Height = originalHeight;
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     DXMessageBox.Show("There was an error exporting your graph to PNG", "PNG Error",
