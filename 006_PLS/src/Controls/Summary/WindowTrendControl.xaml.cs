@@ -367,9 +367,10 @@ namespace PLS.Controls.Summary {
                         }
 
                         // Leftover readings that did not fill a group are converted to Measurement
-                        // objects. They are added to the existing pending list, so repeated
-                        // rebuilds add to it again.
+                        // objects. They replace the pending list, so repeated rebuilds do not
+                        // add to it again.
                         var newDownSampledAuto = DownSampled.Select(plsm => new Measurement() { Type = mainVM.ConvertToMeasurementType((PLSMeasurementType)plsm.PLSMeasurementType), RawAverageValue = plsm.RawAverageValue, RawValue = plsm.RawAverageValue }).ToList();
+                        IncomingDownSampledAuto.Clear();
                         IncomingDownSampledAuto.AddRange(newDownSampledAuto);
 
                         foreach (var SampleGroup in DownSampledGroup) {
@@ -680,7 +681,7 @@ namespace PLS.Controls.Summary {
             }
             else {
                 BestFitLine line;
-                if (x > (float)_windowNominals.GetValue(0, _windowNominals.GetLength(0) - 1)) {
+                if (x > (float)_windowNominals.GetValue(_windowNominals.GetLength(0) - 1, 0)) {
                     int index_ofLowest = FindNextLowestIndex(x, _windowNominals);
                     line = LineFit((float)_windowNominals.GetValue(index_ofLowest, 0), (float)_windowNominals.GetValue(index_ofLowest, 1));
                 }
@@ -705,10 +706,10 @@ namespace PLS.Controls.Summary {
             while (minIndex < maxIndex) {
                 currentIndex = (int)(Math.Ceiling((decimal)((minIndex + maxIndex) / 2)));
                 if ((float)array.GetValue(currentIndex, 0) < number) {
-                    maxIndex = currentIndex;
+                    minIndex = currentIndex;
                 }
                 else {
-                    minIndex = currentIndex;
+                    maxIndex = currentIndex;
                 }
 
                 if (minIndex == maxIndex || maxIndex - 1 == minIndex) {
@@ -727,13 +728,13 @@ namespace PLS.Controls.Summary {
             int maxIndex = array.GetLength(0) - 1;
             int currentIndex = 0;
 
-            while (minIndex > maxIndex) {
+            while (minIndex < maxIndex) {
                 currentIndex = (int)(Math.Ceiling((decimal)((minIndex + maxIndex) / 2)));
                 if ((float)array.GetValue(currentIndex, 0) > number) {
-                    minIndex = currentIndex;
+                    maxIndex = currentIndex;
                 }
                 else {
-                    maxIndex = currentIndex;
+                    minIndex = currentIndex;
                 }
 
                 if (minIndex == maxIndex || maxIndex - 1 == minIndex) {
@@ -879,7 +880,7 @@ namespace PLS.Controls.Summary {
                 chart.Height = 620;
                 // The export is queued behind pending dispatcher work, so the 1000 x 620 size is
                 // applied before the image is taken.
-                await Application.Current.Dispatcher.BeginInvoke(new Action(() => chart.ExportToImage(_imageStream, new DevExpress.XtraPrinting.ImageExportOptions(System.Drawing.Imaging.ImageFormat.MemoryBmp))));
+                await Application.Current.Dispatcher.BeginInvoke(new Action(() => chart.ExportToImage(_imageStream, new DevExpress.XtraPrinting.ImageExportOptions(System.Drawing.Imaging.ImageFormat.Png))));
 
                 if (chart.Diagram is XYDiagram2D) {
                     ((XYDiagram2D)chart.Diagram).EnableAxisXNavigation = true;
