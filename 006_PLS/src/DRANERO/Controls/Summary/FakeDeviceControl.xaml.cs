@@ -33,6 +33,7 @@ namespace PLS.Controls.Summary
         // To know the last fake measurement has been taken
         private EZMeasurement currentFakeMeasurement = null;
         private EZMeasurement previousFakeMeasurement = null;
+        private EZMeasurement savedFakeMeasurement = null;
         private string currentVin;
 
         private const string startButtonText = "Start";
@@ -254,6 +255,13 @@ namespace PLS.Controls.Summary
                     DXMessageBox.Show("Please submit VIN before taking measurement", "No active VIN", MessageBoxButton.OK, MessageBoxImage.Asterisk));
                 return;
             }
+            double value;
+            if (!double.TryParse(MeasurementTextBox.Text, out value))
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(() =>
+                    DXMessageBox.Show("Please enter a numeric measurement value", "Invalid value", MessageBoxButton.OK, MessageBoxImage.Asterisk));
+                return;
+            }
             // Before a new reading replaces it, the pending reading is averaged and saved if its
             // average is positive; each reading is therefore saved at most here, on location
             // change, on Closed or on End.
@@ -269,7 +277,6 @@ namespace PLS.Controls.Summary
             // shift must happen before the new measurement is built.
             previousFakeMeasurement = currentFakeMeasurement;
             currentFakeMeasurement = null;
-            double value = double.Parse(MeasurementTextBox.Text);
             Console.WriteLine("--- value  = " + value.ToString() + " ---");
             // EZ Speed readings are gap readings and every other selection gives flush; the target
             // device is the first connected one whose type is compatible, and may be null.
@@ -406,7 +413,7 @@ namespace PLS.Controls.Summary
 
         private void saveCurrentFakeMeasurement()
         {
-            if (currentFakeMeasurement != null)
+            if (currentFakeMeasurement != null && !ReferenceEquals(currentFakeMeasurement, savedFakeMeasurement))
             {
                 var mainViewModel = DataContext as MainViewModel;
                 MeasurementType measurementType = currentFakeMeasurement.Type;
@@ -445,6 +452,7 @@ namespace PLS.Controls.Summary
                     currentTargetDevice.CurSessionMeasurements.Add(currentFakeMeasurement);
                     currentTargetDevice.CurVehicleMeasurements.Add(currentFakeMeasurement);
                     currentTargetDevice.Measurements.Add(currentFakeMeasurement); //WE CHOSE TO ADD MEASUREMENT TO DEVICE CLASS MEASUREMENT,Added for egt reset
+                    savedFakeMeasurement = currentFakeMeasurement;
                 }
                 else
                 {
