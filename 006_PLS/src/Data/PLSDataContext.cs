@@ -738,15 +738,14 @@ namespace PLS.Data
             {
                 database.PLSValues.Local.Add(x);
             }
-            // A failed save is swallowed, and the copy below still runs with whatever
-            // DummyExport.mdf holds.
+            // A failed save is passed on to the caller, and the copy below does not run.
             try
             {
                 database.SaveChanges();
             }
             catch (Exception e)
             {
-
+                throw;
             }
 
             if (!Directory.Exists(this.DBinitDailyPath))
