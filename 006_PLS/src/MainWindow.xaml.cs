@@ -255,6 +255,9 @@ public MainWindow()
         }
 
         bool ShutDownNoticeGiven = false;
+        Task closeWait = null;
+        bool rebuildLoading = false;
+        bool rebuildPending = false;
         void ShutDownInstance()
         {
             if (ShutDownNoticeGiven == false)
@@ -286,6 +289,11 @@ public MainWindow()
 
         async void RefreshUI()
         {
+            if (rebuildLoading)
+            {
+                rebuildPending = true;
+                return;
+            }
             MainViewModel mvm = (MainViewModel)DataContext;
             mvm.CurrentModel = null;
             mvm.CurrentLocation = null;
@@ -330,7 +338,7 @@ public MainWindow()
                     dynamicWindow.Close();
                 }
 
-                if (openWindow is DemoControls graphWindow && graphWindow.Title == "Control Panel")
+                if (openWindow is DemoControls graphWindow && graphWindow.Title == PLS.Properties.strings.ControlPanelText)
                 {
                     graphwindowopen = true;
                     graphwindowleft = graphWindow.Left;
@@ -418,7 +426,14 @@ public MainWindow()
                 // Runs on a pool thread. Every UI change inside goes through Dispatcher.Invoke.
                 // allTheErrors is filled there and read only after the await, back on the UI
                 // thread.
+                rebuildLoading = true;
                 await Task.Run(() => LoadVisualSettings(allTheErrors, graphWindowCommand));
+                rebuildLoading = false;
+                if (rebuildPending)
+                {
+                    rebuildPending = false;
+                    RefreshUI();
+                }
             }
 
             if (allTheErrors.Any())
@@ -1043,6 +1058,12 @@ public MainWindow()
         
         private async void Window_Closing(object sender, CancelEventArgs e)
         {
+            if (closeWait != null)
+            {
+                // Closes during the device wait are held off; the Close after the wait goes through.
+                e.Cancel = !closeWait.IsCompleted;
+                return;
+            }
             var vm = (MainViewModel)DataContext;
             if (vm.RensarenMode)
             {
@@ -1086,9 +1107,9 @@ public MainWindow()
                 waitForDeviceUninitialize = Task.Delay(5000);
             }
 
-            // Past this point the close goes ahead. Devices have already been told to shut down,
-            // and the 5 s timer is running.
-            e.Cancel = false;
+            // Past this point the close goes ahead, after the 5 s wait when devices were told to
+            // shut down.
+            e.Cancel = (closeWait = waitForDeviceUninitialize) != null;
 
             vm.Closing();
             // Shows the wait screen while closing continues.
@@ -1109,6 +1130,7 @@ public MainWindow()
                 {
                     await Task.Yield();
                 }
+                Close();
             }
         }
 
