@@ -100,10 +100,12 @@ namespace PLS.Utils
 
                 foreach (var scheduled in _scheduledTimes)
                 {
-                    var nextOccurrence = DateTime.Today.Add(scheduled);
+                    var nextOccurrence = now.Date.Add(scheduled);
+                    if (nextOccurrence > now)
+                        nextOccurrence = nextOccurrence.AddDays(-1);
 
-                    // A slot fires when it has passed today and no successful reboot happened
-                    // since it passed; one reboot covers all earlier slots.
+                    // A slot fires when its latest occurrence has passed and no successful reboot
+                    // happened since it passed; one reboot covers all earlier slots.
                     if (now >= nextOccurrence && _lastRebootTime < nextOccurrence)
                     {
                         Console.WriteLine($"[RebootSchedule] Scheduled reboot triggered " +
