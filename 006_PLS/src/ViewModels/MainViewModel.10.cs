@@ -55,9 +55,8 @@ namespace PLS.ViewModels
             foreach (var vinGroup in source.GroupBy(m => new { m.Vin, m.PLSMeasurementType }))
             {
                 var measurementType = ConvertToMeasurementType((PLSMeasurementType)vinGroup.Key.PLSMeasurementType);
-                // The indexer throws when a type has no unit mapping. The detailed layout instead
-                // falls back to the raw value.
-                var unit = unitMappings[measurementType];
+                // A type with no unit mapping falls back to the raw value, as in the detailed layout.
+                var hasUnit = unitMappings.TryGetValue(measurementType, out var unit);
 
                 // Keeps only the newest measurement per door, so repeated measurements of a door
                 // in one VIN and type collapse to one value.
@@ -77,7 +76,7 @@ namespace PLS.ViewModels
                 {
                     if (byDoor.TryGetValue(door, out var m))
                     {
-                        var converted = GetUnitStringAndConvertedValue(m.RawAverageValue, unit, measurementType, m.Radius).Item1;
+                        var converted = hasUnit ? GetUnitStringAndConvertedValue(m.RawAverageValue, unit, measurementType, m.Radius).Item1 : m.RawAverageValue;
                         converted = Math.Round(converted, 3, MidpointRounding.AwayFromZero);
                         sb.Append(';').Append(converted);
                         // The legacy layout writes the LED state in lower case. The detailed
@@ -353,12 +352,11 @@ namespace PLS.ViewModels
                                 ((PLSMeasurementType)data.PLSMeasurementType).ToString() + ";" + data.RawAverageValue.ToString() + ";" + UnitCorrectValue.ToString()
                                 + ";" + UnitCorrectString + ";" + ((LedState)data.LedState).ToString();
 
-                                // Only gap-check rows get a PointName cell here. In a mixed export
-                                // the Gap Tolerance value of other rows falls under the PointName
-                                // column.
-                                if (data.PLSMeasurementType == (int)PLSMeasurementType.GapCheck)
+                                // Once the header has the PointName column, every row carries a
+                                // cell, empty for rows that are not gap checks.
+                                if (header.Contains("PointName"))
                                 {
-                                    filestring += ";" + data.PointName;
+                                    filestring += ";" + (data.PLSMeasurementType == (int)PLSMeasurementType.GapCheck ? data.PointName : "");
                                 }
                                 // Once the header has the tolerance column, every row carries a
                                 // value, 0 included.
@@ -383,6 +381,12 @@ namespace PLS.ViewModels
                         }
                         catch (Exception exc)
                         {
+                            Application.Current.Dispatcher.Invoke((Action)(() =>
+                            {
+                                DXMessageBox.Show("Error exporting please try again", "Export Error",
+                                                  MessageBoxButton.OK, MessageBoxImage.Error);
+                                CurrentlyExporting = false;
+                            }));
                         }
                     }
                     else
