@@ -42,7 +42,7 @@ namespace PLS.ViewModels
         public LedState IdentifyLEDState(DoorLocation _door, double _averageValue)
         {
             int ageRow = 0;
-            if (CurrentModel != null) 
+            if (CurrentModel != null && CurrentLocation != null) 
             {
                 // Takes the largest age key not above the vehicle's age. With keys 0, 3 and 6 and
                 // a vehicle age of 4, the row is 3. At least one key must be at or below the age,
@@ -57,6 +57,10 @@ namespace PLS.ViewModels
             if (_averageValue <= 0)
             {
                 return LedState.Blank;
+            }
+            if (CurrentModel == null)
+            {
+                return LedState.Green_1;
             }
             // Row 0 only decides whether a limit is used at all: a value of 0 or less there
             // switches that check off. The actual comparison uses the age row.
@@ -115,6 +119,10 @@ namespace PLS.ViewModels
                 return LedState.Blank;
             }
             
+            if (model == null)
+            {
+                return LedState.Green_1;
+            }
             if (model.LowerTolerance(_door, 0) > 0 && _averageValue < model.LowerTolerance(_door, ageRow))
             {
                 return LedState.Red_1_1;
