@@ -123,6 +123,14 @@ namespace PLS.ViewModels
                         catch (Exception ex1)
                         {
                             Console.WriteLine(ex1.Message);
+                            try
+                            {
+                                AisSerialPort?.Close();
+                            }
+                            catch (Exception ex3)
+                            {
+                                Console.WriteLine(ex3.Message);
+                            }
                             Application.Current.Dispatcher.Invoke(() => ServerConnectionIcon = new BitmapImage(new Uri("pack://application:,,,/resources/serverdisconnected.png")));
                             Application.Current.Dispatcher.Invoke(() => ServerConnectionText = "");
                             Application.Current.Dispatcher.Invoke(() => _continueCheckingServer = false);
@@ -277,12 +285,14 @@ namespace PLS.ViewModels
                 lastVin = vin;
                 lastModel = null;
                 lastAge = 0;
-                SqlConnection inspectConVS = GetDatabaseCon();
+                using (SqlConnection inspectConVS = GetDatabaseCon())
+                {
                 Console.WriteLine("Getting Model");
                 if (inspectConVS.State == ConnectionState.Open)
                 {
                     Console.WriteLine("Open. Executing");
-                    SqlCommand sqlCmd = new SqlCommand();
+                    using (SqlCommand sqlCmd = new SqlCommand())
+                    {
                     sqlCmd.Parameters.Add(
                         new SqlParameter
                         {
@@ -357,6 +367,7 @@ namespace PLS.ViewModels
                         }
                         return model;
                     }
+                    }
                 }
                 else
                 {
@@ -374,6 +385,7 @@ namespace PLS.ViewModels
                     canExport = false;
                     AdditionalTopBarData = "Age: " + lastAge + " Hours";
                     return model;
+                }
                 }
             }
             else
