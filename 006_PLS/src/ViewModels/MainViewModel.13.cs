@@ -50,12 +50,10 @@ namespace PLS.ViewModels
                         latestGapMeasurement = nonClosedMeasurements.MaxBy(m => m.RawValue);
                     }
                 }
-                // Nothing to judge for the server, so the method returns here, and the QDA, FIS,
-                // TINA, PiWeb and per-day exports further down are also skipped for this call.
-                if (latestGapMeasurement == null)
+                // Nothing to judge for the server, so the server step is skipped here, while the
+                // QDA, FIS, TINA, PiWeb and per-day exports further down still run for this call.
+                if (latestGapMeasurement != null)
                 {
-                    return;
-                }
 
                 Console.WriteLine("Export Measurement Function");
 
@@ -80,7 +78,7 @@ namespace PLS.ViewModels
                             string queryString = ""; //check connection
                             // The connection is only used when already open; a closed connection
                             // skips the insert silently with no error raised.
-                            var speed_cn = GetDatabaseCon();
+                            using var speed_cn = GetDatabaseCon();
                             if (speed_cn.State == System.Data.ConnectionState.Open)
                             {
                                 // The procedure receives one string of the form
@@ -124,7 +122,7 @@ namespace PLS.ViewModels
                         string queryString = "";
                         // Unlike the gap branch, the connection state is not checked here; any
                         // failure to execute lands in the catch below.
-                        var speed_cn = GetDatabaseCon();
+                        using var speed_cn = GetDatabaseCon();
                         SqlCommand cmd = new SqlCommand();
                         /// Creating Input Data for SP
                         queryString += CurrentLocation.Vehicle.Vin + ",";
@@ -155,6 +153,7 @@ namespace PLS.ViewModels
                     // Any database error is raised to the view through OnError and does not stop
                     // the file exports that follow.
                     this.OnError(this, new CalvoMex.EZAnything.ErrorEventArgs("Unable to export Vehicle values to MFG server", "Database Error", "Export Vehicle", e));
+                }
                 }
 
 
