@@ -92,7 +92,7 @@ namespace PLS.ViewModels
                         // The "$" signs are stripped to get a property name, which is read by
                         // reflection. If the property lookup or read fails, the value becomes
                         // "N/A".
-                        value = GetPropValue(measToInspect, head.Replace("$", "")).ToString();
+                        value = GetPropValue(CurrentLocation.Vehicle, head.Replace("$", "")).ToString();
                     }
                     catch (Exception ex)
                     {
@@ -356,7 +356,8 @@ namespace PLS.ViewModels
                 });
                 command.CommandType = CommandType.StoredProcedure;
                 command.CommandText = "dbo.custom_EZ_Speed";
-                command.Connection = GetDatabaseCon();
+                using var connection = GetDatabaseCon();
+                command.Connection = connection;
                 // The command only runs on a connection GetDatabaseCon already returned open.
                 // Otherwise nothing is logged or sent.
                 if (command.Connection.State == ConnectionState.Open)
