@@ -85,7 +85,7 @@ namespace PLS.ViewModels
                 case "DeviceReady":
                     _permanentMessage = string.Empty;
                     ShowMessageTxt = false;
-                    foreach (var i in PLSConnect.DevicesConnected)
+                    foreach (var i in PLSConnect.DevicesConnected.ToList())
                     {
                         // The wait screen is shown and hidden once per device. With several
                         // devices it flickers between iterations instead of staying up for the
