@@ -271,6 +271,11 @@ namespace PLS.ViewModels
                             // the outer catch, which marks the server as disconnected.
                             x = await Task.Run(() => { return GetModel(Models.First().VinMask.Trim()); });
                         }
+                        else
+                        {
+                            throw;
+                        }
+                    }
 
                         if (_continueCheckingServer == false)
                         {
@@ -284,10 +289,9 @@ namespace PLS.ViewModels
                             {
                                 Application.Current.Dispatcher.Invoke(() => { return ServerConnectionIcon = new BitmapImage(new Uri("pack://application:,,,/resources/server.png")); });
                                 Application.Current.Dispatcher.Invoke(() => { return ServerConnectionText = "Server"; });
-                                // Thread.Sleep blocks the thread running this loop. After the
-                                // first await that thread is the UI thread, since this method
-                                // resumes on the captured context.
-                                System.Threading.Thread.Sleep(100);
+                                // The pause is awaited: after the first await this loop runs on
+                                // the UI thread, since this method resumes on the captured context.
+                                await Task.Delay(100);
                                 CanExport = true;
                             }
                             else
@@ -298,7 +302,6 @@ namespace PLS.ViewModels
                                 CanExport = false;
                             }
                         }
-                    }
                 }
                 catch (Exception)
                 {
