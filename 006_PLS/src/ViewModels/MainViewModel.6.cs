@@ -168,7 +168,8 @@ namespace PLS.ViewModels
                 // profiles for this device type.
                 var xyz = profiles.FirstOrDefault(x => x.Name == selectedProfile.Name);
 
-                PLSConnect.Select(device).ActivateProfile(xyz.Definition, null);
+                if (xyz != null)
+                    PLSConnect.Select(device).ActivateProfile(xyz.Definition, null);
 
                 // Both profile values are scaled by 0.001 before they reach the device. For
                 // example, a stored Radius of 2500 is sent as 2.5.
@@ -509,9 +510,14 @@ namespace PLS.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 models = models + " " + ModelName;
+                if (DXSplashScreen.IsActive)
+                {
+                    DXSplashScreen.Close();
+                }
+                DXMessageBox.Show("Error loading spec for model" + models + ": " + ex.Message, "Spec Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 Debugger.Break();
             }
         }
