@@ -224,12 +224,13 @@ namespace PLS.ViewModels
         {
             //find starting row
             int startingRow = 1;
-            // If no row has "UT" in column 2, startingRow ends one past the last used row and the
-            // table scan below starts from there.
+            // If no row has "UT" in column 2, startingRow ends at one more than the number of used
+            // rows and the table scan below starts from there.
             foreach (IXLRow row in ws1.Rows())
             {
                 if (row.Cell(2).RichText.ToString() == "UT")
                 {
+                    startingRow = row.RowNumber();
                     break;
                 }
                 startingRow++;
@@ -314,6 +315,7 @@ namespace PLS.ViewModels
             {
                 if (row.Cell(2).RichText.ToString() == "LT")
                 {
+                    startingRow = row.RowNumber();
                     break;
                 }
                 startingRow++;
@@ -389,6 +391,7 @@ namespace PLS.ViewModels
             {
                 if (row.Cell(2).RichText.ToString() == "UW")
                 {
+                    startingRow = row.RowNumber();
                     break;
                 }
                 startingRow++;
@@ -462,6 +465,7 @@ namespace PLS.ViewModels
             {
                 if (row.Cell(2).RichText.ToString() == "LW")
                 {
+                    startingRow = row.RowNumber();
                     break;
                 }
                 startingRow++;
@@ -533,9 +537,12 @@ namespace PLS.ViewModels
             provider = System.Globalization.CultureInfo.CurrentCulture;
             try
             {
-                // AllowDecimalPoint alone rejects signs, thousands separators and surrounding
-                // whitespace, so "-1.5" or " 2" throw FormatException here.
-                tempnum = Double.Parse(toconvert, System.Globalization.NumberStyles.AllowDecimalPoint, provider);
+                // Signs and surrounding whitespace are accepted; thousands separators are
+                // rejected and throw FormatException here.
+                tempnum = Double.Parse(toconvert, System.Globalization.NumberStyles.AllowDecimalPoint
+                    | System.Globalization.NumberStyles.AllowLeadingSign
+                    | System.Globalization.NumberStyles.AllowLeadingWhite
+                    | System.Globalization.NumberStyles.AllowTrailingWhite, provider);
             }
             catch (FormatException)
             {
