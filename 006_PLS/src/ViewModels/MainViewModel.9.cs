@@ -1138,7 +1138,7 @@ namespace PLS.ViewModels
             Dictionary<string, double[]>[] slots = { vinOne, vinTwo, vinThree, vinFour, vinFive, vinSix, vinSeven, vinEight, vinNine, vinTen,
                 vinEleven, vinTwelve, vinThirteen, vinFourteen, vinFifteen, vinSixteen, vinSeventeen, vinEighteen, vinNineteen, vinTwenty };
             setVin[slot](item.Vin);
-            slots[slot][item.Vin] = temp;
+            slots[slot][item.Vin] = (double[])temp.Clone();
         }
 
         /// <summary>
@@ -1458,16 +1458,17 @@ namespace PLS.ViewModels
             foreach (var measurement in measurements)
             {
                 var measurementType = ConvertToMeasurementType((PLSMeasurementType)measurement.PLSMeasurementType);
-                // unitMappings must contain every measurement type exported. A missing type throws
-                // and no file is written.
-                var (convertedValue, measurementUnitString) = GetUnitStringAndConvertedValue(measurement.RawAverageValue, unitMappings[measurementType], measurementType, measurement.Radius);
+                // A type with no unit mapping keeps the raw value with an empty unit string.
+                var (convertedValue, measurementUnitString) = unitMappings.TryGetValue(measurementType, out var unit)
+                    ? GetUnitStringAndConvertedValue(measurement.RawAverageValue, unit, measurementType, measurement.Radius)
+                    : (measurement.RawAverageValue, "");
 
                 // The value is rounded to three decimals before the ×1000 below, so 1.23456 mm
                 // becomes 1.235 and is written as 1235.
                 convertedValue = Math.Round(convertedValue, 3, MidpointRounding.AwayFromZero);
 
-                string minTolerance = measurement.UpperToleranceEnabled ? measurement.UpperTolerance.ToString() : string.Empty;
-                string maxTolerance = measurement.LowerToleranceEnabled ? measurement.LowerTolerance.ToString() : string.Empty;
+                string minTolerance = measurement.LowerToleranceEnabled ? measurement.LowerTolerance.ToString() : string.Empty;
+                string maxTolerance = measurement.UpperToleranceEnabled ? measurement.UpperTolerance.ToString() : string.Empty;
 
                 var verdict = ConvertVerdictToString((Verdict)measurement.Verdict, TINAPassString, TINAFailString, TINANoneString);
                 // Spaces are removed from the operation name, and a non-empty name is appended
@@ -1592,7 +1593,9 @@ namespace PLS.ViewModels
                     string point = GetPointCode(measurement.DoorLocation);
 
                     var measurementType = ConvertToMeasurementType((PLSMeasurementType)measurement.PLSMeasurementType);
-                    var (convertedValue, _) = GetUnitStringAndConvertedValue(measurement.RawAverageValue, unitMappings[measurementType], measurementType, measurement.Radius);
+                    var (convertedValue, _) = unitMappings.TryGetValue(measurementType, out var unit)
+                        ? GetUnitStringAndConvertedValue(measurement.RawAverageValue, unit, measurementType, measurement.Radius)
+                        : (measurement.RawAverageValue, "");
 
                     pointValues[point] = Math.Round(convertedValue, 2, MidpointRounding.AwayFromZero);
                 }
