@@ -229,7 +229,11 @@ namespace PLS.ViewModels
                             // Only a failure to schedule the task would reach the catch.
                             // Exceptions thrown inside StartZebraScanner surface on the task
                             // instead.
-                            Task.Run(new Action(StartZebraScanner));
+                            Task.Run(new Action(StartZebraScanner)).ContinueWith(t =>
+                            {
+                                Console.WriteLine($"Error Finding ZebraScanner :  Make sure it's plugged in and turned on ({t.Exception?.GetBaseException().Message})");
+                                owner.messagesToShowUser.Push("Error Finding ZebraScanner :  Make sure it's plugged in and turned on");
+                            }, TaskContinuationOptions.OnlyOnFaulted);
                         }
                         catch (Exception)
                         {
