@@ -196,6 +196,7 @@ namespace CalvoMex.UI.Controls
             partImage.Source = IdleImage;
             // Applies the enabled state that may have been set before the template existed;
             // ButtonEnabledPropertyChanged returns early while partButton is null.
+            partButton.IsEnabled = ButtonEnabled;
             SetDisabledBorder(ButtonEnabled);
         }
         

@@ -132,6 +132,7 @@ namespace CalvoMex.UI.Controls
             // Property values may have been set before the template existed, so bring the new
             // parts in line with them.
             UpdateToggleImage();
+            partButton.IsEnabled = ButtonEnabled;
             SetDisabledBorder(ButtonEnabled);
         }
 
