@@ -783,7 +783,7 @@ namespace PLS.Controls.Summary
                     // change can apply before the image is written.
                     await Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        chart.ExportToImage(memoryStream, new ImageExportOptions(ImageFormat.MemoryBmp));
+                        chart.ExportToImage(memoryStream, new ImageExportOptions(ImageFormat.Png));
                     }));
                     ThemeManager.SetThemeName(chart, "EZ3D");
                     if (chart.Diagram is XYDiagram2D)
