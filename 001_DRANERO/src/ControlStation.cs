@@ -163,9 +163,9 @@ namespace DRANERO
 			builder.Append("IW");
 			builder.AppendLeftJustify(buildNumber ?? "", 48);
 			builder.Append("DA");
-			builder.Append(dateTime.ToString("yyyy-MM-dd"));
+			builder.Append(dateTime.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
 			builder.Append("ZT");
-			builder.Append(dateTime.ToString("HH:mm:ss"));
+			builder.Append(dateTime.ToString("HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 
 			integra.Send('A', 'R', 'S', eftv, encoding.GetBytes(builder.ToString()));
 			OnLog($"Sent EFTV confirmation for vehicle {buildNumber}.");
