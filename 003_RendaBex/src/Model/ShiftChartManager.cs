@@ -19,7 +19,7 @@ namespace RendaBex.Model
 
         private List<ShiftTime> chartdata = new List<ShiftTime>();
         private DateTime startdate = DateTime.Today;
-        private DateTime enddate = DateTime.Today.AddDays(-7);
+        private DateTime enddate = DateTime.Today;
         private string numberofdays = "7";
         private bool daterangeoption;
         private string graphby = "Number";
@@ -82,7 +82,7 @@ namespace RendaBex.Model
                     NumberOfDays = sheet.Cell(row + 1, 2).GetString();
                     ShiftChartDateRangeOption = !int.TryParse(NumberOfDays, out int days) || days == 0;
                     StartDate = DateCell(sheet.Cell(row + 2, 2), DateTime.Today);
-                    EndDate = DateCell(sheet.Cell(row + 3, 2), DateTime.Today.AddDays(-7));
+                    EndDate = DateCell(sheet.Cell(row + 3, 2), DateTime.Today);
                     threshold = sheet.Cell(row + 4, 2).GetString();
                 }
                 return true;
@@ -144,7 +144,7 @@ namespace RendaBex.Model
             NumberOfDays = "7";
             ShiftChartDateRangeOption = false;
             StartDate = DateTime.Today;
-            EndDate = DateTime.Today.AddDays(-7);
+            EndDate = DateTime.Today;
         }
 
         /// <summary>
