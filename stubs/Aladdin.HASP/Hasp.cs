@@ -1,5 +1,5 @@
 // Stand-in for the Aladdin.HASP dongle API (Hasp, HaspFile, HaspFileId, HaspStatus), with only the
-// members that 005_CalvoMex/src/DRM calls. It stands for a machine with no dongle attached: every
+// members that CalvoMex/src/DRM calls. It stands for a machine with no dongle attached: every
 // login and every query answers HaspNotFound, the status the callers map to a missing key. It
 // never reports, makes or reads a key.
 namespace Aladdin.HASP

@@ -1,5 +1,5 @@
 // Stand-in for the Zebra CoreScanner COM interop (CCoreScanner, CCoreScannerClass), with only the
-// methods that 005_CalvoMex/src/BarcodeInput/Scanner calls. It stands for a machine with no scanner
+// methods that CalvoMex/src/BarcodeInput/Scanner calls. It stands for a machine with no scanner
 // attached: the driver opens and closes, lists no scanner, and a command sent to a scanner finds
 // none (status 108, the callers' ScannerStatus.InvalidScannerId).
 using System.Xml.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for the ExcelDataReader 2.x API in namespace Excel (ExcelReaderFactory.CreateOpenXmlReader,
-// IExcelDataReader.AsDataSet and Dispose), as 006_PLS/src/Controls/Summary/ShiftBarControl.xaml.cs calls it.
+// IExcelDataReader.AsDataSet and Dispose), as PLS/src/Controls/Summary/ShiftBarControl.xaml.cs calls it.
 // It hands on to the served ExcelDataReader 3.6.0: AsDataSet makes one DataTable a sheet from the
 // 3.6.0 reader's rows, the first row included, an empty cell as DBNull.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for Panasonic.Toughbook.BCR (the Toughbook built-in barcode reader API), with only the
-// members that 005_CalvoMex/src/BarcodeInput/Scanner calls. It stands for a machine with no reader
+// members that CalvoMex/src/BarcodeInput/Scanner calls. It stands for a machine with no reader
 // attached: GetBarcodeDevices finds none, so no scan is ever raised.
 using System;
 

@@ -1,4 +1,4 @@
-// Stand-in for QuickConverter.EquationTokenizer: AddNamespace (called by 006_PLS/src/App.xaml.cs)
+// Stand-in for QuickConverter.EquationTokenizer: AddNamespace (called by PLS/src/App.xaml.cs)
 // keeps the namespace and assembly of each type it is given, the names that binding equations may
 // use. No XAML of the project writes a QuickConverter equation, so nothing parses them here.
 using System;
