@@ -1,805 +1,622 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
+using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Threading.Tasks;
 using DevExpress.Xpf.Core;
-using DevExpress.Xpf.Grid;
-using CalvoMex;
+using CalvoMex.Data;
 using CalvoMex.UI.Windows;
 using Microsoft.Win32;
-using RendaBex.ViewModel;
-using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Forms;
 using System.Windows.Input;
-using System.Windows.Markup;
-using System.Windows.Media;
-using System.Windows.Threading;
-using RendaBex.Core.Tolerance;
-using System.Collections.ObjectModel;
-using RendaBex.Model;
-using System.Security.Cryptography;
-using UserControl = System.Windows.Controls.UserControl;
-using ContextMenu = System.Windows.Controls.ContextMenu;
-using Label = System.Windows.Controls.Label;
-using TextBox = System.Windows.Controls.TextBox;
-using MessageBox = System.Windows.MessageBox;
-using Button = System.Windows.Controls.Button;
-using Application = System.Windows.Application;
-using HorizontalAlignment = System.Windows.HorizontalAlignment;
-using KeyEventArgs = System.Windows.Input.KeyEventArgs;
-using KeyEventHandler = System.Windows.Input.KeyEventHandler;
-using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
-using RendaBex.Core.Profile;
-using System.Windows.Automation.Peers;
-using System.Security.AccessControl;
-using System.Windows.Documents;
-using ClosedXML.Excel;
-using System.Security.Policy;
-using System.Runtime.Remoting.Messaging;
-using RendaBex.Views;
-using RendaBex.Core;
-using Image = System.Windows.Controls.Image;
-using DevExpress.Xpf.Bars;
-using System.Text.RegularExpressions;
-using System.Xml.XPath;
+using System.Management;
+using System.Threading;
+
 
 namespace RendaBex
-{   
-    public partial class MainWizardWindow : DXWindow
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : DXWindow
     {
-        #region Global Vars
-        #region Private Vars
-
-        private ViewModel.ViewModel TheViewModel;
-
+        /// <summary>
+        /// These flags choose whether a page shows its prompt text or its "has been imported" text
+        /// when the operator returns to it.
+        /// </summary>
+        private bool _importedConfig = false, _importedVisual = false, _importedData = false;
+        /// <summary>
+        /// Page numbers are 0 Welcome, 1 Settings, 2 Visual, 3 Data and 4 Serial Port. Each page
+        /// method sets this, so the side buttons and Next/Previous stay in step.
+        /// </summary>
+        private int _stateIndicator = 0;
         public string[] Filepaths = new string[3];
 
-
-        public int UTNum = 0;
-
-        public int LTNum = 0;
-
-        public int UWNum = 0;
-
-        public int LWNum = 0;
-
-        public int exportNum = 0;
-
-        public int DynamicRowCount = 1;
-
-        public int DynamicColCount = 1;
-
-        public System.Windows.Media.SolidColorBrush PositiveColor = (System.Windows.Media.SolidColorBrush)new BrushConverter().ConvertFrom("#92f700");
-
-        public System.Windows.Media.SolidColorBrush WarningColor = System.Windows.Media.Brushes.Yellow;
-
-        public System.Windows.Media.SolidColorBrush ErrorColor = System.Windows.Media.Brushes.Red;
-
-        private bool GoBack = false;
-        public bool LowLevelAdmin = false;
-        private bool isinadminmode = false;
-        private bool IsOnSpinEdit = false;
-
-        #endregion
-
-        private bool newTolerance = true;
-
-        #region Misc vars
-
-
-
-        private List<Grid> GridList = new List<Grid>();
-        #endregion
-
-        #endregion
-
-        private bool initialtabtol = false;
-
-        private string whatsupnowsweeds = "";
-
-        #region Main Window UI Methods
-        public MainWizardWindow()
+        public MainWindow()
         {
-            InitializeComponent();
-            TheViewModel = DataContext as ViewModel.ViewModel;
-            TheViewModel.lstProfile = profilesTab.lstProfiles;
-            UpdateWindowTitle();
-            TheViewModel.GridShiftData = this.ShiftDataGrid;
-            TheViewModel.SettingManager.ReReadSettingsFile();
-            PopulateExistingTolerances();
-            PopulateExistingShift();
-
-            // On first start-up the energy radio button follows the device type from the settings
-            // file.
-            if (TheViewModel.FirstTimeStartUp)
-            {
-                if (TheViewModel.SettingManager.DeviceIsEZEnergy)
-                {
-                    settingsTab.rbenergy.IsChecked = true;
-                }
-
-            }
-
-            // Speed mode marks every car model in the selected workbook and locks the energy and
-            // force selectors.
-            if (settingsTab.rbspeed.IsChecked == true)
-            {
-                foreach(CarModelSheet cars in TheViewModel.TolManager.SelectedWorkbook.CarModelList)
-                {
-                    cars.IsSpeedMode = true;
-                }
-
-                settingsTab.cmbEnergy.IsEnabled = false;
-                settingsTab.cmbForce.IsEnabled = false;
-            }
-
-            // SpeedPod also sets IsSpeedMode on every model, but it locks energy and speed
-            // instead.
-            if (settingsTab.rbSpeedPod.IsChecked == true)
-            {
-                foreach (CarModelSheet gap in TheViewModel.TolManager.SelectedWorkbook.CarModelList)
-                {
-                    gap.IsSpeedMode = true;
-                }
-
-                settingsTab.cmbEnergy.IsEnabled = false;
-                settingsTab.cmbSpeed.IsEnabled = false;
-            }
-
-            SelectFirstUsedIndexOfLists();
+            this.InitializeComponent();
+            // This blocks the UI thread for 3 s before the window is set up and shown.
+            Thread.Sleep(3000); //3000 milliseconds
+            MainWindowOpen();
+            ToMain.IsEnabled = false;
+            PrepareDropDownList();
+            // A second wizard window opens alongside this one.
+            MainWizardWindow wizpg = new MainWizardWindow(); 
+            wizpg.Show();
         }
-        public void UpdateWindowTitle()
+
+        #region Main Window
+        private void MainWindowOpen()
         {
-            this.Title = "PLS Wizard";
-            // A trailing "*" marks a profile with unsaved changes.
-            if (TheViewModel.ProfileIsModified)
+            ToMain.IsEnabled = false;
+            ToConfigButton.IsEnabled = true;
+            ToVisualWindow.IsEnabled = true;
+            ToData.IsEnabled = true;
+            ToSerialPortButton.IsEnabled = true;
+            Previous.IsEnabled = false;
+
+
+            MainBlock.Visibility = Visibility.Visible;
+            SoftwareAdminButton.Visibility = Visibility.Visible;
+            ConfigBlock.Visibility = Visibility.Hidden;
+            ImportConfig.Visibility = Visibility.Hidden;
+            ConfigImportedBlock.Visibility = Visibility.Hidden;
+            ConfigImportedBox.Visibility = Visibility.Hidden;
+            VisualSettingBlock.Visibility = Visibility.Hidden;
+            ImportVisual.Visibility = Visibility.Hidden;
+            VisualImportedBlock.Visibility = Visibility.Hidden;
+            VisualImportedBox.Visibility = Visibility.Hidden;
+            DataBlock.Visibility = Visibility.Hidden;
+            ImportData.Visibility = Visibility.Hidden;
+            DataImportedBlock.Visibility = Visibility.Hidden;
+            DataImportedBox.Visibility = Visibility.Hidden;
+            SerialPortBlock.Visibility = Visibility.Hidden;
+            SerialPortComboBox.Visibility = Visibility.Hidden;
+            CloseBlock.Visibility = Visibility.Hidden;
+
+            _stateIndicator = 0;
+            Next.Content = "Next";
+        }
+        #endregion
+
+        #region Main Window > Config Window
+        private void BackToMainWindow(Object sender, RoutedEventArgs e)
+        {
+            MainWindowOpen();
+        }
+        private void ToConfigWindow(Object sender, RoutedEventArgs e)
+        {
+            ToMain.IsEnabled = true;
+            ToConfigButton.IsEnabled = false;
+            ToVisualWindow.IsEnabled = true;
+            ToData.IsEnabled = true;
+            ToSerialPortButton.IsEnabled = true;
+            Previous.IsEnabled = true;
+            MainBlock.Visibility = Visibility.Hidden;
+            SoftwareAdminButton.Visibility = Visibility.Hidden;
+            ConfigBlock.Visibility = Visibility.Visible;
+            ImportConfig.Visibility = Visibility.Visible;
+            ConfigImportedBlock.Visibility = Visibility.Visible;
+            ConfigImportedBox.Visibility = Visibility.Visible;
+            // The imported text appears only after a successful import in this session.
+            if (!_importedConfig)
             {
-                this.Title = this.Title + " - " + TheViewModel.ProfMan.CurrentLoadedProfile + "*";
+                ConfigImportedBlock.Visibility = Visibility.Hidden;
             }
             else
             {
-                this.Title = this.Title + " - " + TheViewModel.ProfMan.CurrentLoadedProfile;
+                ConfigImportedBlock.Visibility = Visibility.Visible;
             }
+            VisualSettingBlock.Visibility = Visibility.Hidden;
+            ImportVisual.Visibility = Visibility.Hidden;
+            VisualImportedBlock.Visibility = Visibility.Hidden;
+            VisualImportedBox.Visibility = Visibility.Hidden;
+            DataBlock.Visibility = Visibility.Hidden;
+            ImportData.Visibility = Visibility.Hidden;
+            DataImportedBlock.Visibility = Visibility.Hidden;
+            DataImportedBox.Visibility = Visibility.Hidden;
+            SerialPortBlock.Visibility = Visibility.Hidden;
+            SerialPortComboBox.Visibility = Visibility.Hidden;
+            CloseBlock.Visibility = Visibility.Hidden;
+            _stateIndicator = 1;
+            Next.Content = "Next";
         }
-        public void Window_Closing(object sender, CancelEventArgs e)
+        #endregion
+
+        #region Main Window > Visual Window
+        private void ToVisual(Object sender, RoutedEventArgs e)
         {
-            // This ends the whole process on close, so no other windows or background tasks keep
-            // it alive and nothing after Closing runs.
-            System.Environment.Exit(0);
-        }
-        public void ShowModelsSplash(bool Show = true)
-        {
-            if (Show)
+            ToMain.IsEnabled = true;
+            ToConfigButton.IsEnabled = true;
+            ToVisualWindow.IsEnabled = false;
+            ToData.IsEnabled = true;
+            ToSerialPortButton.IsEnabled = true;
+            Previous.IsEnabled = true;
+            MainBlock.Visibility = Visibility.Hidden;
+            SoftwareAdminButton.Visibility = Visibility.Hidden;
+            ConfigBlock.Visibility = Visibility.Hidden;
+            ImportConfig.Visibility = Visibility.Hidden;
+            ConfigImportedBlock.Visibility = Visibility.Hidden;
+            ConfigImportedBox.Visibility = Visibility.Hidden;
+            VisualSettingBlock.Visibility = Visibility.Visible;
+            ImportVisual.Visibility = Visibility.Visible;
+            VisualImportedBlock.Visibility = Visibility.Visible;
+            VisualImportedBox.Visibility = Visibility.Visible;
+            if (!_importedVisual)
             {
-                // Dispatcher.Invoke is required because DXWindow_Rendered calls this from a pool
-                // thread, and WPF elements may only be touched on the UI thread.
-                Application.Current.Dispatcher.Invoke(new Action(() =>
-                {
-                    GridSplash.Visibility = Visibility.Visible;
-                    gridModels.Opacity = 0.1f;
-                }));
+                VisualSettingBlock.Visibility = Visibility.Visible;
+                VisualImportedBlock.Visibility = Visibility.Hidden;
             }
             else
             {
-                Application.Current.Dispatcher.Invoke(new Action(() =>
-                {
-                    gridModels.Opacity = 1.0f;
-                    GridSplash.Visibility = Visibility.Collapsed;
-                }));
+                VisualSettingBlock.Visibility = Visibility.Hidden;
+                VisualImportedBlock.Visibility = Visibility.Visible;
             }
+            DataBlock.Visibility = Visibility.Hidden;
+            ImportData.Visibility = Visibility.Hidden;
+            DataImportedBlock.Visibility = Visibility.Hidden;
+            DataImportedBox.Visibility = Visibility.Hidden;
+            SerialPortBlock.Visibility = Visibility.Hidden;
+            SerialPortComboBox.Visibility = Visibility.Hidden;
+            CloseBlock.Visibility = Visibility.Hidden;
+            _stateIndicator = 2;
+            Next.Content = "Next";
         }
+
         #endregion
 
-        #region Settings Page
-        private void SettingsLoaded(object sender, RoutedEventArgs e)
+        #region Main Window > Data Window
+        private void ToDataWindow(Object sender, RoutedEventArgs e)
         {
-            settingsTab.UserInControl = true;
+            ToMain.IsEnabled = true;
+            ToConfigButton.IsEnabled = true;
+            ToVisualWindow.IsEnabled = true;
+            ToData.IsEnabled = false;
+            ToSerialPortButton.IsEnabled = true;
+            Previous.IsEnabled = true;
+            MainBlock.Visibility = Visibility.Hidden;
+            SoftwareAdminButton.Visibility = Visibility.Hidden;
+            ConfigBlock.Visibility = Visibility.Hidden;
+            ImportConfig.Visibility = Visibility.Hidden;
+            ConfigImportedBlock.Visibility = Visibility.Hidden;
+            ConfigImportedBox.Visibility = Visibility.Hidden;
+            VisualSettingBlock.Visibility = Visibility.Hidden;
+            ImportVisual.Visibility = Visibility.Hidden;
+            VisualImportedBlock.Visibility = Visibility.Hidden;
+            VisualImportedBox.Visibility = Visibility.Hidden;
+            DataBlock.Visibility = Visibility.Visible;
+            ImportData.Visibility = Visibility.Visible;
+            DataImportedBlock.Visibility = Visibility.Visible;
+            DataImportedBox.Visibility = Visibility.Visible;
+            if (!_importedData)
+            {
+                DataBlock.Visibility = Visibility.Visible;
+                DataImportedBlock.Visibility = Visibility.Hidden;
+            }
+            else
+            {
+                DataBlock.Visibility = Visibility.Hidden;
+                DataImportedBlock.Visibility = Visibility.Visible;
+            }
+            SerialPortBlock.Visibility = Visibility.Hidden;
+            SerialPortComboBox.Visibility = Visibility.Hidden;
+            CloseBlock.Visibility = Visibility.Hidden;
+            _stateIndicator = 3;
+            Next.Content = "Next";
         }
         #endregion
 
+        #region Main Window > Serial Port Window
+        private void ToSerialPortWindow(Object sender, RoutedEventArgs e)
+        {
+            ToMain.IsEnabled = true;
+            ToConfigButton.IsEnabled = true;
+            ToVisualWindow.IsEnabled = true;
+            ToData.IsEnabled = true;
+            ToSerialPortButton.IsEnabled = false;
+            Previous.IsEnabled = true;
+            MainBlock.Visibility = Visibility.Hidden;
+            SoftwareAdminButton.Visibility = Visibility.Hidden;
+            ConfigBlock.Visibility = Visibility.Hidden;
+            ImportConfig.Visibility = Visibility.Hidden;
+            ConfigImportedBlock.Visibility = Visibility.Hidden;
+            ConfigImportedBox.Visibility = Visibility.Hidden;
+            VisualSettingBlock.Visibility = Visibility.Hidden;
+            ImportVisual.Visibility = Visibility.Hidden;
+            VisualImportedBlock.Visibility = Visibility.Hidden;
+            VisualImportedBox.Visibility = Visibility.Hidden;
+            DataBlock.Visibility = Visibility.Hidden;
+            ImportData.Visibility = Visibility.Hidden;
+            DataImportedBlock.Visibility = Visibility.Hidden;
+            DataImportedBox.Visibility = Visibility.Hidden;
+            SerialPortBlock.Visibility = Visibility.Visible;
+            SerialPortComboBox.Visibility = Visibility.Visible;
+            CloseBlock.Visibility = Visibility.Hidden;
+            _stateIndicator = 4;
+            // This is the last page, so the next Next press closes the wizard.
+            Next.Content = "Finish";
+        }
+        #endregion
 
-        public void btnLicenseCheck_Click(object sender, RoutedEventArgs e)
+        #region Close Button
+        private void Close(Object sender, RoutedEventArgs e)
+        {
+            string path = @"C:\Users\Public\Documents\CalvoMex\DRANERO\filepaths.csv";
+            // File.Delete does not throw when the file is missing. Create is closed at once so
+            // that AppendAllText can open the same file.
+            File.Delete(path);
+            File.Create(path).Close();
+            for (int i = 0; i < Filepaths.Length; i++)
+            {
+                try
+                {
+                    // A slot that was never imported is null, and concatenating null writes an
+                    // empty line. So the file always has exactly three lines, in slot order.
+                    File.AppendAllText(path, Filepaths[i] + Environment.NewLine);
+                }
+                catch 
+                {
+                    continue;
+                }
+            }
+
+            // This calls Window.Close(), the parameterless overload, not this click handler, so
+            // there is no recursion.
+            this.Close();
+        }
+        #endregion
+
+        #region Software admin button
+        private void SoftwareAdminWindow(Object sender, RoutedEventArgs e)
         {
             try
             {
-                var window = new SoftwareAdminWindow(CheckForUpdates, App.MyProductChecker);
-                window.ShowDialog();
+                // Any exception from the admin window is only written to the console, and the
+                // wizard carries on.
+                new SoftwareAdminWindow(CheckForUpdates, App.MyProductChecker, null).ShowDialog();
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex);
+                Console.WriteLine(ex.ToString());
             }
         }
 
         private static void CheckForUpdates()
-        {
+        { 
             try
             {
+                //Not able to check for updates
             }
-            catch { }
-        }
-
-
-        private async void DXWindow_Loaded(object sender, RoutedEventArgs e)
-        {
-            
-        string Vin;
-            // Without a settings file, "12" is used as the VIN value.
-            if (TheViewModel.SettingManager.ExistingSettingsFile != null)
-                Vin = TheViewModel.SettingManager.GetVin();
-            else Vin = "12";
-
-            int num;
-            // If parsing fails, TryParse leaves num at 0.
-            int.TryParse(Vin, out num);
-            initialtabtol = true;
-            // The async lambda makes StartNew return a nested task, so T1 finishes at the first
-            // await, not after the tab switch. SelectIndex runs on a pool thread and marshals back
-            // to the UI, and FireTabTolGotFocus then runs after the tab index is set.
-            Task T1 = Task.Factory.StartNew(async () => {GoBack = true; bool n = await Task.Run(() => SelectIndex()); FireTabTolGotFocus(); });
-
-
-            SetToolTips();
-            SetTestGrid();
-        }
-        public void DXWindow_Rendered(object sender, EventArgs e)
-        {
-            // The splash is started on a pool thread so the modal password prompt below can open
-            // without waiting for it.
-            Task.Factory.StartNew(() =>
+            catch
             {
-                ShowModelsSplash(true);
-            });
-            // The password prompt is skipped when a debugger is attached, so debug sessions always
-            // get full access.
-            if (!Debugger.IsAttached)
-            {
-
-
-                var dialog = new PasswordPrompt();
-                dialog.Height = 450;
-                dialog.Width = 450;
-                dialog.WindowStyle = WindowStyle.None;
-                dialog.ShowDialog();
-                // Restricted users keep only the tolerance tab enabled, and it is selected so they
-                // do not land on a disabled tab.
-                if (dialog.LowLevelAdmin)
-                {
-                    LowLevelAdmin = true;
-                    ProfTab.IsEnabled = false;
-                    SettingTab.IsEnabled = false;
-                    IntegrationTab.IsEnabled = false;
-                    WinSettingsTab.IsEnabled = false;
-                    MainWinTab.IsEnabled = false;
-                    GraphWinTab.IsEnabled = false;
-                    GraphSettingsTab.IsEnabled = false;
-                    DatabaseTab.IsEnabled = false;
-                    AdminTab.IsEnabled = false;
-                    MainTabControl.SelectedItem = TabTol;
-                }
             }
-
-
         }
-
-        /// <summary>
-        /// WPF lets an element have only one parent, so the window's content is detached before it
-        /// is placed in testgrid. The window itself is never shown.
-        /// </summary>
-        public void SetTestGrid()
+        #endregion
+        #region Import files
+        private void ImportConfig_Click(object sender, RoutedEventArgs e)
         {
-            var window = new SoftwareAdminWindow(CheckForUpdates, App.MyProductChecker);
-            var content = window.Content;
-            window.Content = null;
-            var newcontent = new ContentControl
+            var dlg = new OpenFileDialog
             {
-                Content = content
+                FileName = "settings.data",
+                DefaultExt = ".data",
+                Filter = "(*.data)|*.data",
             };
-
-            testgrid.Content = newcontent;
-        }
-
-        private bool SelectIndex()
-        {
-            Application.Current.Dispatcher.Invoke(() => {
-
-                // Index 3 is fixed here; reordering the tabs in XAML changes which tab opens
-                // first.
-                MainTabControl.SelectedIndex = 3;
-            });
-
-            return true;
-        }
-
-        public void CheckForAdmin_KeyDown(object sender, KeyEventArgs e)
-        {
-        }
-
-        public void ClearAndUpdateSettings()
-        {
-
-        }
-
-        public void btnCarImageBrowse_Click(object sender, RoutedEventArgs e)
-        {
-            OpenFileDialog dialog = new OpenFileDialog
+            bool? result = dlg.ShowDialog();
+            if (result == true) //if operation complete and window closed
             {
-                Title = "Select Image To Set For Car",
-                Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png"
-            };
-
-            var updateProfileWithImage = dialog.ShowDialog();
-
-            if (updateProfileWithImage == System.Windows.Forms.DialogResult.OK)
-            {
-                string filename = dialog.FileName;
-                TheViewModel.SetCarImage(filename);
-            }
-        }
-
-        public void btnDefaultImage_Click(object sender, RoutedEventArgs e)
-        {
-            TheViewModel.SetDefaultCarImage();
-        }
-
-        #region Vin Stuff
-
-        void AddDefaultVinPattern()
-        {
-            ClearGridVinPattern();
-            txtNumberVinChars.Text = "17";
-            CreateVinPattern(17);
-        }
-
-        public void RecallVinChars()
-        {
-            // Convert.ToInt32 throws if the text is empty or not a whole number.
-            var currentNum = Convert.ToInt32(txtNumberVinChars.Text);
-            ClearGridVinPattern();
-            // The stored mask is rebuilt with the current character count, so the mask must hold
-            // at least that many parts.
-            CreateExistingVinPattern(currentNum, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.VinMask);
-        }
-
-        public void btnSetVinChars(object sender, RoutedEventArgs e)
-        {
-            // Only values from 0 to 3999 build a pattern, and each character adds one grid column.
-            if (CheckIfunitAgeIsNum(txtNumberVinChars.Text) == true)
-            {
-                if (Convert.ToInt32(txtNumberVinChars.Text) >= 4000)
+                string filepath = dlg.FileName;
+                var savedFilename = @"C:\Users\Public\Documents\CalvoMex\DRANERO\Settings\Settings.data"; //where we want to paste our file
+                // Each import deletes the target and then copies the source. If the source were
+                // the target, the delete would destroy it before the copy. Both paths are
+                // lowercased so the match ignores case, as Windows paths do.
+                if (System.String.Equals(savedFilename.ToLower(), filepath.ToLower(), System.StringComparison.Ordinal))
                 {
-                    DXMessageBox.Show("You cannot enter a number equal to or higher then 4000");
-                    txtNumberVinChars.Text = "";
-                    txtNumberVinChars.Focus();
-                }
-                else if (Convert.ToInt32(txtNumberVinChars.Text) < 0)
-                {
-                    DXMessageBox.Show("You cannot enter a number less then 0");
-                    txtNumberVinChars.Text = "";
-                    txtNumberVinChars.Focus();
+                    string message = "Please choose a different file.";
+                    string title = "Attention";
+                    MessageBoxButton buttons = MessageBoxButton.OK;
+                    MessageBoxImage image = MessageBoxImage.Exclamation;
+                    DXMessageBox.Show(message, title, buttons, image);
                 }
                 else
                 {
-
-                    Int32.TryParse(txtNumberVinChars.Text, out int Answer);
-                    ClearGridVinPattern();
-                    CreateVinPattern(Answer);
-
-                }
-            }
-        }
-
-        public void btnClearVinChars(object sender, RoutedEventArgs e)
-        {
-            // Clearing always resets the pattern to 17 characters.
-            txtNumberVinChars.Text = "17";
-            btnSetVinChars(sender, e);
-        }
-
-        public void ClearGridVinPattern()
-        {
-            // This guard lets the method be called before the view model exists, for example from
-            // early UI events.
-            if (TheViewModel != null)
-            {
-
-
-                if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
-                {
-                    GridVinPattern.Children.Clear();
-                    GridVinPattern.ColumnDefinitions.Clear();
-                }
-            }
-        }
-
-        public void CreateVinPattern(int num)
-        {
-            if (TheViewModel != null)
-            {
-                if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
-                {
-                    int num1 = 1;
-                    string vin = "";
-                    for (int i = 0; i < num; i++)
+                    // File.Copy without the overwrite flag throws if the target exists, so the old
+                    // copy is removed first.
+                    if (File.Exists(savedFilename))
                     {
+                        File.Delete(savedFilename);
+                    }
+                    File.Copy(filepath, savedFilename);
+                    // Slot 0 always holds the settings file, slot 1 the visual settings and slot 2
+                    // the spreadsheet. Each entry is "<name>,<source path>".
+                    Filepaths[0] = "settings.data," + filepath;
+                    ConfigBlock.Visibility = Visibility.Hidden;
+                    ConfigImportedBlock.Visibility = Visibility.Visible;
+                    _importedConfig = true;
+                }
+            }
+        }
 
-                        // The mask is one "?" per character, each followed by "-". For example, 3
-                        // characters give "?-?-?-".
-                        vin += "?-";
-                        ColumnDefinition gridC = new ColumnDefinition();
-                        gridC.Width = new GridLength(1, GridUnitType.Auto);
-                        GridVinPattern.ColumnDefinitions.Add(gridC);
-                        StackPanel sp = AddNewVinStack(num1);
-                        GridVinPattern.Children.Add(sp);
-                        // Each stack gets a 1-based label that matches its 0-based column plus
-                        // one.
-                        GridVinPattern.HorizontalAlignment = HorizontalAlignment.Center;
-                        Grid.SetColumn(sp, i);
-                        num1++;
+        //Gets the serial port value from Settings.data file. Returns empty value if the file is missing
+        private string GetSavedAisBoxSerialPort()
+        {
+            var savedSettings = new List<Setting>();
+            var settingsPath = @"C:\Users\Public\Documents\CalvoMex\DRANERO\Settings\Settings.data";
+            if (File.Exists(settingsPath))
+            {
+                var settingLines = File.ReadAllLines(settingsPath).ToList();
+                settingLines.ForEach(line =>
+                {
+                    try
+                    {
+                        // The line is split at the first '=' only, so a value may itself contain
+                        // '='. A line with no '=' gets -1 from IndexOf, Substring throws, and the
+                        // catch skips that line.
+                        var key = line.Substring(0, line.IndexOf("=", StringComparison.Ordinal));
+                        var value = line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1);
+                        savedSettings.Add(new Setting(key, value));
+                    }
+                    catch
+                    {
+                        Console.WriteLine("Line '" + line + "' is not valid");
+                    }
+                });
+                // First throws InvalidOperationException when no AisBoxSerialPort line exists.
+                // This method does not catch it, so only a missing file gives "".
+                return savedSettings.First(s => s.Name=="AisBoxSerialPort").Value;
+            }
+            else
+                return "";
+        }
+
+        private void SetAisBoxSerialPort() //this saves the selected serial port to Settings.data
+        {
+            var savedSettings = new List<Setting>();
+
+            var settingsPath = @"C:\Users\Public\Documents\CalvoMex\DRANERO\Settings\Settings.data";
+            // The item comes from the list built by GetSerialPorts, so the cast holds for every
+            // entry, including the placeholder.
+            var newReaderKey = (ComboBoxPairs)SerialPortComboBox.SelectedItem; 
+
+            if (File.Exists(settingsPath))
+            {
+                var settingLines = File.ReadAllLines(settingsPath).ToList();
+                settingLines.ForEach(line =>
+                {
+                    try
+                    {
+                        var key = line.Substring(0, line.IndexOf("=", StringComparison.Ordinal));
+                        var value = line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1);
+                        savedSettings.Add(new Setting(key, value));
+                    }
+                    catch
+                    {
+                        Console.WriteLine("Line '" + line + "' is not valid");
+                    }
+                });
+
+                // First throws InvalidOperationException when the key is absent. The catch below
+                // relies on that to append a new line instead of rewriting the file.
+                try
+                {
+                    //We found the saved port name
+                    var settingToEdit = savedSettings.First(s => s.Name == "AisBoxSerialPort");
+                    settingToEdit.Value = newReaderKey.Key;
+
+                    //Delete setting if "Select a serial port" is chosen
+                    if (newReaderKey.Key == "")
+                    {
+                        // An empty key comes from the "Select a serial port" entry. Removing the
+                        // setting here means the rewritten file has no AisBoxSerialPort line at
+                        // all.
+                        savedSettings.Remove(settingToEdit);
                     }
 
-                    TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.VinMask = vin;
+                    //Now write the file with serial port name
+                    File.Delete(settingsPath);
+                    File.AppendAllLines(settingsPath, savedSettings.Select(s => s.Name + "=" + s.Value));
                 }
-            }
-        }
-
-        public StackPanel AddNewVinStack(int num)
-        {
-            StackPanel sp = new StackPanel();
-            sp.Height = 100;
-            sp.MinWidth = 40;
-            sp.Margin = new Thickness(5);
-            //set the label
-            Label label = new Label();
-            label.Content = num.ToString();
-            label.HorizontalAlignment = HorizontalAlignment.Center;
-            label.FontSize = 10;
-            label.Height = 35;
-            //set the textbox
-            TextBox textbox = new TextBox();
-            textbox.Text = "?";
-            textbox.Height = 65;
-            textbox.MinWidth = 40;
-            textbox.HorizontalAlignment = HorizontalAlignment.Center;
-            textbox.HorizontalContentAlignment = HorizontalAlignment.Center;
-            textbox.VerticalContentAlignment = VerticalAlignment.Center;
-            textbox.FontSize = 12;
-            textbox.KeyDown += new KeyEventHandler(vinkeydown);
-            textbox.LostFocus += new RoutedEventHandler(vintxtleave);
-            textbox.GotFocus += new RoutedEventHandler(vintxtentered);
-            //add to the stack panel
-            sp.Children.Add(label);
-            sp.Children.Add(textbox);
-
-            return sp;
-        }
-
-        public void CreateExistingVinPattern(int num, string vin)
-        {
-            if (TheViewModel != null)
-            {
-                if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
+                catch (InvalidOperationException ex)
                 {
-                    int num1 = 1;
-                    for (int i = 0; i < num; i++)
+                    //No AIS was set in settings
+                    Console.WriteLine(ex.ToString());
+                    // With no existing entry and the placeholder chosen, the file is left
+                    // untouched.
+                    if (newReaderKey.Key != "")
                     {
-                        ColumnDefinition gridC = new ColumnDefinition();
-                        gridC.Width = new GridLength(1, GridUnitType.Auto);
-                        GridVinPattern.ColumnDefinitions.Add(gridC);
-                        StackPanel sp = AddExistingVinStack(num1, vin);
-                        GridVinPattern.Children.Add(sp);
-                        GridVinPattern.HorizontalAlignment = HorizontalAlignment.Center;
-                        Grid.SetColumn(sp, i);
-                        num1++;
+                        File.AppendAllText(settingsPath,
+                        "AisBoxSerialPort=" + newReaderKey.Key + Environment.NewLine);
                     }
                 }
             }
         }
 
-        public StackPanel AddExistingVinStack(int num, string vin)
+        private void ImportVisual_Click(object sender, RoutedEventArgs e)
         {
-            StackPanel sp = new StackPanel();
-            sp.Height = 100;
-            sp.MinWidth = 40;
-            sp.Margin = new Thickness(5);
-            //set the label
-            Label label = new Label();
-            label.Content = num.ToString();
-            label.HorizontalAlignment = HorizontalAlignment.Center;
-            label.FontSize = 10;
-            label.Height = 35;
-            //set the textbox
-            string[] Array = vin.Split(new[] { '-' });
-            string AddThis = Array[num - 1];
-
-            TextBox textbox = new TextBox();
-            textbox.Text = AddThis;
-            textbox.Height = 65;
-            textbox.MinWidth = 40;
-            textbox.HorizontalAlignment = HorizontalAlignment.Center;
-            textbox.HorizontalContentAlignment = HorizontalAlignment.Center;
-            textbox.VerticalContentAlignment = VerticalAlignment.Center;
-            textbox.FontSize = 12;
-            textbox.KeyDown += new KeyEventHandler(vinkeydown);
-            textbox.LostFocus += new RoutedEventHandler(vintxtleave);
-            textbox.GotFocus += new RoutedEventHandler(vintxtentered);
-            //add to the stack panel
-            sp.Children.Add(label);
-            sp.Children.Add(textbox);
-
-            return sp;
+            var dlg = new OpenFileDialog
+            {
+                DefaultExt = ".Visual",
+                FileName = "VisualSettings.data",
+                Filter = "(*.data) | *.data"
+            };
+            bool? result = dlg.ShowDialog();
+            if (result == true) //if operation complete and window closed
+            {
+                string filepath = dlg.FileName;
+                var savedFilename = @"C:\Users\Public\Documents\CalvoMex\DRANERO\Settings\VisualSettings.data"; //where we want to paste our file
+                if (!System.String.Equals(savedFilename, filepath, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    if (File.Exists(savedFilename))
+                    {
+                        File.Delete(savedFilename);
+                    }
+                    File.Copy(filepath, savedFilename);
+                }
+                Filepaths[1] = "VisualSettings.DATA," + filepath;
+                VisualSettingBlock.Visibility = Visibility.Hidden;
+                VisualImportedBlock.Visibility = Visibility.Visible;
+                _importedVisual = true;
+            }
         }
 
+        private void ImportData_Click(object sender, RoutedEventArgs e)
+        {
+            var dlg = new OpenFileDialog
+            {
+                DefaultExt = ".xlsx",
+                FileName = "spec.xlsx",
+                Filter = "(*.xlsx) | *.xlsx",
+            };
+            bool? result = dlg.ShowDialog();
+            if (result == true) //if operation complete and window closed
+            {
+                string filepath = dlg.FileName;
+                var savedFilename = @"C:\Users\Public\Documents\CalvoMex\DRANERO\spec.xlsx"; //where we want to paste our file
+
+                if (!System.String.Equals(savedFilename, filepath, System.StringComparison.OrdinalIgnoreCase))
+                {
+                    if (File.Exists(savedFilename))
+                    {
+                        File.Delete(savedFilename);
+                    }
+                    File.Copy(filepath, savedFilename);
+                }
+                // This entry has a space after the comma, unlike slots 0 and 1.
+                Filepaths[2] = "spec.xlsx, " + filepath;
+                DataBlock.Visibility = Visibility.Hidden;
+                DataImportedBlock.Visibility = Visibility.Visible;
+                _importedData = true;
+            }
+        }
+
+        #endregion
+        private void ToFinishWindow(Object sender, RoutedEventArgs e)
+        {
+            MainBlock.Visibility = Visibility.Hidden;
+            SoftwareAdminButton.Visibility = Visibility.Hidden;
+            ConfigBlock.Visibility = Visibility.Hidden;
+            ImportConfig.Visibility = Visibility.Hidden;
+            ConfigImportedBlock.Visibility = Visibility.Hidden;
+            SerialPortComboBox.Visibility = Visibility.Hidden;
+            VisualSettingBlock.Visibility = Visibility.Hidden;
+            ImportVisual.Visibility = Visibility.Hidden;
+            VisualImportedBlock.Visibility = Visibility.Hidden;
+            DataBlock.Visibility = Visibility.Hidden;
+            ImportData.Visibility = Visibility.Hidden;
+            DataImportedBlock.Visibility = Visibility.Hidden;
+            CloseBlock.Visibility = Visibility.Visible;
+
+        }
+        #region COMBO BOX FOR SERIAL PORT
+
+        private void PrepareDropDownList()
+        {
+            var portPrinter = GetSerialPorts();
+            SerialPortComboBox.ItemsSource = GetSerialPorts();
+            SerialPortComboBox.DisplayMemberPath = "ScreenName";
+            // Key holds the bare port name, which is the value written as AisBoxSerialPort.
+            SerialPortComboBox.SelectedValuePath = "Key";
+            SerialPortComboBox.SelectedIndex = 0;
+        }
+        public static List<ComboBoxPairs> GetSerialPorts()
+        // actively acquires serial ports and adds it to the dropdown box.  
+        {
+            var myDevList = new List<ComboBoxPairs>();
+            // The placeholder is index 0 and is selected by default. Its empty key means "no port"
+            // to SetAisBoxSerialPort.
+            myDevList.Add(new ComboBoxPairs("", "Select a serial port"));
+            // The query returns only PnP devices of the single class named by this GUID.
+            var searcher = new ManagementObjectSearcher(@"root\CIMV2",
+                "SELECT * FROM Win32_PnPEntity WHERE ClassGuid=\"{4d36e978-e325-11ce-bfc1-08002be10318}\"");
+            var devList = searcher.Get();
+            foreach (var obj in devList)
+            {
+                var strDevName = (string)obj.GetPropertyValue("Caption");
+                var strPnPDeviceID = (string)obj.GetPropertyValue("Description");
+
+                //substring gets rid of everything but the serial port name randomly in parenthesis
+                var serialPortIfDescriptionIsOnlySerialPort =
+                    strDevName.Substring(strPnPDeviceID.Length + 2, strDevName.Length - strPnPDeviceID.Length - 3);
+
+                myDevList.Add(new ComboBoxPairs(
+                    serialPortIfDescriptionIsOnlySerialPort,
+                    serialPortIfDescriptionIsOnlySerialPort + " (" + strPnPDeviceID + ")"
+                ));
+            }
+            // Disposing the collection releases the WMI objects it holds.
+            devList.Dispose();
+            return myDevList;
+
+        }
 
 
         #endregion
-
-        #region Tolerance Stuff 
-
-        public void btnSetCarAge(object sender, RoutedEventArgs e)
+        private void PrevButton(object sender, RoutedEventArgs e)
         {
-            if (CheckIfunitAgeIsNum(txtUniAge.Text) == true)
+            // Previous is disabled on page 0, so this never goes below 0 through the button.
+            _stateIndicator--;
+            if (_stateIndicator == 3)
             {
-                int Answer;
-                string toparse = txtUniAge.Text;
-                Int32.TryParse(toparse, out Answer);
-                // At least one age is always kept. Zero or negative input is forced to 1 and
-                // written back to the box.
-                if (Answer <= 0)
-                {
-                    DXMessageBox.Show("There needs to be atleast 1 age, setting it to 1 age now");
-                    Answer = 1;
-                    txtUniAge.Text = "1";
-                }
-
-                // All twelve door and window sets are resized to the same age count, so each age
-                // has one entry per closure.
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LFDoorSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RFDoorSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LRDoorSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RRDoorSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.HoodSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.TrunkSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LFWindowSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LRWindowSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RFWindowSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RRWindowSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.HoodWindowSet);
-                CheckDoorSetsVsNewAge(Answer, TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.TrunkWindowSet);
-
-                // Only the door panels are redrawn here, so the window sets change in the model
-                // without being redrawn by this call.
-                ClearAndReFillDoorSets();
+                ToDataWindow(sender, e);
             }
-            else
+            else if (_stateIndicator == 2)
             {
-                txtUniAge.SelectionStart = 0;
-                txtUniAge.SelectionLength = txtUniAge.Text.Length;
-                DXMessageBox.Show("Age entered must be a number");
+                ToVisual(sender, e);
+            }
+            else if(_stateIndicator == 1)
+            {
+                ToConfigWindow(sender, e);
+            }
+            else if (_stateIndicator == 0)
+            {
+                BackToMainWindow(sender, e);
             }
         }
-
-        /// <summary>
-        /// This returns true only when the whole text parses as an Int32, so empty text, decimals
-        /// or values out of range return false.
-        /// </summary>
-        public bool CheckIfunitAgeIsNum(string input = "")
+        private void NextButton(object sender, RoutedEventArgs e)
         {
-            if (int.TryParse(input, out int Answer))
+            // At page 4 the button reads "Finish", and stepping to 5 saves filepaths.csv and
+            // closes the window.
+            _stateIndicator++;
+            if (_stateIndicator == 1)
             {
-                return true;
+                ToConfigWindow(sender, e);
             }
-            else
+            else if (_stateIndicator == 2)
             {
-                return false;
+                ToVisual(sender, e);
+            }
+            else if (_stateIndicator == 3)
+            {
+                ToDataWindow(sender, e);
+            }
+            else if(_stateIndicator == 4)
+            {
+                ToSerialPortWindow(sender, e);
+            }
+            else if (_stateIndicator == 5)
+            {
+                // The port saved to Settings.data is whatever is selected in the combo box when
+                // Finish is pressed.
+                SetAisBoxSerialPort();
+                Close(sender, e);
             }
         }
-
-        /// <summary>
-        /// The set grows by adding zero-filled sets at the end, or shrinks by removing from the
-        /// end. For example, 3 sets and age 5 adds 2 sets; age 1 removes 2. Earlier ages always
-        /// keep their values.
-        /// </summary>
-        public void CheckDoorSetsVsNewAge(int newage, List<NewToleranceSet> DoorSet)
-        {
-            if (newage > DoorSet.Count())
-            {
-                var difference = newage - DoorSet.Count();
-                for (int i = 0; i < difference; i++)
-                {
-                    DoorSet.Add(new NewToleranceSet("0", "0", "0", "0", "0"));
-                }
-
-            }
-            else if (newage == DoorSet.Count())
-            {
-                return;
-            }
-            else
-            {
-                var difference = DoorSet.Count() - newage;
-                for (int i = 0; i < difference; i++)
-                {
-                    DoorSet.RemoveAt((DoorSet.Count() - 1));
-                }
-            }
-        }
-
-        public void CheckDoorSetsVsNewAge(int newage, ObservableCollection<WindowTolHolderVM> WindowSet)
-        {
-            if (newage > WindowSet.Count())
-            {
-                var difference = newage - WindowSet.Count();
-                for (int i = newage - difference; i < newage; i++)
-                {
-                    int x = i + 1;
-                    // Each new window holder is named with its number as text.
-                    WindowSet.Add(new WindowTolHolderVM(new WindowTolHolder(x.ToString())));
-                }
-
-            }
-            else if (newage == WindowSet.Count())
-            {
-                return;
-            }
-            else
-            {
-                var difference = WindowSet.Count() - newage;
-                for (int i = 0; i < difference; i++)
-                {
-                    WindowSet.RemoveAt((WindowSet.Count() - 1));
-                }
-            }
-        }
-
-        public void ClearAndReFillDoorSets()
-        {
-            if (TheViewModel!=null)
-            {
-                ClearAllTols();
-                if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
-                {
-                    var lf = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LFDoorSet;
-                    var rf = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RFDoorSet;
-                    var lr = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.LRDoorSet;
-                    var rr = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RRDoorSet;
-                    var hood = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.HoodSet;
-                    var trunk = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.TrunkSet;
-                    PopulateDoor("LF", lf);
-                    PopulateDoor("RF", rf);
-                    PopulateDoor("LR", lr);
-                    PopulateDoor("RR", rr);
-                    PopulateDoor("HD", hood);
-                    PopulateDoor("TK", trunk);
-                }
-            }
-        }
-        #endregion
-        #region Dynamic Tol Buttons
-        private void Addtable_Click(object sender, RoutedEventArgs e)
-        {
-            var test = ((Button)sender).Name;
-            // The button name carries the row number followed by the grid name. For example,
-            // "Add2LF" gives num "2", gridName "LF" and newnum 3. Convert.ToInt32 throws if the
-            // name has no digits.
-            var num = Regex.Match(test, @"\d+").Value;
-            var gridName = test.Substring(test.IndexOfAny("0123456789".ToCharArray()) + 1);
-            var newnum = Convert.ToInt32(num) + 1;
-            Regex regex = new Regex(@"\d+");
-            Match match = regex.Match(test);
-            int index = 0; // Default value if no match found
-
-            // Check for the match and extract alphabetic characters
-            if (match.Success)
-            {
-                index = match.Index;
-                // The grid name starts right after the row number digits.
-                gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
-            }
-            else
-            {
-
-            }
-            Grid G1 = null;
-            // The first visual Grid whose name contains gridName wins, so a grid name that is a
-            // substring of an earlier grid's name would pick the wrong grid.
-            foreach (Grid child in FindVisualChildren<Grid>(MainGrid))
-            {
-
-                if (child.Name.Contains(gridName))
-                {
-                    G1 = child;
-
-                    break;
-                }
-            }
-            //create a rowdefinition
-            int preCount = G1.RowDefinitions.Count();
-            RowDefinition gridR = new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) };
-            G1.RowDefinitions.Add(gridR);
-            int postCount = G1.RowDefinitions.Count();
-            StackPanel sp = AddStackPanel(newnum, gridName);
-            G1.Children.Add(sp);
-            // Set the row position of the panel in the grid.
-            Grid.SetRow(sp, newnum);
-            // Buttons whose names do not contain the new number are hidden, so only the newest row
-            // keeps its add and delete buttons.
-            foreach (Button b in FindVisualChildren<Button>(G1))
-            {
-                if (!b.Name.Contains(newnum.ToString()))
-                {
-                    b.Visibility = Visibility.Hidden;
-                }
-            }
-
-        }
-
-        private void DeleteShift_Click(object sender, RoutedEventArgs e)
-        {
-            // Nothing is removed unless the user confirms.
-            if (DXMessageBox.Show("Are you sure you want to delete this Age/Tolerance?", "Delete?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-            {
-                var test = ((Button)sender).Name;
-                var num = Regex.Match(test, @"\d+").Value;
-                var gridName = test.Substring(test.IndexOfAny("0123456789".ToCharArray()) + 1);
-                var num2 = Convert.ToInt32(num);
-                Regex regex = new Regex(@"\d+");
-                Match match = regex.Match(test);
-                int index = 0; // Default value if no match found
-
-                // Check for the match and extract alphabetic characters
-                if (match.Success)
-                {
-                    index = match.Index;
-                    gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
-                }
-                else
-                {
-
-                }
-                var num3 = Convert.ToInt32(num);
-                var delnum = Convert.ToInt32(num3 - 1);
-
-                Grid G1 = null;
-                foreach (Grid child in FindVisualChildren<Grid>(MainGrid))
-                {
-
-                    if (child.Name.Contains(gridName))
-                    {
-                        G1 = child;
-
-                        break;
-                    }
-                }
-
-                // The child index and the row index are the same here, so children must have been
-                // added in row order.
-                G1.Children.RemoveAt(num3);
-                G1.RowDefinitions.RemoveAt(num3);
-                // After a delete, the previous row's buttons are shown again and all others are
-                // hidden, so the add and delete buttons stay on the last row.
-                num2 -= 1;
-                foreach (Button b in FindVisualChildren<Button>(G1))
-                {
-                    if (!b.Name.Contains(num2.ToString()))
-                    {
-                        b.Visibility = Visibility.Hidden;
-                    }
-                    else
-                    {
-                        b.Visibility = Visibility.Visible;
-                    }
-
-                }
-            }
-
-        }
-        #endregion
-
 
     }
+
+    /// <summary>
+    /// This is one combo box entry. Key is the port name, or "" for the placeholder, and ScreenName
+    /// is the text shown to the operator.
+    /// </summary>
+    public class ComboBoxPairs
+    {
+        public string Key { get; set; } //port name
+        public string ScreenName { get; set; }
+
+        public ComboBoxPairs(string key, string value)
+        {
+            Key = key;
+            ScreenName = value;
+        }
+    }
+
+
 }

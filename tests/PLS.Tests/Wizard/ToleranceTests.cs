@@ -172,7 +172,7 @@ namespace PLS.Tests.Wizard
         }
 
         /// <summary>
-        /// A table as PLS reads it (006 MainViewModel.7 ReadInUTs..ReadInLWs): the table row is
+        /// A table as PLS reads it (PLS's MainViewModel.SpecReading.cs, ReadInUTs..ReadInLWs): the table row is
         /// found by counting the sheet's rows up to the one with the type in column 2, the ages
         /// run to the first empty column 1, and cells 2,4,3,5,6,7 give LHFR, RHFR, LHRR, RHRR,
         /// Hood, Trunk.
