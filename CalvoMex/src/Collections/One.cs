@@ -138,8 +138,7 @@ namespace CalvoMex.Collections
 
         public bool TryConvert<U>(Try<T, U> converter, out One<U> one) 
         {
-            One<U>? someOne = ConvertOrNull(converter);
-            return someOne.TryGet(out one);
+            return ConvertOrNull(converter).TryGet(out one);
         }
 
         public T[] ToArray() => Fixed<T>.ToArray(this);

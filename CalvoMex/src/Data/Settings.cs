@@ -376,9 +376,9 @@ namespace CalvoMex.Data
                     {
                         // Splits at the first '=', so values may contain '='; a line without '='
                         // throws and is logged and skipped.
-                        var n = line.Substring(0, line.IndexOf("=", StringComparison.Ordinal));
+                        var name = line.Substring(0, line.IndexOf("=", StringComparison.Ordinal));
                         var val = line.Substring(line.IndexOf("=", StringComparison.Ordinal) + 1);
-                        _savedSettings.Add(new Setting(n, val));
+                        _savedSettings.Add(new Setting(name, val));
                     }
                     catch (Exception ex)
                     {
@@ -474,8 +474,7 @@ namespace CalvoMex.Data
             // next read finds it.
             if (theSetting?.Name != settingName)
             {
-                string newDefaultVal = defaultVal.ToString();
-                _savedSettings.Add(new Setting(settingName, newDefaultVal));
+                _savedSettings.Add(new Setting(settingName, defaultVal.ToString()));
                 SaveSettings();
                 return defaultVal;
             }

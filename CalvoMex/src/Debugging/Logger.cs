@@ -18,7 +18,7 @@ namespace CalvoMex.Debugging
 		public static void Log(string message, LogType type = LogType.Info, Exception ex = null)
 		{
 			// Log Directory
-			var logFileFullDirectory = Path.Combine(Data.Settings.CalvoMexLoggingPath, "Metrology.log");
+			var logFilePath = Path.Combine(Data.Settings.CalvoMexLoggingPath, "Metrology.log");
 
 			// Every entry begins with a blank line, then the local time, the log type and the
 			// assembly version.
@@ -37,7 +37,7 @@ namespace CalvoMex.Debugging
 				try
 				{
 					Console.WriteLine(stringToLog);
-					File.AppendAllText(logFileFullDirectory, stringToLog);
+					File.AppendAllText(logFilePath, stringToLog);
 				}
 				catch (Exception ex2)
 				{
@@ -53,7 +53,7 @@ namespace CalvoMex.Debugging
 		public static void ThreadLogger(string message, LogType type, Task<object> task)
 		{
 			// Log Directory
-			var logFileFullDirectory = Path.Combine(Data.Settings.CalvoMexLoggingPath, DateTime.UtcNow.ToString("yyyy-MM-dd") + ".log");
+			var logFilePath = Path.Combine(Data.Settings.CalvoMexLoggingPath, DateTime.UtcNow.ToString("yyyy-MM-dd") + ".log");
 
 			string stringToLog = string.Format("{0} @ {3} - {1} v{4} - Exception Info: {2}" + Environment.NewLine, type, message, task.Exception?.ToString() ?? "None", DateTime.UtcNow, Assembly.GetExecutingAssembly().GetName().Version);
 			Console.WriteLine(stringToLog);
@@ -62,7 +62,7 @@ namespace CalvoMex.Debugging
 			{
 				lock (LogLock)
 				{
-					File.AppendAllText(logFileFullDirectory, stringToLog);
+					File.AppendAllText(logFilePath, stringToLog);
 				}
 			}
 			catch (Exception)
@@ -73,7 +73,7 @@ namespace CalvoMex.Debugging
 		public static void ThreadLogger(string message, string appName, LogType type, Task task)
 		{
 			// Log Directory
-			var logFileFullDirectory = Path.Combine(Data.Settings.CalvoMexLoggingPath, DateTime.UtcNow.ToString("yyyy-MM-dd") + ".log");
+			var logFilePath = Path.Combine(Data.Settings.CalvoMexLoggingPath, DateTime.UtcNow.ToString("yyyy-MM-dd") + ".log");
 
 			string stringToLog = string.Format("{0} @ {3} - {1} v{4} - Exception Info: {2}" + Environment.NewLine, type, message, task.Exception?.ToString() ?? "None", DateTime.UtcNow, Assembly.GetExecutingAssembly().GetName().Version);
 			Console.WriteLine(stringToLog);
@@ -81,7 +81,7 @@ namespace CalvoMex.Debugging
 			// This overload writes without taking LogLock, and appName is not used.
 			try
 			{
-				File.AppendAllText(logFileFullDirectory, stringToLog);
+				File.AppendAllText(logFilePath, stringToLog);
 			}
 			catch (Exception)
 			{

@@ -26,17 +26,17 @@ namespace CalvoMex.Debugging
 				lock (Queue)
 				while (Queue.Any())
 				{
-					string currentonsideration = Queue.First().Key;
-					string filename = currentonsideration + "_" + DateTime.Now.Year.ToString().Substring(2) + "_" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "_" + DateTime.Now.Day.ToString().PadLeft(2, '0') + ".log";
+					string logName = Queue.First().Key;
+					string filename = logName + "_" + DateTime.Now.Year.ToString().Substring(2) + "_" + DateTime.Now.Month.ToString().PadLeft(2, '0') + "_" + DateTime.Now.Day.ToString().PadLeft(2, '0') + ".log";
 					List<string> ActuallyWritten = new List<string>();
-					Queue.Where(k => k.Key == currentonsideration).Select(k => k.Value).ForEach(s =>
+					Queue.Where(k => k.Key == logName).Select(k => k.Value).ForEach(s =>
 					{
 						// The time added is the flush time, not the moment the entry was logged.
 						s = s + " - " + DateTime.Now.Hour.ToString().PadLeft(2, '0') + ":" +
 						    DateTime.Now.Minute.ToString().PadLeft(2, '0') + ":" + DateTime.Now.Second.ToString().PadLeft(2, '0');
 						ActuallyWritten.Add(s);
 					});
-					Queue.RemoveAll(k => k.Key == currentonsideration);
+					Queue.RemoveAll(k => k.Key == logName);
 
 					try
 					{

@@ -825,27 +825,27 @@ namespace CalvoMex.Extensions
         /// </summary>
         public static IEnumerable<IEnumerable<TSource>> Split<TSource>(this IEnumerable<TSource> source, TSource separator, int count)
         {
-            var set = new List<TSource>();
+            var piece = new List<TSource>();
 
             foreach(var item in source)
             {
                 if(count > 0 && EqualityComparer<TSource>.Default.Equals(item, separator))
                 {
-                    yield return set;
+                    yield return piece;
 
                     count--;
-                    set = new();
+                    piece = new();
                 }
 
                 else
                 {
-                    set.Add(item);
+                    piece.Add(item);
                 }
             }
 
-            if(set.Count > 0)
+            if(piece.Count > 0)
             {
-                yield return set;
+                yield return piece;
             }
         }
 

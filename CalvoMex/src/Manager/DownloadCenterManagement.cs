@@ -39,17 +39,17 @@ namespace CalvoMex.Manager
         /// <returns>String of installed version of Download Center if installed, else empty String.</returns>
         public static String IsDLCInstalled()
         {
-            String isInstalled = String.Empty;
+            String installPath = String.Empty;
 
             if (File.Exists(DLC_INSTALL_PATH_FILE))
             {
                 string[] lines = File.ReadAllLines(DLC_INSTALL_PATH_FILE);
                 string dlcPath = lines[1].Substring(lines[1].IndexOf('=') + 1) + @"\DownloadCenter.exe";
                 if (File.Exists(dlcPath))
-                    isInstalled = dlcPath;
+                    installPath = dlcPath;
             }
 
-            return isInstalled;
+            return installPath;
         }
 
         /// <summary>
@@ -76,16 +76,16 @@ namespace CalvoMex.Manager
         /// </summary>
         public static bool LaunchDownloadCenter(string installPath, string productName, string exePath = null)
         {
-            bool isRunning = false;
+            bool launched = false;
             if (Process.GetProcessesByName("DownloadCenter").Length == 0)
             {
                 ProcessStartInfo startInfo = new ProcessStartInfo();
                 startInfo.FileName = installPath;
                 startInfo.Arguments = GetLaunchArguments(productName, exePath);
                 Process.Start(startInfo);
-                isRunning = true;
+                launched = true;
             }
-            return isRunning;
+            return launched;
         }
 
         /// <summary>
@@ -163,8 +163,7 @@ namespace CalvoMex.Manager
             {
                 try
                 {
-                    Process proc = Process.Start(DLC_DOWNLOAD_FILE_PATH);
-                    return proc;
+                    return Process.Start(DLC_DOWNLOAD_FILE_PATH);
                 }
                 catch (Exception ex)
                 {

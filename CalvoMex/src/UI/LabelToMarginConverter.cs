@@ -13,9 +13,9 @@ namespace CalvoMex.UI
             // element over by that amount; the value must be a Label.
             Label currentItem = (Label)value;
 
-            double tabItemHeight = currentItem.ActualHeight;
+            double labelHeight = currentItem.ActualHeight;
 
-            return new Thickness(0, 0, -tabItemHeight, 0);
+            return new Thickness(0, 0, -labelHeight, 0);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

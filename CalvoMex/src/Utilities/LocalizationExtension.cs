@@ -17,8 +17,7 @@ namespace CalvoMex.Utilities
             {
                 // One-way only, because the indexer has no setter.
                 Mode = BindingMode.OneWay;
-                CalvoMex.Utilities.TranslationSource translationSource = CalvoMex.Utilities.TranslationSource.Instance;
-                Source = translationSource;
+                Source = CalvoMex.Utilities.TranslationSource.Instance;
             }
         }
         /// <summary>
@@ -28,8 +27,7 @@ namespace CalvoMex.Utilities
         {
             {
                 Mode = BindingMode.OneWay;
-                CalvoMex.Utilities.TranslationSource translationSource = CalvoMex.Utilities.TranslationSource.Instance;
-                Source = translationSource;
+                Source = CalvoMex.Utilities.TranslationSource.Instance;
             }
         }
     }

@@ -68,8 +68,7 @@ namespace CalvoMex.Utils
 
                 // The stream must contain the root element DataContractSerializer wrote for the
                 // same type T, or ReadObject throws.
-                var deserializedObject = (T)serializer.ReadObject(fromStream);
-                return deserializedObject;
+                return (T)serializer.ReadObject(fromStream);
             }
             catch (Exception ex)
             {

@@ -143,9 +143,8 @@ namespace CalvoMex.Utils
         public static ImageSource GetImageSource(Icon anIcon)
         {
             // An empty rectangle converts the whole icon.
-            ImageSource imgSrc = Imaging.CreateBitmapSourceFromHIcon(anIcon.Handle, new Int32Rect(0, 0, 0, 0),
+            return Imaging.CreateBitmapSourceFromHIcon(anIcon.Handle, new Int32Rect(0, 0, 0, 0),
                                     BitmapSizeOptions.FromEmptyOptions());
-            return imgSrc;
         }
 
     }

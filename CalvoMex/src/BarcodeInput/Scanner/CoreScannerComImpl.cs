@@ -158,7 +158,7 @@ namespace CalvoMex.BarcodeInput.Scanner
             string PROG_KEY = "XUA-45001-10";
             string outXml;
             int status;
-            int opcode = 6200;
+            int opcode = (int)ScannerOpCodes.DeviceSwitchHostMode;
             string inXml = "";
 
             inXml = "<inArgs>" +

@@ -39,8 +39,7 @@ namespace CalvoMex.BarcodeInput.Scanner
         {
             get
             {
-                var scanners = Manager.Scanners;
-                return scanners.GetScanners()
+                return Manager.Scanners.GetScanners()
                     .Where(s => s != null)
                     .Select(scannerInfo => new MotorolaBarcodeScanner(scannerInfo))
                     .ToList();

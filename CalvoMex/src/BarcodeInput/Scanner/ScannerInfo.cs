@@ -24,10 +24,10 @@ namespace CalvoMex.BarcodeInput.Scanner
             var attributes = argsXml.Element("response").Element("attrib_list").Elements();
 
             // First throws when attribute 20007 or 535 is missing from the response.
-            var deviceCluss = attributes.First(a => a.Element("id").Value == "20007").Element("value").Value.Trim();
+            var deviceClass = attributes.First(a => a.Element("id").Value == "20007").Element("value").Value.Trim();
             var manDate = attributes.First(a => a.Element("id").Value == "535").Element("value").Value.Trim();
 
-            DeviceClass = ParseDeviceClass(deviceCluss);
+            DeviceClass = ParseDeviceClass(deviceClass);
             // Parsed with the current culture, so the accepted date formats depend on the
             // machine's locale.
             DateOfManufacture = DateTime.Parse(manDate);

@@ -112,14 +112,14 @@ namespace CalvoMex.BarcodeInput.Scanner
 
             // Removes every "]C0" and every CR LF pair, wherever they appear. For example,
             // "]C0ABC123\r\n" becomes "ABC123".
-            var rawBarcodeData = e.TextData.Replace("]C0", "").Replace("\r\n", "");
+            var barcodeData = e.TextData.Replace("]C0", "").Replace("\r\n", "");
 
             // Barcode and PScanData hold the same cleaned text, and Scanner is left null for
             // Toughbook scans.
             this.FireOnBarcodeScanned(this, new BarcodeScannedEventArgs
             {
-                Barcode = rawBarcodeData,
-                PScanData = rawBarcodeData
+                Barcode = barcodeData,
+                PScanData = barcodeData
             });
         }
         // Do this work because If we are asleep for so long than we need to reset the dongle

@@ -111,19 +111,18 @@ namespace CalvoMex.BarcodeInput.Scanner
             var scanners = new List<BarcodeScanner>();
             // Holds up to 255 scanner IDs.
             int[] connectedScannerIdList = new int[255];        // Array to hold connected scanner ID for current application
-            int numPreviousScanners;                            // number of scanners previously connected
+            int status;                                         // status of the call
 
             try
             {
                 // Return the scanner info as XML.
-                _cCoreScannerClass.GetScanners(out short status, connectedScannerIdList, out string xmlDoc, out numPreviousScanners);
+                _cCoreScannerClass.GetScanners(out short numberOfScanners, connectedScannerIdList, out string xmlDoc, out status);
 
                 XDocument document = XDocument.Parse(xmlDoc);
                 document.Descendants("scanner").ForEach((scanner) =>
                 {
                     // Each scanner element is handed to BarcodeScanner as its full XML text.
-                    var ss = new BarcodeScanner(scanner.ToString());
-                    scanners.Add(ss);
+                    scanners.Add(new BarcodeScanner(scanner.ToString()));
                 });
 
             }
@@ -149,7 +148,7 @@ namespace CalvoMex.BarcodeInput.Scanner
                     
                     short[] scannerTypes = new short[1];
 
-                    scannerTypes[0] = 1;
+                    scannerTypes[0] = (short)ScannerTypes.All;
                     short numberOfScannerTypes = 1;
                     // The API is opened again on every pass with type 1 (All), and the returned
                     // status is not checked.

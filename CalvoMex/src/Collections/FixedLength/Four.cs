@@ -120,8 +120,7 @@ namespace CalvoMex.Collections.FixedLength
 
         public bool TryConvert<U>(Try<T, U> converter, out Four<U> four)
         {
-            Four<U>? someFour = ConvertOrNull(converter);
-            return someFour.TryGet(out four);
+            return ConvertOrNull(converter).TryGet(out four);
         }
 
         public T[] ToArray() => Fixed<T>.ToArray(this);

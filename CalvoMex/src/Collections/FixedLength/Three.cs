@@ -119,8 +119,7 @@ namespace CalvoMex.Collections.FixedLength
 
         public bool TryConvert<U>(Try<T, U> converter, out Three<U> three)
         {
-            Three<U>? someThree = ConvertOrNull(converter);
-            return someThree.TryGet(out three);
+            return ConvertOrNull(converter).TryGet(out three);
         }
 
         public T[] ToArray() => Fixed<T>.ToArray(this);

@@ -118,8 +118,7 @@ namespace CalvoMex.Collections.FixedLength
 
         public bool TryConvert<U>(Try<T, U> converter, out Two<U> two) 
         {
-            Two<U>? someTwo = ConvertOrNull(converter);
-            return someTwo.TryGet(out two);
+            return ConvertOrNull(converter).TryGet(out two);
         }
 
         public T[] ToArray() => Fixed<T>.ToArray(this);

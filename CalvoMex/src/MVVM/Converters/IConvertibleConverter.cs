@@ -12,7 +12,7 @@ namespace CalvoMex.MVVM.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (!((value as IConvertible) is IConvertible convertible))
+            if (!(value is IConvertible convertible))
                 throw new ArgumentException($"Must implement {typeof(IConvertible)}.", nameof(value));
             // The parameter is only validated here; Convert always uses targetType.
             if (!(parameter is Type) && parameter != null)
@@ -23,7 +23,7 @@ namespace CalvoMex.MVVM.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (!((value as IConvertible) is IConvertible convertible))
+            if (!(value is IConvertible convertible))
                 throw new ArgumentException($"Must implement {typeof(IConvertible)}.", nameof(value));
 
             // A Type parameter overrides the binding's target type when converting back.

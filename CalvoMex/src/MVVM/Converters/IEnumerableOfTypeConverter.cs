@@ -29,12 +29,12 @@ namespace CalvoMex.MVVM.Converters
 			var enumerable = (value as IEnumerable) ?? throw new ArgumentException($"Not an {nameof(IEnumerable)}.", nameof(value));
 			// The target type wins over the parameter. A target of IEnumerable<Foo> filters to Foo
 			// whatever type the parameter names.
-			var parameterType = (targetType.IsConstructedGenericType && targetType.GetGenericTypeDefinition() == typeof(IEnumerable<>))
+			var elementType = (targetType.IsConstructedGenericType && targetType.GetGenericTypeDefinition() == typeof(IEnumerable<>))
 				? targetType.GenericTypeArguments[0]
 				: (parameter as Type) ?? throw new ArgumentException($"Not a {nameof(Type)} nor is {nameof(targetType)} a constructed {typeof(IEnumerable<>)}.");
 
 			// The result is lazy, so filtering happens only when the binding target enumerates it.
-			return OfType.MakeGenericMethod(new[] { parameterType }).Invoke(null, new object[] { enumerable });
+			return OfType.MakeGenericMethod(new[] { elementType }).Invoke(null, new object[] { enumerable });
 		}
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{

@@ -93,15 +93,13 @@ namespace CalvoMex.MeasurementHeader.Model
                 int index = dateTimeValue.Header.Index;
                 string label = dateTimeValue.Header.Label;
                 DateTime Datetime = dateTimeValue.DateTime;
-                (int Index, string Label, string Content) line;
-                line = (index, label, Datetime.ToString(dateTimeValue.DateTimeFormat));
-                lines.Add(line);
+                lines.Add((index, label, Datetime.ToString(dateTimeValue.DateTimeFormat)));
             }
             lines.Sort((lhs, rhs) => { return lhs.Index.CompareTo(rhs.Index); });
 
-            foreach (var label in lines)
+            foreach (var line in lines)
             {
-                string field = label.Label;
+                string field = line.Label;
                 // Each label is wrapped in double quotes. For example, labels Operator and Date
                 // give "Operator","Date".
                 data = data + "\"" + field + "\",";
@@ -113,9 +111,9 @@ namespace CalvoMex.MeasurementHeader.Model
                 data = data.Remove(data.Length - 1, 1);
             }
             data += "\n";
-            foreach (var stringValue in lines)
+            foreach (var line in lines)
             {
-                string field = stringValue.Content;
+                string field = line.Content;
                 data = data + "\"" + field + "\",";
             }
             if (data.EndsWith(","))

@@ -101,7 +101,7 @@ namespace CalvoMex.MeasurementHeader.Model
                 line = sr.ReadLine();
             }
             var listDateTime = new List<DateTimeFieldDefinition>();
-            var listString2 = new List<StringFieldDefinition>();
+            var listStringDefinition = new List<StringFieldDefinition>();
             var listChoiceOfString = new List<ChoiceOfStringFieldDefinition>();
             // An empty file returns null rather than an empty template.
             if (listString.Count <= 0)
@@ -129,7 +129,7 @@ namespace CalvoMex.MeasurementHeader.Model
                     {
                         var header = new FieldHeader(i, lLabelField[0]);
                         var field = new StringFieldDefinition(header);
-                        listString2.Add(field);
+                        listStringDefinition.Add(field);
                         i++;
                     }
                     else if (lLabelField[1].Contains("%D"))
@@ -187,7 +187,7 @@ namespace CalvoMex.MeasurementHeader.Model
                     }
                 }
             }
-            return new Template(listChoiceOfString, listString2, listDateTime);
+            return new Template(listChoiceOfString, listStringDefinition, listDateTime);
         }
 
         /// <summary>

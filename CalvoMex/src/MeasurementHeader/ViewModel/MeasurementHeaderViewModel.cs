@@ -215,8 +215,7 @@ namespace CalvoMex.MeasurementHeader.ViewModel
 
             // Replaces Header on every call. After Cancel it therefore holds the edited values,
             // not the saved ones.
-            var header = Header.CreateFrom(dateTimeFields, stringFields);
-            Header = header;
+            Header = Header.CreateFrom(dateTimeFields, stringFields);
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace CalvoMex.UI.Controls
         }
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
 
@@ -177,12 +177,12 @@ namespace CalvoMex.UI.Controls
         {
             var oldCommand = (ICommand)e.OldValue;
             var newCommand = (ICommand)e.NewValue;
-            EZMDefaultButtonControl th = sender as EZMDefaultButtonControl;
+            EZMDefaultButtonControl button = sender as EZMDefaultButtonControl;
             if (oldCommand != null)
-                oldCommand.CanExecuteChanged -= th.CanExecuteChanged;
+                oldCommand.CanExecuteChanged -= button.CanExecuteChanged;
             if (newCommand != null)
-                newCommand.CanExecuteChanged += th.CanExecuteChanged;
-            th.RefreshCanExecute();
+                newCommand.CanExecuteChanged += button.CanExecuteChanged;
+            button.RefreshCanExecute();
         }
         private static void OnButtonWidthChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
@@ -222,8 +222,8 @@ namespace CalvoMex.UI.Controls
         /// </summary>
         private static void OnParameterChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            EZMDefaultButtonControl th = sender as EZMDefaultButtonControl;
-            th.RefreshCanExecute();
+            EZMDefaultButtonControl button = sender as EZMDefaultButtonControl;
+            button.RefreshCanExecute();
 
         }
 

@@ -95,7 +95,7 @@ namespace CalvoMex.UI.Controls
         /// </summary>
         public object CommandParameter
         {
-            get { return (object)GetValue(CommandParameterProperty); }
+            get { return GetValue(CommandParameterProperty); }
             set { SetValue(CommandParameterProperty, value); }
         }
 
@@ -220,12 +220,12 @@ namespace CalvoMex.UI.Controls
         {
             var oldCommand = (ICommand)e.OldValue;
             var newCommand = (ICommand)e.NewValue;
-            EZMDefaultButtonV2 th = sender as EZMDefaultButtonV2;
+            EZMDefaultButtonV2 button = sender as EZMDefaultButtonV2;
             if (oldCommand != null)
-                oldCommand.CanExecuteChanged -= th.CanExecuteChanged;
+                oldCommand.CanExecuteChanged -= button.CanExecuteChanged;
             if (newCommand != null)
-                newCommand.CanExecuteChanged += th.CanExecuteChanged;
-            th.RefreshCanExecute();
+                newCommand.CanExecuteChanged += button.CanExecuteChanged;
+            button.RefreshCanExecute();
         }
         private void RefreshCanExecute()
         {
@@ -239,8 +239,8 @@ namespace CalvoMex.UI.Controls
         }
         private static void OnParameterChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            EZMDefaultButtonV2 th = sender as EZMDefaultButtonV2;
-            th.RefreshCanExecute();
+            EZMDefaultButtonV2 button = sender as EZMDefaultButtonV2;
+            button.RefreshCanExecute();
 
         }
         #region parts event handling

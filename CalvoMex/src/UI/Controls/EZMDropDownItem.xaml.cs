@@ -191,9 +191,9 @@ namespace CalvoMex.UI.Controls
         /// The border is a separate overlay on top of the button and is visible only while the item
         /// is disabled.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMDropDownItem sender)
+        private static void SetDisabledBorder(bool enabled, EZMDropDownItem sender)
         {
-            if (enabbled)
+            if (enabled)
             {
                 sender.BtnDisabledBorder.Visibility = Visibility.Collapsed;
             }

@@ -106,14 +106,14 @@ namespace CalvoMex.UI.Controls
 
             // IndexOf returns -1 when CurrentImage is not in the list, and index -1 minus 1 would
             // be out of range.
-            int desired_index = this.PictureContents.IndexOf(this.CurrentImage);
-            if (desired_index <= 0)
+            int currentIndex = this.PictureContents.IndexOf(this.CurrentImage);
+            if (currentIndex <= 0)
             {
                 this.CurrentImage = this.PictureContents.Last();
             }
             else
             {
-                this.CurrentImage = this.PictureContents[desired_index - 1];
+                this.CurrentImage = this.PictureContents[currentIndex - 1];
             }
         }
 
@@ -124,16 +124,16 @@ namespace CalvoMex.UI.Controls
                 return;
             }
 
-            int desired_index = this.PictureContents.IndexOf(this.CurrentImage);
+            int currentIndex = this.PictureContents.IndexOf(this.CurrentImage);
 
             // Wraps around: with 3 images, pressing next on index 2 goes to index 0.
-            if (this.PictureContents.Count - 1 == desired_index)
+            if (this.PictureContents.Count - 1 == currentIndex)
             {
                 this.CurrentImage = this.PictureContents.First();
             }
             else
             {
-                this.CurrentImage = this.PictureContents[desired_index + 1];
+                this.CurrentImage = this.PictureContents[currentIndex + 1];
             }
 
 

@@ -145,9 +145,9 @@ namespace CalvoMex.UI.Controls
         /// Unlike the drop-down's version, this has no null check, so it needs PART_Border to
         /// exist.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMTabDropDownItemV2 sender)
+        private static void SetDisabledBorder(bool enabled, EZMTabDropDownItemV2 sender)
         {
-            if (enabbled) { sender.partDisabledBorder.Visibility = Visibility.Hidden; }
+            if (enabled) { sender.partDisabledBorder.Visibility = Visibility.Hidden; }
             else { sender.partDisabledBorder.Visibility = Visibility.Visible; }
         }
 

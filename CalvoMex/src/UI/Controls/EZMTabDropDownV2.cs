@@ -188,11 +188,11 @@ namespace CalvoMex.UI.Controls
         /// Shows the border when disabled and hides it when enabled. Hidden still keeps its layout
         /// space.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMTabDropDownV2 sender)
+        private static void SetDisabledBorder(bool enabled, EZMTabDropDownV2 sender)
         {
             if (sender.partDisabledBorder is null) { return; }
 
-            if (enabbled) { sender.partDisabledBorder.Visibility = Visibility.Hidden; }
+            if (enabled) { sender.partDisabledBorder.Visibility = Visibility.Hidden; }
             else { sender.partDisabledBorder.Visibility = Visibility.Visible; }
         }
 

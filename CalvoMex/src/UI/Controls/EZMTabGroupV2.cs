@@ -15,7 +15,7 @@ namespace CalvoMex.UI.Controls
         /// <summary>
         /// Default false, so the separator is shown unless this is set.
         /// </summary>
-        public static readonly DependencyProperty HideTabSeperatorProperty = DependencyProperty.Register("HideTabSeperator", typeof(bool), typeof(EZMTabGroupV2), new PropertyMetadata(new PropertyChangedCallback(ShowTabSeperatorChanged)));
+        public static readonly DependencyProperty HideTabSeperatorProperty = DependencyProperty.Register("HideTabSeperator", typeof(bool), typeof(EZMTabGroupV2), new PropertyMetadata(new PropertyChangedCallback(HideTabSeperatorChanged)));
         /// <summary>
         /// Defaults to 0.0.
         /// </summary>
@@ -56,7 +56,7 @@ namespace CalvoMex.UI.Controls
         /// Writes the new value back to the same property. That uses SetCurrentValue, which
         /// keeps any binding or style value in place.
         /// </summary>
-        private static void ShowTabSeperatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) => ((EZMTabGroupV2)sender).SetCurrentValue(HideTabSeperatorProperty, (bool)e.NewValue);
+        private static void HideTabSeperatorChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) => ((EZMTabGroupV2)sender).SetCurrentValue(HideTabSeperatorProperty, (bool)e.NewValue);
 
         public override void OnApplyTemplate()
         {

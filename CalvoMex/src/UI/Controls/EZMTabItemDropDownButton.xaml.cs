@@ -129,9 +129,9 @@ namespace CalvoMex.UI.Controls
         /// Targets the BtnDisabledBorder named in the UserControl, not the one inside the PopupBtn
         /// template.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMTabItemDropDownButton sender)
+        private static void SetDisabledBorder(bool enabled, EZMTabItemDropDownButton sender)
         {
-            if (enabbled) { sender.BtnDisabledBorder.Visibility = Visibility.Hidden; }
+            if (enabled) { sender.BtnDisabledBorder.Visibility = Visibility.Hidden; }
             else { sender.BtnDisabledBorder.Visibility = Visibility.Visible; }
         }
 

@@ -27,7 +27,7 @@ namespace CalvoMex.UI.Controls
             "HideTabSeperator",
             typeof(bool),
             typeof(EZMTabItemGroup),
-            new PropertyMetadata(ShowTabSeperatorChanged));
+            new PropertyMetadata(HideTabSeperatorChanged));
 
         /// <summary>
         /// MinBarWidth is an int. The change handler copies it onto the inner ItemsControl's
@@ -89,7 +89,7 @@ namespace CalvoMex.UI.Controls
         /// Runs when HideTabSeperator changes and assigns the new value back to the same property.
         /// Setting an equal value does not raise this callback again, so it does not recurse.
         /// </summary>
-        private static void ShowTabSeperatorChanged(
+        private static void HideTabSeperatorChanged(
             DependencyObject sender,
             DependencyPropertyChangedEventArgs e)
         {

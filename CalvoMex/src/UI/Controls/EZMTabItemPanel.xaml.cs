@@ -49,7 +49,7 @@ namespace CalvoMex.UI.Controls
                 return;
 
             // Must match the Border name in EZMTabItemGroup.xaml.
-            const string borderEleonTabGroup = "RadiusBorder";
+            const string tabGroupBorderName = "RadiusBorder";
 
             //Only a single tab group
             if (StackItems.Count == 1)
@@ -58,7 +58,7 @@ namespace CalvoMex.UI.Controls
                 // else.
                 var SoleTabGroup = StackItems.First() as EZMTabItemGroup;
 
-                Border SoleTabGroupBorder = (Border)SoleTabGroup.FindName(borderEleonTabGroup);
+                Border SoleTabGroupBorder = (Border)SoleTabGroup.FindName(tabGroupBorderName);
 
                 // A sole group gets a full border with all four corners rounded.
                 SoleTabGroupBorder.Padding = new Thickness(1, 0, 1, 0);
@@ -70,7 +70,7 @@ namespace CalvoMex.UI.Controls
             var FirstTabItemGroup = StackItems.First() as EZMTabItemGroup;
             var LastTabItemGroup = StackItems.Last() as EZMTabItemGroup;
 
-            Border FirstTabGroupBorder = (Border)FirstTabItemGroup.FindName(borderEleonTabGroup);
+            Border FirstTabGroupBorder = (Border)FirstTabItemGroup.FindName(tabGroupBorderName);
             FirstTabGroupBorder.Padding = new Thickness(1, 0, 0, 0);
             FirstTabGroupBorder.BorderThickness = new Thickness(2.0, 2.0, 0, 2.0);
             FirstTabGroupBorder.CornerRadius = new CornerRadius(5.0, 0, 0, 5.0);
@@ -84,12 +84,12 @@ namespace CalvoMex.UI.Controls
 
             foreach (var element in AllTabGroupsExceptFirstAndLast)
             {
-                Border TabGroupBorder = ((Border)element.FindName(borderEleonTabGroup));
+                Border TabGroupBorder = ((Border)element.FindName(tabGroupBorderName));
                 TabGroupBorder.Padding = new Thickness(0, 1, 0, 1);
                 TabGroupBorder.BorderThickness = new Thickness(0, 2.0, 0, 2.0);
             }
 
-            Border LastTabGroupBorder = (Border)LastTabItemGroup.FindName(borderEleonTabGroup);
+            Border LastTabGroupBorder = (Border)LastTabItemGroup.FindName(tabGroupBorderName);
             LastTabGroupBorder.Padding = new Thickness(0, 0, 1, 0);
             LastTabGroupBorder.BorderThickness = new Thickness(0, 2.0, 2.0, 2.0);
             LastTabGroupBorder.CornerRadius = new CornerRadius(0, 5.0, 5.0, 0);

@@ -235,9 +235,9 @@ namespace CalvoMex.UI.Controls
             }
         }
 
-        private static void SetDisabledBorder(bool enabbled, EZMTabItemToggleButton sender)
+        private static void SetDisabledBorder(bool enabled, EZMTabItemToggleButton sender)
         {
-            if (enabbled)
+            if (enabled)
             {
                 sender.BtnDisabledBorder.Visibility = Visibility.Collapsed;
             }

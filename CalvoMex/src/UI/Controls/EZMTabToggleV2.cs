@@ -221,11 +221,11 @@ namespace CalvoMex.UI.Controls
         /// The overlay is hidden while enabled and shown while disabled. It does nothing if the
         /// template has no PART_Border.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMTabToggleV2 sender)
+        private static void SetDisabledBorder(bool enabled, EZMTabToggleV2 sender)
         {
             if (sender.partBorder == null) return;
 
-            if (enabbled)
+            if (enabled)
                 sender.partBorder.Visibility = System.Windows.Visibility.Hidden;
             else
                 sender.partBorder.Visibility = System.Windows.Visibility.Visible;

@@ -225,9 +225,9 @@ namespace CalvoMex.UI.Controls
         /// The overlay is semi-transparent white, drawn over the button. It is hidden while enabled
         /// and shown while disabled.
         /// </summary>
-        private static void SetDisabledBorder(bool enabbled, EZMToggleButton sender)
+        private static void SetDisabledBorder(bool enabled, EZMToggleButton sender)
         {
-            if (enabbled)
+            if (enabled)
                 sender.BtnDisabledBorder.Visibility = System.Windows.Visibility.Hidden;
             else
                 sender.BtnDisabledBorder.Visibility = System.Windows.Visibility.Visible;

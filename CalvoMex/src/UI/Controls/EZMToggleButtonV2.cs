@@ -257,12 +257,12 @@ namespace CalvoMex.UI.Controls
         /// When disabled, the button is dimmed to 40 % and the border overlay is shown. When
         /// enabled, the button is fully opaque and the overlay collapsed.
         /// </summary>
-        private void SetDisabledBorder(bool enabbled)
+        private void SetDisabledBorder(bool enabled)
         {
             if (partBorder == null)
                 return;
-            partButton.Opacity = enabbled ? 1.0 : 0.4;
-            partBorder.Visibility = enabbled ? Visibility.Collapsed : Visibility.Visible;
+            partButton.Opacity = enabled ? 1.0 : 0.4;
+            partBorder.Visibility = enabled ? Visibility.Collapsed : Visibility.Visible;
         }
 
 

@@ -103,8 +103,7 @@ namespace CalvoMex.UI.Windows
 
             // A false result means the download did not start; the completion handler is then
             // never expected and the subscriptions stay attached.
-            bool succes = DownloadCenterManagement.Download();
-            if (succes)
+            if (DownloadCenterManagement.Download())
             {
                 IsDownloading = true;
             }
@@ -161,12 +160,12 @@ namespace CalvoMex.UI.Windows
         /// <summary>
         /// With zero bytes received no rate is known yet, so zero is returned.
         /// </summary>
-        private double CalculateRemainingTime(long total, long receieved)
+        private double CalculateRemainingTime(long total, long received)
         {
-            if (receieved <= 0)
+            if (received <= 0)
                 return 0;
             double timeElapsed = (DateTime.Now - _startTime).TotalSeconds;
-            return ((timeElapsed * total) / receieved) - timeElapsed;
+            return ((timeElapsed * total) / received) - timeElapsed;
         }
         #endregion
 

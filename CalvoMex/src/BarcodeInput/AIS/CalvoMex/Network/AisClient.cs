@@ -53,9 +53,9 @@ namespace CalvoMex.BarcodeInput.AIS.CalvoMex.Network
 
                 // A CR in the middle of a chunk is missed; only the final byte received is
                 // checked.
-                var isLast = Convert.ToChar(buffer[offset - 1]);
+                var lastChar = Convert.ToChar(buffer[offset - 1]);
 
-                if (isLast.ToString() == Port.NewLine)
+                if (lastChar.ToString() == Port.NewLine)
                     return Encoding.UTF8.GetString(buffer, 0, offset - Port.NewLine.Length);
             }
         }
