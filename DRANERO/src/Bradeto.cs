@@ -323,14 +323,14 @@ namespace DRANERO
                             // stay null, and a result is still built and delivered.
                             if (tmu.Length >= 4)
                             {
-                                bool isE = tmu[0] == '1';
-                                bool isC = tmu[1] == '1';
-                                bool isP = tmu[2] == '1';
+                                bool isV167 = tmu[0] == '1';
+                                bool isC167 = tmu[1] == '1';
+                                bool isX167 = tmu[2] == '1';
                                 softClose = tmu[3] == '1';
                                 // If several model bits are set, the first in the order V167,
                                 // C167, X167 wins. SoftClose is taken independently of the model
                                 // bits.
-                                modelId = isE ? "V167" : isC ? "C167" : isP ? "X167" : null;
+                                modelId = isV167 ? "V167" : isC167 ? "C167" : isX167 ? "X167" : null;
                                 if (modelId == null)
                                 {
                                     OnLog(this, $"{emdv}: none of the known model bits (V167/C167/X167) were set in TP=\"{tmu}\" — model is unrecognized, NOT the same as soft-close.");

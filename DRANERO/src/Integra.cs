@@ -241,7 +241,7 @@ namespace DRANERO
                         {
                             IsOk = false,
                             FaultCode = Integra.FaultCode.UnknownTelegram,
-                            BlockCounter = Integra.BlockCounter.Lubrication,
+                            BlockCounter = Integra.BlockCounter.Placeholder,
                             Information = bytes[0],
                             Source = bytes[1],
                             Objective = bytes[2],
@@ -784,9 +784,9 @@ namespace DRANERO
 
             public BlockCounter(Text counter)
             {
-                // "____" maps to Lubrication. Any other text must parse to a number from 0 to
+                // "____" maps to Placeholder. Any other text must parse to a number from 0 to
                 // 9999, or Parse or the range check throws.
-                this = counter == "____" ? BlockCounter.Lubrication : new BlockCounter(SmallInteger.Parse(counter));
+                this = counter == "____" ? BlockCounter.Placeholder : new BlockCounter(SmallInteger.Parse(counter));
             }
 
             public static Integra.BlockCounter Sync
@@ -797,7 +797,7 @@ namespace DRANERO
                 }
             }
 
-            public static Integra.BlockCounter Lubrication
+            public static Integra.BlockCounter Placeholder
             {
                 get
                 {
@@ -817,7 +817,7 @@ namespace DRANERO
             /// Formats as four digits, for example 42 becomes "0042", or as "____" for the
             /// placeholder.
             /// </summary>
-            public override Text ToString() => this == Integra.BlockCounter.Lubrication ? "____" : this.ToString("D4");
+            public override Text ToString() => this == Integra.BlockCounter.Placeholder ? "____" : this.ToString("D4");
 
             public Text ToString(Text format) => this.counter.ToString(format);
         }
@@ -916,7 +916,7 @@ namespace DRANERO
                 // The four block counter characters are at offsets 5 to 8. Bytes 9 to 15 repeat
                 // the fields of the telegram being acknowledged. The whole acknowledgement is 16
                 // bytes plus the null byte written by the caller.
-                ASCII.GetBytes(this.BlockCounter == Integra.BlockCounter.Lubrication ? "____" : this.BlockCounter.ToString("D4"), 0, 4, telegram, 5);
+                ASCII.GetBytes(this.BlockCounter == Integra.BlockCounter.Placeholder ? "____" : this.BlockCounter.ToString("D4"), 0, 4, telegram, 5);
                 telegram[ 9] = this.Information;
                 telegram[10] = this.Source;
                 telegram[11] = this.Objective;
