@@ -40,8 +40,7 @@ namespace RendaBex
             ToMain.IsEnabled = false;
             PrepareDropDownList();
             // A second wizard window opens alongside this one.
-            MainWizardWindow wizpg = new MainWizardWindow(); 
-            wizpg.Show();
+            new MainWizardWindow().Show();
         }
 
         #region Main Window
@@ -530,15 +529,15 @@ namespace RendaBex
             foreach (var obj in devList)
             {
                 var strDevName = (string)obj.GetPropertyValue("Caption");
-                var strPnPDeviceID = (string)obj.GetPropertyValue("Description");
+                var strDescription = (string)obj.GetPropertyValue("Description");
 
                 //substring gets rid of everything but the serial port name randomly in parenthesis
                 var serialPortIfDescriptionIsOnlySerialPort =
-                    strDevName.Substring(strPnPDeviceID.Length + 2, strDevName.Length - strPnPDeviceID.Length - 3);
+                    strDevName.Substring(strDescription.Length + 2, strDevName.Length - strDescription.Length - 3);
 
                 myDevList.Add(new ComboBoxPairs(
                     serialPortIfDescriptionIsOnlySerialPort,
-                    serialPortIfDescriptionIsOnlySerialPort + " (" + strPnPDeviceID + ")"
+                    serialPortIfDescriptionIsOnlySerialPort + " (" + strDescription + ")"
                 ));
             }
             // Disposing the collection releases the WMI objects it holds.

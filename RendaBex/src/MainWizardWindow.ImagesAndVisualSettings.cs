@@ -194,34 +194,34 @@ namespace RendaBex
                 // example a name ending in "LF" gives "LF". The switch below only turns that code
                 // into a readable name for the prompt.
                 string toloc = checkedbox.Name.Substring(checkedbox.Name.Length - 2, 2);
-                string fromloc = "";
+                string tolocName = "";
                 string usrselection = checkedbox.SelectedItem.ToString();
 
                 switch (toloc.ToUpper())
                 {
                     case "LF":
-                        fromloc = "Left Front";
+                        tolocName = "Left Front";
                         break;
                     case "RF":
-                        fromloc = "Right Front";
+                        tolocName = "Right Front";
                         break;
                     case "LR":
-                        fromloc = "Left Rear";
+                        tolocName = "Left Rear";
                         break;
                     case "RR":
-                        fromloc = "Right Rear";
+                        tolocName = "Right Rear";
                         break;
                     case "TK":
-                        fromloc = "Trunk";
+                        tolocName = "Trunk";
                         break;
                     case "HD":
-                        fromloc = "Hood";
+                        tolocName = "Hood";
                         break;
                 }
 
-                // If the code matches none of the cases, fromloc stays empty and the prompt shows
+                // If the code matches none of the cases, tolocName stays empty and the prompt shows
                 // a blank location name.
-                MessageBoxResult usrresult = DXMessageBox.Show("Would you like to overwrite data from " + fromloc + " with data from " + usrselection + "? ", "Copy Data?", MessageBoxButton.YesNo);
+                MessageBoxResult usrresult = DXMessageBox.Show("Would you like to overwrite data from " + tolocName + " with data from " + usrselection + "? ", "Copy Data?", MessageBoxButton.YesNo);
 
                 if (usrresult == MessageBoxResult.Yes)
                 {
@@ -404,9 +404,9 @@ namespace RendaBex
 
         private void btnUpdatePLSUI_Click(object sender, RoutedEventArgs e)
         {
-            bool test = TheViewModel.IntManager.SaveAllFiles();
+            bool saved = TheViewModel.IntManager.SaveAllFiles();
 
-            if (test == true)
+            if (saved == true)
             {
                 Console.WriteLine("Visual Settings Saved");
             }
@@ -418,8 +418,8 @@ namespace RendaBex
 
         private void btnJustSaveVisualSettings_Click(object sender, RoutedEventArgs e)
         {
-            bool test = TheViewModel.IntManager.SaveAllFiles();
-            if (test == true)
+            bool saved = TheViewModel.IntManager.SaveAllFiles();
+            if (saved == true)
             {
                 Console.WriteLine("Visual Settings Saved");
             }
@@ -434,7 +434,7 @@ namespace RendaBex
         /// </summary>
         private void btnImportVSFile_Click(object sender, RoutedEventArgs e)
         {
-            string AppendText = "";
+            string FileName = "";
 
             System.Windows.Forms.OpenFileDialog fileDialog = new System.Windows.Forms.OpenFileDialog();
 
@@ -446,9 +446,9 @@ namespace RendaBex
 
             if (dr == System.Windows.Forms.DialogResult.OK)
             {
-                AppendText = fileDialog.FileName;
+                FileName = fileDialog.FileName;
 
-                bool ImportSuccess = TheViewModel.ProfMan.ImportVisualSettingsFile(AppendText);
+                bool ImportSuccess = TheViewModel.ProfMan.ImportVisualSettingsFile(FileName);
 
                 if (ImportSuccess == true)
                 {
@@ -522,8 +522,7 @@ namespace RendaBex
         private void checkadditional_HasFocus(object sender, RoutedEventArgs e)
         {
             TextBox checkme = sender as TextBox;
-            string input = checkme.Text;
-            whatsupnowsweeds = input;
+            textOnFocus = checkme.Text;
         }
 
         /// <summary>
@@ -537,19 +536,19 @@ namespace RendaBex
             if (string.IsNullOrEmpty(input))
             {
                 lostfocustxtbox = checkme;
-                checkme.Text = whatsupnowsweeds;
+                checkme.Text = textOnFocus;
                 DXMessageBox.Show("Cannot leave this field empty");
             }
             else if (profilesTab.illegalCharList.Any(input.Contains))
             {
                 lostfocustxtbox = checkme;
-                checkme.Text = whatsupnowsweeds;
+                checkme.Text = textOnFocus;
                 DXMessageBox.Show("You cannot use \\/:*?<>| in your text");
             }
             else
             {
                 lostfocustxtbox = null;
-                whatsupnowsweeds = checkme.Text;
+                textOnFocus = checkme.Text;
             }
 
         }

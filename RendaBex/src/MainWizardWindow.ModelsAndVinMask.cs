@@ -252,11 +252,11 @@ public partial class MainWizardWindow : DXWindow
 
         // Index of the last combo entry, read after the dialog closes, on the assumption that a
         // newly created model is added at the end of the list.
-        var data = CarCmbBox.Items.Count - 1;
+        var lastIndex = CarCmbBox.Items.Count - 1;
 
         AddDefaultVinPattern();
 
-        CycleCarTols(data, 0);
+        CycleCarTols(lastIndex, 0);
 
         ToleranceTabs.SelectedItem = ToleranceTabs.Items[0];
 

@@ -215,10 +215,10 @@ namespace RendaBex
         }
         private void ShiftTimeCB_Loaded(object sender, RoutedEventArgs e)
         {
-            var ComboBox = sender as ComboBox;
+            var comboBox = sender as ComboBox;
             // Loaded can fire again when the control re-enters the visual tree. Without this check
             // the 96 time entries would be added a second time.
-            if (ComboBox.Items.Count > 0)
+            if (comboBox.Items.Count > 0)
             {
                 // Assume it's already been loaded...
                 return;
@@ -231,7 +231,7 @@ namespace RendaBex
             {
                 // "HH" is the 24-hour format. The items read "13:00", not "1:00 PM", even though
                 // the start value was parsed from an AM string.
-                ComboBox.Items.Add(time.ToString("HH:mm"));
+                comboBox.Items.Add(time.ToString("HH:mm"));
             }
         }
         private List<string> PopulateShiftTime()

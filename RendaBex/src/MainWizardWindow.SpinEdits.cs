@@ -22,9 +22,7 @@ namespace RendaBex
         /// </summary>
         public void OnRFRadiusSpin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = rfRadiusnew;
-            var text = textEdit.Text;
-            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RFRadius = text;
+            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RFRadius = rfRadiusnew.Text;
         }
 
         /// <summary>
@@ -32,22 +30,16 @@ namespace RendaBex
         /// </summary>
         public void OnRRRadiusSpin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = rrRadiusnew;
-            var text = textEdit.Text;
-            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RRRadius = text;
+            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.RRRadius = rrRadiusnew.Text;
         }
 
         public void OnTrunkRadiusSpin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = TKRadiusnew;
-            var text = textEdit.Text;
-            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.TKRadius = text;
+            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.TKRadius = TKRadiusnew.Text;
         }
         public void OnHoodRadiusSpin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = HDRadiusnew;
-            var text = textEdit.Text;
-            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.HDRadius = text;
+            TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.HDRadius = HDRadiusnew.Text;
         }
         #endregion
 
@@ -59,15 +51,11 @@ namespace RendaBex
         /// </summary>
         public void gridrowspin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtGridRow2;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.RowCount = text;
+            TheViewModel.IntManager.RowCount = txtGridRow2.Text;
         }
         public void gridcolspin_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtGridCol2;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.ColCount = text;
+            TheViewModel.IntManager.ColCount = txtGridCol2.Text;
         }
         /// <summary>
         /// SelectedControl must be set before any of these field handlers runs, or the assignment
@@ -75,40 +63,28 @@ namespace RendaBex
         /// </summary>
         public void txtrow_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtrow;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedControl.Row = text;
+            TheViewModel.IntManager.SelectedControl.Row = txtrow.Text;
         }
         public void txtrowspan_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtrowspan;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedControl.RowSpan = text;
+            TheViewModel.IntManager.SelectedControl.RowSpan = txtrowspan.Text;
         }
         public void txtcolumn_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtcolumn;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedControl.Column = text;
+            TheViewModel.IntManager.SelectedControl.Column = txtcolumn.Text;
         }
         public void txtcolumnspan_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtcolumnspan;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedControl.ColumnSpan = text;
+            TheViewModel.IntManager.SelectedControl.ColumnSpan = txtcolumnspan.Text;
         }
 
         public void txtchartrow_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartGridRow2;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.GraphsRowCount = text;
+            TheViewModel.IntManager.GraphsRowCount = txtchartGridRow2.Text;
         }
         public void txtchartcol_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartGridCol2;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.GraphsColCount = text;
+            TheViewModel.IntManager.GraphsColCount = txtchartGridCol2.Text;
         }
         /// <summary>
         /// SelectedGraph must be non-null when a chart placement field loses focus, or the
@@ -116,27 +92,19 @@ namespace RendaBex
         /// </summary>
         public void txtgraphrow_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartrow;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedGraph.Row = text;
+            TheViewModel.IntManager.SelectedGraph.Row = txtchartrow.Text;
         }
         public void txtgraphcol_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartcolumn;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedGraph.Column = text;
+            TheViewModel.IntManager.SelectedGraph.Column = txtchartcolumn.Text;
         }
         public void txtgraphrowspan_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartrowspan;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedGraph.RowSpan = text;
+            TheViewModel.IntManager.SelectedGraph.RowSpan = txtchartrowspan.Text;
         }
         public void txtgraphcolspan_LostFocus(object sender, RoutedEventArgs e)
         {
-            var textEdit = txtchartcolumnspan;
-            var text = textEdit.Text;
-            TheViewModel.IntManager.SelectedGraph.ColumnSpan = text;
+            TheViewModel.IntManager.SelectedGraph.ColumnSpan = txtchartcolumnspan.Text;
         }
 
         #endregion
@@ -148,8 +116,8 @@ namespace RendaBex
             // TryParse uses the current culture. With a comma-decimal culture, "2,5" steps to
             // "1,5". Text that does not parse, including null, resets the value to 0 instead of
             // stepping it.
-            var rez = double.TryParse(TheViewModel.SettingManager.Setting.SelectedSpeedAngleTxt, out double i);
-            if (rez)
+            var parsed = double.TryParse(TheViewModel.SettingManager.Setting.SelectedSpeedAngleTxt, out double i);
+            if (parsed)
                 i--;
             else
                 i = 0;
@@ -163,8 +131,8 @@ namespace RendaBex
         {
             // Same parse rule as btnSpeedDown_Click: "2.5" becomes "3.5", and unparsable text
             // becomes "0".
-            var rez = double.TryParse(TheViewModel.SettingManager.Setting.SelectedSpeedAngleTxt, out double i);
-            if (rez)
+            var parsed = double.TryParse(TheViewModel.SettingManager.Setting.SelectedSpeedAngleTxt, out double i);
+            if (parsed)
                 i++;
             else
                 i = 0;

@@ -374,19 +374,18 @@ namespace RendaBex
                 string name =  grid.Name;
                 if (name.Contains(loc))
                 {
-                    string tolType = name.Substring(4, 2);
+                    string door = name.Substring(4, 2);
                     // The new panel goes into the last existing row definition, at index Count -
                     // 1.
-                    StackPanel tolStack = AddTolStack(grid.RowDefinitions.Count-1, tolType, type);
+                    StackPanel tolStack = AddTolStack(grid.RowDefinitions.Count-1, door, type);
                     grid.Children.Add(tolStack);
                     Grid.SetRow(tolStack, grid.RowDefinitions.Count - 1 );
-                    int itter = grid.RowDefinitions.Count - 1;
-                    int itter2 = itter;
+                    int lastRow = grid.RowDefinitions.Count - 1;
                     // Only buttons whose name contains the last row's number stay visible. For
                     // example, with rows 0 to 2, only buttons whose name contains "2" are shown.
                     foreach (Button btn in FindVisualChildren<Button>(grid))
                     {
-                        string thenum = itter2.ToString();
+                        string thenum = lastRow.ToString();
                         if (!btn.Name.Contains(thenum))
                         {
                             btn.Visibility = Visibility.Hidden;

@@ -99,7 +99,7 @@ namespace RendaBex
 
         private bool initialtabtol = false;
 
-        private string whatsupnowsweeds = "";
+        private string textOnFocus = "";
 
         #region Main Window UI Methods
         public MainWizardWindow()
@@ -141,9 +141,9 @@ namespace RendaBex
             // instead.
             if (settingsTab.rbSpeedPod.IsChecked == true)
             {
-                foreach (CarModelSheet gap in TheViewModel.TolManager.SelectedWorkbook.CarModelList)
+                foreach (CarModelSheet car in TheViewModel.TolManager.SelectedWorkbook.CarModelList)
                 {
-                    gap.IsSpeedMode = true;
+                    car.IsSpeedMode = true;
                 }
 
                 settingsTab.cmbEnergy.IsEnabled = false;
@@ -206,8 +206,7 @@ namespace RendaBex
         {
             try
             {
-                var window = new SoftwareAdminWindow(CheckForUpdates, App.MyProductChecker);
-                window.ShowDialog();
+                new SoftwareAdminWindow(CheckForUpdates, App.MyProductChecker).ShowDialog();
             }
             catch (Exception ex)
             {
@@ -332,12 +331,9 @@ namespace RendaBex
                 Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png"
             };
 
-            var updateProfileWithImage = dialog.ShowDialog();
-
-            if (updateProfileWithImage == System.Windows.Forms.DialogResult.OK)
+            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                string filename = dialog.FileName;
-                TheViewModel.SetCarImage(filename);
+                TheViewModel.SetCarImage(dialog.FileName);
             }
         }
 
@@ -422,7 +418,7 @@ namespace RendaBex
             {
                 if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
                 {
-                    int num1 = 1;
+                    int position = 1;
                     string vin = "";
                     for (int i = 0; i < num; i++)
                     {
@@ -433,13 +429,13 @@ namespace RendaBex
                         ColumnDefinition gridC = new ColumnDefinition();
                         gridC.Width = new GridLength(1, GridUnitType.Auto);
                         GridVinPattern.ColumnDefinitions.Add(gridC);
-                        StackPanel sp = AddNewVinStack(num1);
+                        StackPanel sp = AddNewVinStack(position);
                         GridVinPattern.Children.Add(sp);
                         // Each stack gets a 1-based label that matches its 0-based column plus
                         // one.
                         GridVinPattern.HorizontalAlignment = HorizontalAlignment.Center;
                         Grid.SetColumn(sp, i);
-                        num1++;
+                        position++;
                     }
 
                     TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.VinMask = vin;
@@ -484,17 +480,17 @@ namespace RendaBex
             {
                 if (TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel != null)
                 {
-                    int num1 = 1;
+                    int position = 1;
                     for (int i = 0; i < num; i++)
                     {
                         ColumnDefinition gridC = new ColumnDefinition();
                         gridC.Width = new GridLength(1, GridUnitType.Auto);
                         GridVinPattern.ColumnDefinitions.Add(gridC);
-                        StackPanel sp = AddExistingVinStack(num1, vin);
+                        StackPanel sp = AddExistingVinStack(position, vin);
                         GridVinPattern.Children.Add(sp);
                         GridVinPattern.HorizontalAlignment = HorizontalAlignment.Center;
                         Grid.SetColumn(sp, i);
-                        num1++;
+                        position++;
                     }
                 }
             }
@@ -682,15 +678,15 @@ namespace RendaBex
         #region Dynamic Tol Buttons
         private void Addtable_Click(object sender, RoutedEventArgs e)
         {
-            var test = ((Button)sender).Name;
+            var buttonName = ((Button)sender).Name;
             // The button name carries the row number followed by the grid name. For example,
             // "Add2LF" gives num "2", gridName "LF" and newnum 3. Convert.ToInt32 throws if the
             // name has no digits.
-            var num = Regex.Match(test, @"\d+").Value;
-            var gridName = test.Substring(test.IndexOfAny("0123456789".ToCharArray()) + 1);
+            var num = Regex.Match(buttonName, @"\d+").Value;
+            var gridName = buttonName.Substring(buttonName.IndexOfAny("0123456789".ToCharArray()) + 1);
             var newnum = Convert.ToInt32(num) + 1;
             Regex regex = new Regex(@"\d+");
-            Match match = regex.Match(test);
+            Match match = regex.Match(buttonName);
             int index = 0; // Default value if no match found
 
             // Check for the match and extract alphabetic characters
@@ -698,13 +694,13 @@ namespace RendaBex
             {
                 index = match.Index;
                 // The grid name starts right after the row number digits.
-                gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
+                gridName = buttonName.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
             }
             else
             {
 
             }
-            Grid G1 = null;
+            Grid grid = null;
             // The first visual Grid whose name contains gridName wins, so a grid name that is a
             // substring of an earlier grid's name would pick the wrong grid.
             foreach (Grid child in FindVisualChildren<Grid>(MainGrid))
@@ -712,23 +708,23 @@ namespace RendaBex
 
                 if (child.Name.Contains(gridName))
                 {
-                    G1 = child;
+                    grid = child;
 
                     break;
                 }
             }
             //create a rowdefinition
-            int preCount = G1.RowDefinitions.Count();
+            int preCount = grid.RowDefinitions.Count();
             RowDefinition gridR = new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) };
-            G1.RowDefinitions.Add(gridR);
-            int postCount = G1.RowDefinitions.Count();
+            grid.RowDefinitions.Add(gridR);
+            int postCount = grid.RowDefinitions.Count();
             StackPanel sp = AddStackPanel(newnum, gridName);
-            G1.Children.Add(sp);
+            grid.Children.Add(sp);
             // Set the row position of the panel in the grid.
             Grid.SetRow(sp, newnum);
             // Buttons whose names do not contain the new number are hidden, so only the newest row
             // keeps its add and delete buttons.
-            foreach (Button b in FindVisualChildren<Button>(G1))
+            foreach (Button b in FindVisualChildren<Button>(grid))
             {
                 if (!b.Name.Contains(newnum.ToString()))
                 {
@@ -743,19 +739,19 @@ namespace RendaBex
             // Nothing is removed unless the user confirms.
             if (DXMessageBox.Show("Are you sure you want to delete this Age/Tolerance?", "Delete?", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
             {
-                var test = ((Button)sender).Name;
-                var num = Regex.Match(test, @"\d+").Value;
-                var gridName = test.Substring(test.IndexOfAny("0123456789".ToCharArray()) + 1);
+                var buttonName = ((Button)sender).Name;
+                var num = Regex.Match(buttonName, @"\d+").Value;
+                var gridName = buttonName.Substring(buttonName.IndexOfAny("0123456789".ToCharArray()) + 1);
                 var num2 = Convert.ToInt32(num);
                 Regex regex = new Regex(@"\d+");
-                Match match = regex.Match(test);
+                Match match = regex.Match(buttonName);
                 int index = 0; // Default value if no match found
 
                 // Check for the match and extract alphabetic characters
                 if (match.Success)
                 {
                     index = match.Index;
-                    gridName = test.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
+                    gridName = buttonName.Substring(index + match.Length).Trim();  // Substring from the end of the numbers to cut out spaces
                 }
                 else
                 {
@@ -764,13 +760,13 @@ namespace RendaBex
                 var num3 = Convert.ToInt32(num);
                 var delnum = Convert.ToInt32(num3 - 1);
 
-                Grid G1 = null;
+                Grid grid = null;
                 foreach (Grid child in FindVisualChildren<Grid>(MainGrid))
                 {
 
                     if (child.Name.Contains(gridName))
                     {
-                        G1 = child;
+                        grid = child;
 
                         break;
                     }
@@ -778,12 +774,12 @@ namespace RendaBex
 
                 // The child index and the row index are the same here, so children must have been
                 // added in row order.
-                G1.Children.RemoveAt(num3);
-                G1.RowDefinitions.RemoveAt(num3);
+                grid.Children.RemoveAt(num3);
+                grid.RowDefinitions.RemoveAt(num3);
                 // After a delete, the previous row's buttons are shown again and all others are
                 // hidden, so the add and delete buttons stay on the last row.
                 num2 -= 1;
-                foreach (Button b in FindVisualChildren<Button>(G1))
+                foreach (Button b in FindVisualChildren<Button>(grid))
                 {
                     if (!b.Name.Contains(num2.ToString()))
                     {

@@ -24,12 +24,12 @@ namespace RendaBex.Model
                 var ports = searcher.Get().Cast<ManagementBaseObject>().ToList();
                 // Only ports reported both by the OS and by WMI with a matching DeviceID are
                 // considered; the caption of this port becomes the device name.
-                var tList = (from n in portnames
+                var names = (from n in portnames
                              join p in ports on n equals p["DeviceID"].ToString()
                              where n == PortName
                              select p["Caption"]?.ToString()).ToList();
 
-                DeviceName = tList.FirstOrDefault();
+                DeviceName = names.FirstOrDefault();
             }
         }
         public override string ToString()

@@ -1109,20 +1109,20 @@ namespace RendaBex.ViewModel
                         if (pName.Length != 0)
                         {
                             Process proc = Process.GetCurrentProcess();
-                            var valid = 0;
+                            var index = 0;
                             // GetProcessesByName returns processes in no fixed order, so if this
                             // process is itself named "PLS" it can come first; index 1 is then
                             // used so the window focused belongs to the other instance. If this
                             // process is the only "PLS" entry, index 1 is out of range and throws.
                             if (pName[0].Id == proc.Id)
                             {
-                                valid = 1;
+                                index = 1;
                             }
 
                             // MainWindowHandle is IntPtr.Zero when the process has no visible main
                             // window; the IsIconic and SetForegroundWindow calls then act on no
                             // window.
-                            var hWnd = pName[valid].MainWindowHandle;
+                            var hWnd = pName[index].MainWindowHandle;
                             // A minimized window has to be restored first, because
                             // SetForegroundWindow alone leaves it minimized on the taskbar.
                             if (IsIconic(hWnd))

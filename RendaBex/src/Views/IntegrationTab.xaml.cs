@@ -78,8 +78,7 @@ namespace RendaBex.Views
                                 // connect.
                                 if (!string.IsNullOrWhiteSpace(TheViewModel.SettingManager.Setting.SelectedScannerComString))
                                 {
-                                    var results = TheViewModel.SettingManager.AttemptScannerCOMConnect();
-                                    if (results) scanners += 1;
+                                    if (TheViewModel.SettingManager.AttemptScannerCOMConnect()) scanners += 1;
                                     else DevExpress.Xpf.Core.DXMessageBox.Show("Failure to connect to scanner", "Failed Connection", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk);
                                 }
                                 else
@@ -131,8 +130,7 @@ namespace RendaBex.Views
             // Cancelling the folder dialog keeps the current inspection export path.
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                string selectedPath = dlg.SelectedPath;
-                TheViewModel.SettingManager.Setting.ExportInspPath = selectedPath;                
+                TheViewModel.SettingManager.Setting.ExportInspPath = dlg.SelectedPath;                
             }
         }
 
@@ -156,8 +154,7 @@ namespace RendaBex.Views
             // The CSV export path changes only when the dialog returns OK.
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                string selectedPath = dlg.SelectedPath;
-                TheViewModel.SettingManager.Setting.ExportPath = selectedPath;
+                TheViewModel.SettingManager.Setting.ExportPath = dlg.SelectedPath;
             }
         }
 
@@ -172,8 +169,7 @@ namespace RendaBex.Views
             // unchanged.
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                string selectedPath = dlg.SelectedPath;
-                TheViewModel.SettingManager.Setting.TxtExportPath = selectedPath;
+                TheViewModel.SettingManager.Setting.TxtExportPath = dlg.SelectedPath;
             }
         }
 

@@ -220,7 +220,7 @@ namespace RendaBex.Views
         private void btnBrowseClientImage_Click(object sender, RoutedEventArgs e)
         {
             //Get everything ready
-            string tempstring = "";
+            string imagePath = "";
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Title = "Select File To Use As Image";
             openFileDialog.Filter = "Image files (*.jpg, *.jpeg, *.jpe, *.jfif, *.png) | *.jpg; *.jpeg; *.jpe; *.jfif; *.png";
@@ -231,13 +231,13 @@ namespace RendaBex.Views
             //Check result
             if (result == DialogResult.OK)
             {
-                tempstring = openFileDialog.FileName;
+                imagePath = openFileDialog.FileName;
             }
 
             //Update settings and textbox
-            if (tempstring != "")
+            if (imagePath != "")
             {
-                TheViewModel.SettingManager.Setting.ClientImage = tempstring;
+                TheViewModel.SettingManager.Setting.ClientImage = imagePath;
             }
 
         }
@@ -253,7 +253,7 @@ namespace RendaBex.Views
             if (cb.SelectedItem == null)
                 return;
 
-            var CurrentMode = cb.SelectedItem.ToString();
+            var CurrentUnit = cb.SelectedItem.ToString();
 
             // Only the exact text "0" counts as zero here, so "0.00" is still overwritten.
             // IsChecked != true also covers an indeterminate checkbox.
@@ -264,7 +264,7 @@ namespace RendaBex.Views
             else
             {
                 // For example, choosing mm/s puts 100 in the gap box, and choosing m/s puts .1.
-                switch (CurrentMode)
+                switch (CurrentUnit)
                 {
                     case "mm/s":
                         txtbxGap.Text = "100";
@@ -384,12 +384,12 @@ namespace RendaBex.Views
                 o = LVDoorOrder.Items.GetItemAt(LVDoorOrder.SelectedIndex - 1);
                 // Door names must be unique here too, since IndexOf returns the first match.
                 x = TheViewModel.SettingManager.DoorList.IndexOf(o.ToString());
-                string test = TheViewModel.SettingManager.DoorList[LVDoorOrder.SelectedIndex - 1];
+                string movedDoor = TheViewModel.SettingManager.DoorList[LVDoorOrder.SelectedIndex - 1];
                 TheViewModel.SettingManager.DoorList.RemoveAt(LVDoorOrder.SelectedIndex - 1);
                 // Relies on the selection moving with its item, here after RemoveAt. E.g. [A,B,C]
                 // with A selected: the index rises to 1 (B). Removing A gives [B,C] with B at 0.
                 // Inserting A at 1 gives [B,A,C], and x becomes 1.
-                TheViewModel.SettingManager.DoorList.Insert(LVDoorOrder.SelectedIndex + 1, test);
+                TheViewModel.SettingManager.DoorList.Insert(LVDoorOrder.SelectedIndex + 1, movedDoor);
                 x++; //Since we removed an item above it the item index decreased by 1
             }
 
@@ -433,9 +433,9 @@ namespace RendaBex.Views
                 {
                     o = LVDoorOrder.Items.GetItemAt(LVDoorOrder.SelectedIndex - 1);
                     x = TheViewModel.SettingManager.DoorList.IndexOf(o.ToString());
-                    string test = TheViewModel.SettingManager.DoorList[LVDoorOrder.SelectedIndex - 1];
+                    string movedDoor = TheViewModel.SettingManager.DoorList[LVDoorOrder.SelectedIndex - 1];
                     TheViewModel.SettingManager.DoorList.RemoveAt(LVDoorOrder.SelectedIndex - 1);
-                    TheViewModel.SettingManager.DoorList.Insert(LVDoorOrder.SelectedIndex + 1, test);
+                    TheViewModel.SettingManager.DoorList.Insert(LVDoorOrder.SelectedIndex + 1, movedDoor);
                     x++; //Since we removed an item above it the item index decreased by 1
                 }
             }

@@ -142,8 +142,7 @@ namespace RendaBex.Core.DBSettings
             }
             string pathName = System.IO.Path.Combine(AppFullPath, DBName); ;
             //Wipe our Values
-            PLSDataContext temp = new PLSDataContext("Database");
-            DbSet<PLSMeasurements> LocalDayMeas = temp.PLSValues;
+            DbSet<PLSMeasurements> LocalDayMeas = new PLSDataContext("Database").PLSValues;
 
             //Remove all PLSValues
             LocalDayMeas.RemoveRange(LocalDayMeas);
@@ -180,10 +179,10 @@ namespace RendaBex.Core.DBSettings
             }
             if (System.IO.File.Exists(pathName))
             {
-                string pathName2 = System.IO.Path.Combine(AppFullPath, "DailyDB\\data" + x.ToString("yyyy/MM/dd").Replace("/", "-") + ".mdf");
+                string dailyPathName = System.IO.Path.Combine(AppFullPath, "DailyDB\\data" + x.ToString("yyyy/MM/dd").Replace("/", "-") + ".mdf");
                 // Overwrite is on, so running the split again for the same day replaces that day's
                 // file.
-                File.Copy(pathName, pathName2, true);
+                File.Copy(pathName, dailyPathName, true);
             }
         }
 
@@ -198,8 +197,7 @@ namespace RendaBex.Core.DBSettings
             // The timestamp in the name keeps each export from overwriting an earlier one.
             string backupDBPath = EXPORT_PATH + "DatabaseExport_" + DateTime.Now.ToFileTime().ToString() + ".csv";  //Export .csv Name
 
-            var log = System.IO.File.Create(backupDBPath);
-            log.Close();
+            System.IO.File.Create(backupDBPath).Close();
 
             List<string> csv = new List<string>();
 
@@ -212,7 +210,7 @@ namespace RendaBex.Core.DBSettings
             {
                 // Values are joined with commas and no quoting, so a comma inside a value would
                 // shift the columns after it.
-                string PLSMeasurements = (
+                string row = (
                    measurement.TimeStamp + "," +
                    measurement.Vin + "," +
                    measurement.ModelId + "," +
@@ -234,7 +232,7 @@ namespace RendaBex.Core.DBSettings
                    );
 
                 //Catted file
-                csv.Add(PLSMeasurements);
+                csv.Add(row);
             }
             File.WriteAllLines(backupDBPath, csv);
             DXMessageBox.Show("Database reset. Data backed up at " + backupDBPath, "Database reset");

@@ -32,11 +32,11 @@ namespace RendaBex.Core.Profile
             if (File.Exists(profilepath))
             {
                 this.ProfilePath = profilepath;
-                int LastSs = ProfilePath.LastIndexOf("\\");
+                int LastSlash = ProfilePath.LastIndexOf("\\");
                 int LastDot = ProfilePath.LastIndexOf(".");
                 // Takes the text between the last backslash and the last dot, so "C:\P\Shop.zip"
-                // gives LastSs = 4, LastDot = 9 and Substring(5, 4) = "Shop".
-                ProfileName = ProfilePath.Substring(LastSs + 1, (LastDot - LastSs) - 1);
+                // gives LastSlash = 4, LastDot = 9 and Substring(5, 4) = "Shop".
+                ProfileName = ProfilePath.Substring(LastSlash + 1, (LastDot - LastSlash) - 1);
             }
         }
         public string ProfileName

@@ -586,8 +586,7 @@ namespace RendaBex.Core.Profile
         /// <returns></returns>
         public bool CreateFileHolderFromSelectedProfile(string filename)
         {
-            ProfileFileHolderClass holder = new ProfileFileHolderClass(filename);
-            SelectedImport = holder;
+            SelectedImport = new ProfileFileHolderClass(filename);
             SelectedImport.GetAvailableFiles();
             if (SelectedImport.ProfileImported)
             {
@@ -637,8 +636,7 @@ namespace RendaBex.Core.Profile
                     {
                         int startIndex = text.IndexOf('-') + 1;
                         int length = text.Length - startIndex;
-                        string txtProfileName = text.Substring(startIndex, length);
-                        CurrentLoadedProfile = txtProfileName;
+                        CurrentLoadedProfile = text.Substring(startIndex, length);
                         ProfileModifiedStartUp = true;
                     }
                     else
@@ -683,10 +681,10 @@ namespace RendaBex.Core.Profile
                 // Records whether the profile carries its own shift chart. Without one, the shared
                 // shift file is deleted after the copy so that the previous profile's chart does
                 // not stay active.
-                bool gol = false;
+                bool hasShiftChart = false;
                 if (File.Exists(PLSPath + @"Temp\"+ SelectedProfileName +"\\ShiftChartSettings.xlsx"))
                 {
-                    gol = true;
+                    hasShiftChart = true;
                 }
                 if (!Directory.Exists(PLSPath + @"Images\"))
                 {
@@ -772,7 +770,7 @@ namespace RendaBex.Core.Profile
                 // from it. An exception before this point leaves Temp on disk. The next load
                 // extracts over it with overwrite.
                 Directory.Delete(PLSPath + "Temp", true);
-                if (!gol)
+                if (!hasShiftChart)
                 {
                     File.Delete(DefaultShiftPath);
                 }
@@ -872,12 +870,12 @@ namespace RendaBex.Core.Profile
             OnPropertyChanged("NewProfileName");
             // This ends up true when the folder already existed, so only a freshly created folder
             // is added to AvailableProfiles.
-            bool newprofile = true;
+            bool profileExisted = true;
             try
             {
                 if (!Directory.Exists(DefaultProfilePath + name))
                 {
-                    newprofile = false;
+                    profileExisted = false;
                     Directory.CreateDirectory(DefaultProfilePath + name);
                 }
                 if (File.Exists(DefaultSettingsPath))
@@ -963,7 +961,7 @@ namespace RendaBex.Core.Profile
                     }
                     zip.Save(DefaultProfilePath + name + @"\" + name + @".zip");
                 }
-                if (!newprofile)
+                if (!profileExisted)
                 {
                     AvailableProfiles.Add(name);
                 }

@@ -59,8 +59,8 @@ namespace RendaBex.Core.Interface.UserControls
                     var CharacteristicString = "Characteristic;LSL;Nom;USL;Value";
                     var freString = "FRRH_Door;NULL;NULL;NULL;NULL";
                     var fleString = "FRLH_Door;NULL;NULL;NULL;NULL";
-                    var rreString = "RRLH_Door;NULL;NULL;NULL;NULL";
-                    var rleString = "RRRH_Door;NULL;NULL;NULL;NULL";
+                    var rleString = "RRLH_Door;NULL;NULL;NULL;NULL";
+                    var rreString = "RRRH_Door;NULL;NULL;NULL;NULL";
                     var hoodString = "Hood;NULL;NULL;NULL;NULL";
                     var trunkString = "TRUNK_LID;NULL;NULL;NULL;NULL";
 
@@ -79,8 +79,8 @@ namespace RendaBex.Core.Interface.UserControls
                                 + CharacteristicString + Environment.NewLine
                                 + freString + Environment.NewLine
                                 + fleString + Environment.NewLine
-                                + rreString + Environment.NewLine
                                 + rleString + Environment.NewLine
+                                + rreString + Environment.NewLine
                                 + hoodString + Environment.NewLine
                                 + trunkString;
                 }

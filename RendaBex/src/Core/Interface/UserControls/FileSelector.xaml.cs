@@ -35,11 +35,11 @@ namespace RendaBex.Core.Interface.UserControls
 
         private void BtnSubmit_Click(object sender, RoutedEventArgs e)
         {
-            bool _ret;
+            bool copied;
             // Files are copied first; the profile name and flags are stored only if the copy
             // succeeds, so a failed copy leaves the import state as it was.
-            _ret = TheViewModel.ProfMan.SelectedImport.CopySelectedFiles();
-            if (_ret == true)
+            copied = TheViewModel.ProfMan.SelectedImport.CopySelectedFiles();
+            if (copied == true)
             {
                 TheViewModel.ProfMan.SelectedImport.ProfileName = txtProfileName.Text;
                 TheViewModel.ProfMan.ImportSuccess = true;

@@ -261,8 +261,7 @@ namespace RendaBex.Core.Interface.UserControls
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                string path = fbd.SelectedPath;
-                TheViewModel.SettingManager.Setting.ExportPath = path;
+                TheViewModel.SettingManager.Setting.ExportPath = fbd.SelectedPath;
 
             }
         }

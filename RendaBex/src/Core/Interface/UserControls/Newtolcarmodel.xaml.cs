@@ -34,12 +34,11 @@ namespace RendaBex.Core.Interface.UserControls
             tabname = txtTabName.Text;
             carname = txtCarModel.Text;
             // determine which tabwork book to look for.. speed or non
-            bool workspeed = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.IsSpeedMode;
-            TheViewModel.TolManager.AddnewCarToWorkBook(workspeed, tabname, carname);
+            bool isSpeedMode = TheViewModel.TolManager.SelectedWorkbook.SelectedCarModel.IsSpeedMode;
+            TheViewModel.TolManager.AddnewCarToWorkBook(isSpeedMode, tabname, carname);
 
                 // Closes the hosting window only after the car has been added.
-                Window thisWindow = Window.GetWindow(this);
-                thisWindow.Close();
+                Window.GetWindow(this).Close();
         }
 
         /// <summary>
@@ -53,8 +52,7 @@ namespace RendaBex.Core.Interface.UserControls
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            Window thisWindow = Window.GetWindow(this);
-            thisWindow.Close();
+            Window.GetWindow(this).Close();
         }
     }
 }

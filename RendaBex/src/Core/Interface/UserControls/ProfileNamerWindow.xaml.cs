@@ -50,9 +50,7 @@ namespace RendaBex.Core.Interface.UserControls
                     // Matches only profiles named as the base plus exactly one more character.
                     if(p.Remove(p.Length-1) == newprofbaseName)
                     {
-                        char temp = p[p.Length - 1];
-                        int tdigit = (int)Char.GetNumericValue(temp);
-                        endDigits.Add(tdigit);
+                        endDigits.Add((int)Char.GetNumericValue(p[p.Length - 1]));
                     }
                 }
                 int newdigit;
