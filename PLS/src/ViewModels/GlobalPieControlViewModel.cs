@@ -233,10 +233,10 @@ namespace PLS.ViewModels
 
             // LedState 0 to 3 map to incomplete, within tolerance, warning and exceeded; any other
             // value is counted in no slice but still in TotalDoors.
-            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.IncompleteText, list.Count(x => x.LedState == 0)));
-            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.WithinToleranceText, list.Count(x => x.LedState == 1)));
-            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.WarningText, list.Count(x => x.LedState == 2)));
-            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.ExceededToleranceText, list.Count(x => x.LedState == 3)));
+            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.IncompleteText, list.Count(x => x.LedState == (int)LedState.NotFinished)));
+            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.WithinToleranceText, list.Count(x => x.LedState == (int)LedState.InTolerance)));
+            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.WarningText, list.Count(x => x.LedState == (int)LedState.Warning)));
+            pieSeries.Points.Add(new SeriesPoint(PLS.Properties.strings.ExceededToleranceText, list.Count(x => x.LedState == (int)LedState.OutOfTolerance)));
 
             ChartSeries.Clear();
             ChartSeries.Add(pieSeries);

@@ -251,8 +251,8 @@ namespace PLS.ViewModels
                             // 12-hour clock, so a name looks like
                             // "Corruptedspec2024-05-01--03-15.xlsx". Two backups taken in the same
                             // minute would collide on File.Move.
-                            string miliname = "Corruptedspec" + DateTime.Now.ToString(dlinfo.ShortDatePattern, System.Globalization.CultureInfo.InvariantCulture) + "--" + DateTime.Now.ToString("hh-mm").Replace('/', '-') + ".xlsx";
-                            string filepath = (path + miliname).Replace(@"\\", @"\");
+                            string backupFileName = "Corruptedspec" + DateTime.Now.ToString(dlinfo.ShortDatePattern, System.Globalization.CultureInfo.InvariantCulture) + "--" + DateTime.Now.ToString("hh-mm").Replace('/', '-') + ".xlsx";
+                            string filepath = (path + backupFileName).Replace(@"\\", @"\");
                             string oldfilepath = PLSInstancebasepath + "spec.xlsx";
                             if (!Directory.Exists(path))
                             {

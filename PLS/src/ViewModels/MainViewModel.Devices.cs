@@ -125,7 +125,7 @@ ServerConnectionText = "";
 
             // The setting is compared in lower case. Wifi devices match both "wifi" and "wi-fi",
             // because that setting can be saved in either spelling.
-            string connectionType2 = PLSSettings.GetSetting<string>("DeviceConnectionType", "Bluetooth").ToString().ToLower();
+            string configuredConnectionType = PLSSettings.GetSetting<string>("DeviceConnectionType", "Bluetooth").ToString().ToLower();
 
             foreach (EZSimpleDevice device in devicesPlugin)
             {
@@ -139,7 +139,7 @@ ServerConnectionText = "";
                 {
                     connectionTypes.Add(device.ConnectionType.ToString().ToLower());
                 }
-                if (device != null && connectionTypes.Contains(connectionType2) && device.Type == deviceType)
+                if (device != null && connectionTypes.Contains(configuredConnectionType) && device.Type == deviceType)
                 {
                     Console.WriteLine("Attempting auto reconnect to device " + device.SerialNumber);
                     GetReadyToConnect(device);
@@ -161,8 +161,8 @@ public string GetConnectionType()
                 ConnectionType conType = ConnectionType.Bluetooth;
                 if (PLSConnect.Devices.Count > 0)
                 {
-                    var idk = PLSConnect.Devices.Where(x => x.PreviouslyConnected).FirstOrDefault();
-                    if (idk != null)
+                    var previouslyConnectedDevice = PLSConnect.Devices.Where(x => x.PreviouslyConnected).FirstOrDefault();
+                    if (previouslyConnectedDevice != null)
                     {
                         conType = PLSConnect.Devices.Where(x => x.PreviouslyConnected).FirstOrDefault().ConnectionType;
                     }
@@ -358,7 +358,7 @@ public async void Connect_OnMeasurement(object sender, MeasurementEventArgs e)
             case CalvoMex.EZAnything.Data.MeasurementType.FlushMeasurement: // Handle Flush to Flush_2D
                 PLSMeasurements flush2DPls = new PLSMeasurements(e.Measurement, TempVinHolder, CreatedDate, CurrentModel, CurrentOperation.Name)
                 {
-                    PLSMeasurementType = 11,
+                    PLSMeasurementType = (int)PLSMeasurementType.Flush,
                     RawAverageValue = e.Measurement.RawLowestClosedValue,
                     Age = CurrentVehicleAge
                 };
@@ -664,9 +664,9 @@ public async void Connect_OnMeasurement(object sender, MeasurementEventArgs e)
 
 
             string evalString;
-            if (plsM.Verdict == 2)
+            if (plsM.Verdict == (int)Verdict.Pass)
                 evalString = "Pass";
-            else if (plsM.Verdict == 1)
+            else if (plsM.Verdict == (int)Verdict.Fail)
                 evalString = "Fail";
             else
                 evalString = "Incomplete";

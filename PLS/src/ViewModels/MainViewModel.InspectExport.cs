@@ -51,16 +51,16 @@ namespace PLS.ViewModels
             Char[] invalidFileCharacters = Path.GetInvalidFileNameChars();
             // This flag starts true and is cleared when any invalid character is found, so false
             // means the VIN is rejected.
-            bool containsIllegalCharacters = true;
+            bool containsOnlyLegalCharacters = true;
             foreach (char c in CurrentLocation.Vehicle.Vin)
             {
                 if (invalidFileCharacters.Contains(c))
                 {
-                    containsIllegalCharacters = false;
+                    containsOnlyLegalCharacters = false;
                 }
             }
 
-            if (!containsIllegalCharacters)
+            if (!containsOnlyLegalCharacters)
             {
                 Console.WriteLine(
                     "ERROR : Invalid character detected in vin, unable to export Inspect file   VIN = " +

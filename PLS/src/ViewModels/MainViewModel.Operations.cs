@@ -166,10 +166,10 @@ namespace PLS.ViewModels
 
                 // The profile is matched by exact, case-sensitive name against the instance's
                 // profiles for this device type.
-                var xyz = profiles.FirstOrDefault(x => x.Name == selectedProfile.Name);
+                var matchingProfile = profiles.FirstOrDefault(x => x.Name == selectedProfile.Name);
 
-                if (xyz != null)
-                    PLSConnect.Select(device).ActivateProfile(xyz.Definition, null);
+                if (matchingProfile != null)
+                    PLSConnect.Select(device).ActivateProfile(matchingProfile.Definition, null);
 
                 // Both profile values are scaled by 0.001 before they reach the device. For
                 // example, a stored Radius of 2500 is sent as 2.5.

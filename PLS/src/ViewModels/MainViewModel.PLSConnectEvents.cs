@@ -266,7 +266,7 @@ namespace PLS.ViewModels
                             var completedMeasurement = new Completed()
                             {
                                 Type = type.ToString(),
-                                IsPass = measurement.Verdict == 2,
+                                IsPass = measurement.Verdict == (int)Verdict.Pass,
                                 Value = value,
                                 LowerTolerance = lowerTol,
                                 UpperTolerance = upperTol,

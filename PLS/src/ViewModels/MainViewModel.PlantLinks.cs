@@ -471,7 +471,7 @@ namespace PLS.ViewModels
                     return;
                 }
 
-                var door = MeasurementType.ClosingEffort;
+                var measurementType = MeasurementType.ClosingEffort;
 
                 var vehicleResults = new Bradeto.VehicleResults
                 {
@@ -504,7 +504,7 @@ namespace PLS.ViewModels
 
                     // The converted value, Item1, is sent as ClosingSpeed, in the unit configured
                     // for ClosingEffort.
-                    var result = GetUnitStringAndConvertedValue(measurement.RawAverageValue, unitMappings[door], door, measurement.Radius).Item1;
+                    var result = GetUnitStringAndConvertedValue(measurement.RawAverageValue, unitMappings[measurementType], measurementType, measurement.Radius).Item1;
                     var bradetoMeasurement = new Bradeto.Measurement
                     {
                         IsPass = measurement.Verdict == (byte)Verdict.Pass,
@@ -782,7 +782,7 @@ namespace PLS.ViewModels
         {
             VinReceivedFromAis = false;
             barcode = true;
-            var scan = new VinScanContext { nvin = e.Barcode, scope = new bk { aea = this, isScanned = true } };
+            var scan = new VinScanContext { nvin = e.Barcode, scope = new VinContext { owner = this, isScanned = true } };
             Application.Current.Dispatcher.Invoke(new Action(scan.RaiseVinReceived));
         }
 

@@ -571,8 +571,7 @@ namespace PLS.ViewModels
         /// </summary>
         public void ReadInTabName(IXLWorksheet ws1)
         {
-            string tempName = ws1.Name;
-            ModelName = tempName;
+            ModelName = ws1.Name;
         }
         #region DisplayName
         /// <summary>
@@ -582,9 +581,7 @@ namespace PLS.ViewModels
         public void ReadInCarname(IXLWorksheet ws1)
         {
 
-            var tempName = ws1.Row(1).Cell(2).RichText.ToString();
-
-            DisplayName = tempName;
+            DisplayName = ws1.Row(1).Cell(2).RichText.ToString();
         }
         #endregion
 
@@ -594,8 +591,7 @@ namespace PLS.ViewModels
         /// </summary>
         public void ReadInCarImagePath(IXLWorksheet ws1)
         {
-            string tempName = ws1.Row(2).Cell(2).RichText.ToString();
-            CarImagePath = tempName;
+            CarImagePath = ws1.Row(2).Cell(2).RichText.ToString();
         }
         #endregion
         /// <summary>

@@ -691,7 +691,7 @@ namespace PLS.ViewModels
         {
             // The seventeen zeros stand in for every vehicle field, so the current location is
             // never null before a real scan.
-            CurrentLocation = new Location("randomLocation", new Vehicle("00000000000000000", "00000000000000000", "00000000000000000"), (DoorLocation)0x10);
+            CurrentLocation = new Location("randomLocation", new Vehicle("00000000000000000", "00000000000000000", "00000000000000000"), DoorLocation.Hood);
         }
 
         public void UpdateLicense(EzKey.EzKeyStatus keyStatus)

@@ -219,17 +219,17 @@ namespace PLS.ViewModels
             allmeasurements = FillWithMeasurements(fakeVins);
 
             Console.Write("DUPLICATE FAKEMEAS CHECK");
-            int keep;
-            int keep2;
+            int itemIndex;
+            int duplicateIndex;
             foreach (var item in allmeasurements)
             {
                 // IndexOf finds the first equal element, so for repeated references it reports the
                 // first position. This pass only logs shared timestamps; it removes nothing.
-                keep = allmeasurements.IndexOf(item);
+                itemIndex = allmeasurements.IndexOf(item);
                 foreach (var item2 in allmeasurements.Where(n => item.TimeStamp == n.TimeStamp && item != n))
                 {
-                    keep2 = allmeasurements.IndexOf(item2);
-                    Console.WriteLine($"Duplicate: [{keep}] ({item.CreatedDate}) and [{keep2}] ({item2.CreatedDate})");
+                    duplicateIndex = allmeasurements.IndexOf(item2);
+                    Console.WriteLine($"Duplicate: [{itemIndex}] ({item.CreatedDate}) and [{duplicateIndex}] ({item2.CreatedDate})");
                 }
             }
 
@@ -462,8 +462,7 @@ namespace PLS.ViewModels
             // Random.Next has an exclusive upper bound, so hours fall in 1..23, minutes and
             // seconds in 1..58 and milliseconds in 1..998; midnight and the last minute of each
             // hour are never produced. Only the date of the passed-in value is kept.
-            DateTime output = new DateTime(day.Year, day.Month, day.Day, rand.Next(1, 24), rand.Next(1, 59), rand.Next(1, 59), rand.Next(1, 999));
-            return output;
+            return new DateTime(day.Year, day.Month, day.Day, rand.Next(1, 24), rand.Next(1, 59), rand.Next(1, 59), rand.Next(1, 999));
         }
 
         /// <summary>
@@ -653,30 +652,30 @@ namespace PLS.ViewModels
                 devtype = DeviceType.HBKLVDT;
             }
 
-            MeasurementType test;
+            MeasurementType measurementType;
 
             // A Speed device always records a lid measurement, whatever the unit; otherwise the
             // unit family picks the type: linear to LID, angular to GAP, torque to UIM, and
             // anything else to FCW.
             if (devtype == DeviceType.Speed)
             {
-                test = MeasurementType.LID;
+                measurementType = MeasurementType.LID;
             }
             else if (convertedUnit == UnitsOfMeasurement_Legacy.IN || convertedUnit == UnitsOfMeasurement_Legacy.MM || convertedUnit == UnitsOfMeasurement_Legacy.FEET)
             {
-                test = MeasurementType.LID;
+                measurementType = MeasurementType.LID;
             }
             else if (convertedUnit == UnitsOfMeasurement_Legacy.RPM || convertedUnit == UnitsOfMeasurement_Legacy.DEG_S)
             {
-                test = MeasurementType.GAP;
+                measurementType = MeasurementType.GAP;
             }
             else if (convertedUnit == UnitsOfMeasurement_Legacy.TQ)
             {
-                test = MeasurementType.UIM;
+                measurementType = MeasurementType.UIM;
             }
             else
             {
-                test = MeasurementType.FCW;
+                measurementType = MeasurementType.FCW;
             }
 
             UnitsOfMeasurement_Legacy unit;
@@ -684,11 +683,11 @@ namespace PLS.ViewModels
 
             // The reading is converted to base units for its type before the tolerance bounds are
             // built, so lowertol and uppertol are in base units too.
-            if (test == MeasurementType.GAP)
+            if (measurementType == MeasurementType.GAP)
                 totest = Converter.ConvertAngularSpeedUnitsToBase(measurement, unit, model.GetDoorRadius(CurrentLocation));
-            else if (test == MeasurementType.LID)
+            else if (measurementType == MeasurementType.LID)
                 totest = Converter.ConvertLinearSpeedUnitsToBase(measurement, unit);
-            else if (test == MeasurementType.FCW)
+            else if (measurementType == MeasurementType.FCW)
             {
                 totest = Converter.ConvertForceUnitsToBase(measurement, unit);
             }
@@ -723,7 +722,7 @@ namespace PLS.ViewModels
             var ledState = IdentifyLEDState(CurrentLocation.Door, measurement, model);
             var location = new CalvoMex.EZAnything.Data.Models.Location(CurrentLocation);
 
-            Measurement meas = new Measurement(totest, lowertol, uppertol, totest, test, firstDevice, location, ledState: ledState) { IsClosed = closed, Model = model };
+            Measurement meas = new Measurement(totest, lowertol, uppertol, totest, measurementType, firstDevice, location, ledState: ledState) { IsClosed = closed, Model = model };
             return meas;
         }
         #endregion

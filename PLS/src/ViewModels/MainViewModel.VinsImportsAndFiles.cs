@@ -128,11 +128,11 @@ namespace PLS.ViewModels
             Console.WriteLine("GetReadyToConnect Triggered for " + device.Name + " with a current connection status of " + device.ConnectionStatus.ToString());
 
             //Don't try to connect to a device that isn't the correct type. This should (in theory) never happen
-            string deviceType = PLSSettings.GetSetting("DeviceConnectionType", "BlueTooth").ToLower();
-            if (deviceType == "wi-fi")
-                deviceType = "wifi";
+            string connectionType = PLSSettings.GetSetting("DeviceConnectionType", "BlueTooth").ToLower();
+            if (connectionType == "wi-fi")
+                connectionType = "wifi";
 
-            if (device.ConnectionType.ToString().ToLower() != deviceType)
+            if (device.ConnectionType.ToString().ToLower() != connectionType)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -243,8 +243,7 @@ namespace PLS.ViewModels
             {
                 foreach (var d in PLSConnect.DevicesConnected)
                 {
-                    var disc = PLSConnect.Select(d);
-                    disc.OnCloseDisconnect();
+                    PLSConnect.Select(d).OnCloseDisconnect();
                 }
             }
         }
@@ -932,7 +931,7 @@ namespace PLS.ViewModels
                                 val.BubbleAngle = m.BubbleAngleMeasurementId;
                             }
                         }
-                        new bk { aea = this, vin = vin }.AddImportedMeasurement(m);
+                        new VinContext { owner = this, vin = vin }.AddImportedMeasurement(m);
                     }
                 });
 
@@ -1209,7 +1208,7 @@ namespace PLS.ViewModels
             {
                 return;
             }
-            var scope = new bk { aea = this, vin = last.Vin };
+            var scope = new VinContext { owner = this, vin = last.Vin };
             foreach (PLSMeasurements measurement in PLSValues.Where(m => m.Vin == last.Vin).ToList())
             {
                 scope.AddImportedMeasurement(measurement);
@@ -1268,7 +1267,7 @@ namespace PLS.ViewModels
 #endregion
 
         //Already Scanned VIN buttons
-        private void TurnGreen(string c)
+        private void TurnGreen(string scannedVin)
         {
             // The twenty already-scanned VIN slots are compared exactly, including case.
             List<string> MyVins = new List<string>();
@@ -1300,7 +1299,7 @@ namespace PLS.ViewModels
             foreach (string vin in MyVins)
             {
 
-                if (vin == c)
+                if (vin == scannedVin)
                 {
                     CurrentLocation.Vehicle.Vin = vin;
                     Application.Current.Dispatcher.Invoke(() =>

@@ -19,9 +19,9 @@ namespace PLS.ViewModels
 {
     public partial class MainViewModel : BindableBase
     {
-        partial class bk
+        partial class VinContext
         {
-            public MainViewModel aea;
+            public MainViewModel owner;
             public string vin;
             public bool isScanned;
 
@@ -31,19 +31,19 @@ namespace PLS.ViewModels
                 // Adds a stored reading to the live views and the display. When no connected
                 // device has the reading's serial number, only the measurement control is updated
                 // and no Measurement object is created.
-                Location location = aea.CreateLocation(vin, measurement.DoorLocation);
-                MeasurementType measurementType = aea.ConvertToMeasurementType((PLSMeasurementType)measurement.PLSMeasurementType);
+                Location location = owner.CreateLocation(vin, measurement.DoorLocation);
+                MeasurementType measurementType = owner.ConvertToMeasurementType((PLSMeasurementType)measurement.PLSMeasurementType);
                 // The match is by serial number alone. The first connected device with that serial
                 // receives the reading.
-                EZSimpleDevice device = aea.PLSConnect.DevicesConnected.FirstOrDefault(deviceMatch.IsMeasurementDevice);
+                EZSimpleDevice device = owner.PLSConnect.DevicesConnected.FirstOrDefault(deviceMatch.IsMeasurementDevice);
                 if (device != null)
                 {
                     var added = new NewMeasurementContext
                     {
                         deviceMatch = deviceMatch,
-                        newMeasurement = new Measurement(measurement.RawAverageValue, measurement.RawAverageValue, measurementType, device, location, aea.CastDoubleToLEDState(measurement.LedState), measurement.Radius)
+                        newMeasurement = new Measurement(measurement.RawAverageValue, measurement.RawAverageValue, measurementType, device, location, owner.CastDoubleToLEDState(measurement.LedState), measurement.Radius)
                     };
-                    added.newMeasurement.Model = aea.CurrentModel;
+                    added.newMeasurement.Model = owner.CurrentModel;
                     device.CurSessionMeasurements.Add(added.newMeasurement);
                     device.CurVehicleMeasurements.Add(added.newMeasurement);
                     // The queryable views are updated on the UI thread because they are bound to
@@ -54,10 +54,10 @@ namespace PLS.ViewModels
                 }
                 // Conversion always happens, even when no device matched, so the displayed value
                 // does not depend on the device being connected.
-                var converted = aea.GetUnitStringAndConvertedValue(measurement.RawAverageValue, aea.unitMappings[measurementType], measurementType, measurement.Radius);
+                var converted = owner.GetUnitStringAndConvertedValue(measurement.RawAverageValue, owner.unitMappings[measurementType], measurementType, measurement.Radius);
                 double value = converted.Item1;
                 string unit = converted.Item2;
-                int decimals = aea.GetDecimalCount(measurementType, aea.unitMappings[measurementType]);
+                int decimals = owner.GetDecimalCount(measurementType, owner.unitMappings[measurementType]);
                 // A negative count means no decimal count was found for this type and unit. The
                 // fallback picks 2 decimals for raw values of 10 or more and 3 below, so 12.345
                 // shows as 12.35 and 4.5678 as 4.568.
@@ -65,27 +65,27 @@ namespace PLS.ViewModels
                 {
                     decimals = measurement.RawAverageValue >= 10d ? 2 : 3;
                 }
-                aea.UpdateMeasurementControl(measurement, value, unit, decimals);
+                owner.UpdateMeasurementControl(measurement, value, unit, decimals);
             }
         }
 
         class VinScanContext
         {
             public string nvin;
-            public bk scope;
+            public VinContext scope;
 
             internal void RaiseVinReceived()
             {
                 // The VIN is trimmed because a scanner may send trailing whitespace or line
                 // terminators. An empty cycle is passed for scanned input.
-                scope.aea.OnVinReceived(nvin.Trim(), "", scope.isScanned);
+                scope.owner.OnVinReceived(nvin.Trim(), "", scope.isScanned);
             }
         }
 
         class DeviceMatchContext
         {
             public PLSMeasurements measurement;
-            public bk scope;
+            public VinContext scope;
 
             internal bool IsMeasurementDevice(EZSimpleDevice d)
             {
@@ -102,7 +102,7 @@ namespace PLS.ViewModels
             internal void AddToQueryables()
             {
                 // The delegate is cached in the field on first use and reused on later calls.
-                deviceMatch.scope.aea.MeasurementQueryables.ForEach(addToQueryable ?? (addToQueryable = AddToQueryable));
+                deviceMatch.scope.owner.MeasurementQueryables.ForEach(addToQueryable ?? (addToQueryable = AddToQueryable));
             }
 
             internal void AddToQueryable(IExtensibleUI mq)
@@ -198,7 +198,7 @@ namespace PLS.ViewModels
             public CalvoMex.Data.Settings loadedSettings;
             public Action cachedAction;
 
-            internal void OnPortsChanged(object sender1, SerialPortService.PortsChangedArgs changedArgs)
+            internal void OnPortsChanged(object sender, SerialPortService.PortsChangedArgs changedArgs)
             {
                 owner.UpdateCOMPorts(changedArgs.EventType, changedArgs.SerialPorts);
             }
@@ -352,7 +352,7 @@ namespace PLS.ViewModels
             }
         }
 
-        partial class cn
+        partial class PropertyChangedContext
         {
             public System.ComponentModel.PropertyChangedEventArgs e;
             public MainViewModel owner;

@@ -275,7 +275,7 @@ namespace PLS.ViewModels
             foreach (var item in list)
             {
                 // Only verdict 2 plots as 1; every other verdict plots as 0.
-                int passFail = (item.Verdict == 2) ? 1 : 0;
+                int passFail = (item.Verdict == (int)CalvoMex.EZAnything.Data.Verdict.Pass) ? 1 : 0;
                 lineSeries.Points.Add(new SeriesPoint(item.GetTimeStampAsDateTime(), passFail));
             }
             if (lineSeries.Points.Count > 0) ChartSeries.Add(lineSeries);
