@@ -191,11 +191,11 @@ namespace PLS
             {
                 var currentProcessName = Process.GetCurrentProcess().ProcessName;
 
-                Process[] runningIndentical = Process.GetProcessesByName("PLS Wizard");
+                Process[] runningWizards = Process.GetProcessesByName("PLS Wizard");
 
-                if (runningIndentical.Length > 0)
+                if (runningWizards.Length > 0)
                 {
-                    foreach (Process singleInstance in runningIndentical)
+                    foreach (Process singleInstance in runningWizards)
                     {
                         singleInstance.Kill();
                     }
@@ -316,11 +316,11 @@ namespace PLS
 
 
             var PLSConsolePath = logfilePath + System.DateTime.Now.ToString("yyyy-MM-dd") + " PLSConsole.txt";
-            var PLSConsoleDesintation = logfilePath + @"TempException\" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + " PLSConsole.txt";
+            var PLSConsoleDestination = logfilePath + @"TempException\" + System.DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + " PLSConsole.txt";
 
             try
             {
-                File.Copy(PLSConsolePath, PLSConsoleDesintation, true);
+                File.Copy(PLSConsolePath, PLSConsoleDestination, true);
             }
             catch (Exception e)
             {
@@ -367,7 +367,7 @@ namespace PLS
             var logFromDirectory = PLSInstancebasepath + @"Logging\TempException\";
             // Zips are named to the second. A second crash within the same second makes
             // CreateFromDirectory throw on the existing file, and that zip is skipped.
-            var exceptionDirectory = PLSInstancebasepath + @"\Logging\Exceptions\" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + " Exception.Zip";
+            var exceptionZipPath = PLSInstancebasepath + @"\Logging\Exceptions\" + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss") + " Exception.Zip";
 
 
             try
@@ -378,7 +378,7 @@ namespace PLS
                     Directory.CreateDirectory(logfilePath + @"\Exceptions\");
                 }
                 // TempException is left in place after zipping. It is cleared on the next crash.
-                ZipFile.CreateFromDirectory(logFromDirectory, exceptionDirectory);
+                ZipFile.CreateFromDirectory(logFromDirectory, exceptionZipPath);
             }
             catch (Exception e)
             {

@@ -28,7 +28,7 @@ namespace PLS
             Picture = new XRPictureBox();
             // Copying into a new Bitmap keeps the image from depending on the stream s once this
             // constructor returns.
-            Image o = new Bitmap(Image.FromStream(s, false, false));
+            Image image = new Bitmap(Image.FromStream(s, false, false));
 
 
             Picture.Location = new Point(10, 10);
@@ -36,7 +36,7 @@ namespace PLS
             // AutoSize resizes the box to the image, so the Size set just before acts only as a
             // starting value.
             Picture.Sizing = ImageSizeMode.AutoSize;
-            Picture.Image = o;
+            Picture.Image = image;
             Detail.Controls.Add(Picture);
             Picture.AnchorVertical = DevExpress.XtraReports.UI.VerticalAnchorStyles.Both;
         }

@@ -81,8 +81,8 @@ public MainWindow()
 
                 BackUpOriginalMDF();
 
-                Theme blahNewThemes = new Theme("CalvoMex2022", "DevExpress.Xpf.Themes.CalvoMex2022.v22.1", "Custom Themes");
-                ThemeManager.SetTheme(this, blahNewThemes);
+                Theme customTheme = new Theme("CalvoMex2022", "DevExpress.Xpf.Themes.CalvoMex2022.v22.1", "Custom Themes");
+                ThemeManager.SetTheme(this, customTheme);
                 PLS.Properties.Settings.Default.InitialStartup = true;
                 PLS.Properties.Settings.Default.Save();
             }
@@ -597,11 +597,11 @@ public MainWindow()
             if (mode.ToLower().Contains("grid") || mode.ToLower().Contains("lines"))
             {
                 Application.Current?.Dispatcher.Invoke(() => DynamicGrid.ShowGridLines = true);
-                Number = true;
+                ShowCellNumbers = true;
             }
             else
             {
-                Number = false;
+                ShowCellNumbers = false;
             }
 
             DisableWin = mode.ToLower().Contains("wincut");
@@ -621,7 +621,7 @@ public MainWindow()
 
             // Tooltip cells are added before the controls, so controls added later are drawn above
             // them.
-            if (Number)
+            if (ShowCellNumbers)
             {
                 Application.Current?.Dispatcher.Invoke(() => GiveCellsToolTips());
             }
@@ -1018,7 +1018,7 @@ public MainWindow()
         }
 
 
-        bool Number = false;
+        bool ShowCellNumbers = false;
         bool Borderless = false;
         bool DisableWin = false;
         bool HideTask = false;
@@ -1034,7 +1034,7 @@ public MainWindow()
             int column = 1;
             for (int i = 0; i < DynamicGrid.RowDefinitions.Count(); i++)
             {
-                for (int i2 = 0; i2 < DynamicGrid.ColumnDefinitions.Count(); i2++)
+                for (int j = 0; j < DynamicGrid.ColumnDefinitions.Count(); j++)
                 {
                     TextBlock t = new TextBlock { Text = "       ", HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch, VerticalAlignment = System.Windows.VerticalAlignment.Stretch };
                     // Tooltips are one-based and row first: Grid.Row 0, Grid.Column 2 shows
@@ -1042,7 +1042,7 @@ public MainWindow()
                     t.ToolTip = "(" + row.ToString() + "," + column.ToString() + ")";
                     DynamicGrid.Children.Add(t);
                     Grid.SetRow(t, i);
-                    Grid.SetColumn(t, i2);
+                    Grid.SetColumn(t, j);
                     column++;
                 }
                 column = 1;

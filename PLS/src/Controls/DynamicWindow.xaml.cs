@@ -108,24 +108,24 @@ namespace PLS.Controls {
                 FileWatcher = null;
             }
             //Create the settings file if it is democontrolls
-            Settings d = null;
-            // The demo layout file is rewritten on every refresh; if that fails, d stays null.
+            Settings settings = null;
+            // The demo layout file is rewritten on every refresh; if that fails, settings stays null.
             if (windowName.ToLower() == "democontrols") { 
                 if (CreateAndReadInDemoControls()) {
-                    d = new Settings(new List<string>() { SettingsBaseFilePath }, "DemoControls");
+                    settings = new Settings(new List<string>() { SettingsBaseFilePath }, "DemoControls");
                 }        
             }
             else {
                 //Read in all the stuff
-                d = new Settings(new List<string>() { SettingsBaseFilePath }, windowName);
+                settings = new Settings(new List<string>() { SettingsBaseFilePath }, windowName);
             }
-            if (d == null) {
+            if (settings == null) {
                 return;
             }
 
             // Mode is matched by substring: "test" adds the Refresh menu item, "auto" also watches
             // the file, and "grid" or "lines" shows grid lines and cell tooltips.
-            string mode = d.GetSetting<string>("Mode", "Production");
+            string mode = settings.GetSetting<string>("Mode", "Production");
             if (mode.ToLower().Contains("test")) {
                 Application.Current?.Dispatcher.Invoke(() => ContextMenu.Items.Add(
                     new System.Windows.Controls.MenuItem() {
@@ -152,9 +152,9 @@ namespace PLS.Controls {
 
             // Layouts are semicolon lists; the trailing separator is trimmed before splitting.
             // Example "2;auto;1" gives a 2* column, an auto column and a 1* column.
-            string ColumnLayout = d.GetSetting<string>("Columns", "1;1;1;1;");
-            string RowLayout = d.GetSetting<string>("Rows", "1;1;1;1;");
-            int numberOfControls = d.GetSetting<int>("NumberOfControls", 0);
+            string ColumnLayout = settings.GetSetting<string>("Columns", "1;1;1;1;");
+            string RowLayout = settings.GetSetting<string>("Rows", "1;1;1;1;");
+            int numberOfControls = settings.GetSetting<int>("NumberOfControls", 0);
 
             ColumnLayout.Trim(';').Split(';').ForEach((c, i) => {
                 
@@ -197,7 +197,7 @@ namespace PLS.Controls {
             // "TypeName,column,row,columnSpan,rowSpan[,extra]"; one with four or fewer fields is
             // skipped silently.
             for (int i = 1; i <= numberOfControls; i++) {
-                string control = d.GetSetting<string>($"Control{i}", "");
+                string control = settings.GetSetting<string>($"Control{i}", "");
                 var optionArray = control.Split(',');
                 // A nested window entry opens another DynamicWindow when field 3 is "show" or "1";
                 // its settings file name comes from field 6.
@@ -274,8 +274,7 @@ namespace PLS.Controls {
         /// deleted, so the real file is replaced in one copy.
         /// </summary>
         public bool CreateAndReadInDemoControls() {
-            bool flag1 = this.CreateDynamicTemp();
-            if (flag1) {
+            if (this.CreateDynamicTemp()) {
                 System.IO.File.Copy(this.InterfaceDynamicTempPath, this.InterfaceDynamicpath, true);
                 System.IO.File.Delete(this.InterfaceDynamicTempPath);
                 Console.WriteLine("Successfully Created Dynamic Window File");

@@ -15,8 +15,8 @@ namespace PLS.Controls
         public SplashScreen()
         {
             InitializeComponent();
-            var date = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            versionText.Text = "Version : " + date.Substring(0, date.LastIndexOf('.'));
+            var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            versionText.Text = "Version : " + version.Substring(0, version.LastIndexOf('.'));
             // Takes everything from character 6 on, so the result depends on how long the first
             // version parts are written.
             BuildText.Text = $"Build: { Assembly.GetExecutingAssembly().GetName().Version.ToString().Substring(6)}";

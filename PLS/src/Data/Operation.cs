@@ -99,10 +99,10 @@ namespace PLS.Data
                 // A measurement whose door has no key of its own falls back to a key registered
                 // under DoorLocation.NONE. If neither key exists, the measurement is dropped
                 // without error.
-                var key2 = (DoorLocation.NONE, measurement.Type, 0, measurement.PointName);
-                if (RequiredMeasurements.ContainsKey(key2))
+                var noDoorKey = (DoorLocation.NONE, measurement.Type, 0, measurement.PointName);
+                if (RequiredMeasurements.ContainsKey(noDoorKey))
                 {
-                    RequiredMeasurements[key2].Add(measurement);
+                    RequiredMeasurements[noDoorKey].Add(measurement);
                 }
             }
             OnPropertyChanged(nameof(RequiredMeasurements));

@@ -29,14 +29,14 @@ namespace PLS.Data
 
     public class PLSDataContext : DbContext
     {
-        private Stopwatch newone = new Stopwatch();
-        private Stopwatch Today = new Stopwatch();
+        private Stopwatch addMeasStopwatch = new Stopwatch();
+        private Stopwatch saveTodayStopwatch = new Stopwatch();
         private Stopwatch search = new Stopwatch();
         private bool initialDBSetup;
         private bool CurrentlySavingDatabase;
 
         public bool NewDatabase = false;
-        private bool CurrentlyRenweingTemp = false;
+        private bool CurrentlyRenewingTemp = false;
 
         private int CurrentlySavingYear = DateTime.Now.Year;
         private int CurrentlySavingDayOfYear = DateTime.Now.DayOfYear;
@@ -71,23 +71,23 @@ namespace PLS.Data
         public PLSDataContext()
             : base("Database")
         {
-            string veryifyid;
+            string instanceName;
             if (App.Current == null || string.IsNullOrEmpty((App.Current as App).StartupParam))
             {
-                veryifyid = "PLS";
+                instanceName = "PLS";
             }
             else
             {
-                veryifyid = (App.Current as App).StartupParam;
+                instanceName = (App.Current as App).StartupParam;
             }
-            DBinitDailyPath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\";
-            settingspath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\Settings\\";
-            DBInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\";
-            DBTempInstancePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\Tempdata.mdf";
-            DBDummyInstance = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DummyExport.mdf";
-            PLSInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid;
-            PLSDailyDBData = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\data.mdf";
-            PLSDataMDF = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\data.mdf";
+            DBinitDailyPath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\";
+            settingspath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\Settings\\";
+            DBInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\";
+            DBTempInstancePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\Tempdata.mdf";
+            DBDummyInstance = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DummyExport.mdf";
+            PLSInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName;
+            PLSDailyDBData = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\data.mdf";
+            PLSDataMDF = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\data.mdf";
         }
 
         /// <summary>
@@ -98,23 +98,23 @@ namespace PLS.Data
         public PLSDataContext(string name = "Database", bool compatible = true, bool forExport = false)
             : base(name)
         {
-            string veryifyid;
+            string instanceName;
             if (App.Current == null || string.IsNullOrEmpty((App.Current as App).StartupParam))
             {
-                veryifyid = "PLS";
+                instanceName = "PLS";
             }
             else
             {
-                veryifyid = (App.Current as App).StartupParam;
+                instanceName = (App.Current as App).StartupParam;
             }
-            DBinitDailyPath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\";
-            settingspath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\Settings\\";
-            DBInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\";
-            DBTempInstancePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\Tempdata.mdf";
-            DBDummyInstance = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DummyExport.mdf";
-            PLSInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid;
-            PLSDailyDBData = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\DailyDB\\data.mdf";
-            PLSDataMDF = "C:\\Users\\Public\\Documents\\CalvoMex\\" + veryifyid + "\\data.mdf";
+            DBinitDailyPath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\";
+            settingspath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\Settings\\";
+            DBInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\";
+            DBTempInstancePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\Tempdata.mdf";
+            DBDummyInstance = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DummyExport.mdf";
+            PLSInstanceBasePath = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName;
+            PLSDailyDBData = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\DailyDB\\data.mdf";
+            PLSDataMDF = "C:\\Users\\Public\\Documents\\CalvoMex\\" + instanceName + "\\data.mdf";
             try
             {
                 //initialize settings
@@ -291,15 +291,15 @@ namespace PLS.Data
                             var tempquery = dbcontext.PLSValues;
                             tempquery.Load();
                             dbcontext.PLSValues = tempquery;
-                            int biggen = query.Count();
-                            int i5 = 0;
+                            int measurementCount = query.Count();
+                            int loadedCount = 0;
                             foreach (var measurement in query)
                             {
-                                i5++;
+                                loadedCount++;
                                 measoftotal++;
                                 PLSValues.Local.Add(measurement);
                                 Console.WriteLine("Exporting measurement " + measoftotal++.ToString());
-                                OnProgressbarChanged(this,new ProgressUpdateEvent(i5, biggen));
+                                OnProgressbarChanged(this,new ProgressUpdateEvent(loadedCount, measurementCount));
                             }
 
                         }
@@ -383,20 +383,20 @@ namespace PLS.Data
                     var tempquery = dbcontext.PLSValues;
                     tempquery.Load();
                     dbcontext.PLSValues = tempquery;
-                    int biggen = query.Count();
+                    int measurementCount = query.Count();
                     // Distinct VINs are counted within each day and then added up, so a VIN that
                     // appears on two days counts twice.
                     measoftotalvins += query.Select(m => m.Vin).Distinct().Count();
-                    int i5 = 0;
+                    int loadedCount = 0;
 
                     
                     foreach (var measurement in query)
                     {
-                        i5++;
+                        loadedCount++;
                         measoftotalmeas++;
                         PLSValues.Local.Add(measurement);
                         Console.WriteLine("Exporting measurement " + measoftotalmeas++.ToString());
-                        OnProgressbarChanged(this, new ProgressUpdateEvent(i5, biggen));
+                        OnProgressbarChanged(this, new ProgressUpdateEvent(loadedCount, measurementCount));
                     }
 
                 }
@@ -503,15 +503,15 @@ namespace PLS.Data
                             var tempquery = dbcontext.PLSValues;
                             tempquery.Load();
                             dbcontext.PLSValues = tempquery;
-                            int biggen = query.Count();
-                            int i5 = 0;
+                            int measurementCount = query.Count();
+                            int loadedCount = 0;
                             foreach (var measurement in query)
                             {
-                                i5++;
+                                loadedCount++;
                                 measoftotal++;
                                 PLSValues.Local.Add(measurement);
                                 Console.WriteLine("Exporting measurement " + measoftotal++.ToString());
-                                OnProgressbarChanged(this, new ProgressUpdateEvent(i5, biggen));
+                                OnProgressbarChanged(this, new ProgressUpdateEvent(loadedCount, measurementCount));
                             }
                         }
 
@@ -578,14 +578,14 @@ namespace PLS.Data
                         }
                         catch
                         {
-                            foreach (var x2 in PLSValues.Local)
+                            foreach (var measurement in PLSValues.Local)
                             {
-                                var x3 = x2.TimeStamp.ConvertUnixToDateTime();
-                                if (x3.Year == year &&
-                                    x3.Month == mon &&
-                                    x3.Day == day)
+                                var measurementTime = measurement.TimeStamp.ConvertUnixToDateTime();
+                                if (measurementTime.Year == year &&
+                                    measurementTime.Month == mon &&
+                                    measurementTime.Day == day)
                                 {
-                                    thedaysmeasurements.Add(x2);
+                                    thedaysmeasurements.Add(measurement);
                                 }
 
                             }
@@ -634,14 +634,14 @@ namespace PLS.Data
                         }
                         catch (Exception)
                         {
-                            foreach (var x2 in PLSValues.Local)
+                            foreach (var measurement in PLSValues.Local)
                             {
-                                var x3 = x2.TimeStamp.ConvertUnixToDateTime();
-                                if (x3.Year == year &&
-                                    x3.Month == mon &&
-                                    x3.Day == day)
+                                var measurementTime = measurement.TimeStamp.ConvertUnixToDateTime();
+                                if (measurementTime.Year == year &&
+                                    measurementTime.Month == mon &&
+                                    measurementTime.Day == day)
                                 {
-                                    thedaysmeasurements.Add(x2);
+                                    thedaysmeasurements.Add(measurement);
                                 }
 
                             }
@@ -756,9 +756,9 @@ namespace PLS.Data
             // The daily file name has dashes whatever the culture, for example data2023-04-05.mdf.
             if (Directory.Exists(this.DBinitDailyPath))
             {
-                string day2 = date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture).Replace("/", "-");
-                day2 = day2.Replace('.', '-');
-                string expecteddatafile = Path.Combine(this.DBinitDailyPath, "data" + day2 + ".mdf");
+                string fileDay = date.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture).Replace("/", "-");
+                fileDay = fileDay.Replace('.', '-');
+                string expecteddatafile = Path.Combine(this.DBinitDailyPath, "data" + fileDay + ".mdf");
                 File.Copy(this.DBDummyInstance, expecteddatafile, true);
             }
         }
@@ -880,10 +880,10 @@ namespace PLS.Data
                 foreach (var file in dailyDBFiles)
                 {
                     //C:\\Users\\Public\\Documents\\CalvoMex\\PLS\\DailyDB\\
-                    var expectedFilex = this.DBinitDailyPath + "data" + day + ".mdf";
+                    var expectedDayFile = this.DBinitDailyPath + "data" + day + ".mdf";
 
                     //begin checks
-                    if (file.FullName.ToLower() == expectedFilex.ToLower())
+                    if (file.FullName.ToLower() == expectedDayFile.ToLower())
                     {
                         PLSDataContext dbcontext = new PLSDataContext("ConvertTest", true);
                         
@@ -891,7 +891,7 @@ namespace PLS.Data
                         
                         // A true result starts the update notice and conversion. The notice is
                         // shown only once per run, because the modal flag guards it.
-                        if (CheckTimeStampField(expectedFilex, ""))
+                        if (CheckTimeStampField(expectedDayFile, ""))
                         {
                             if (!modal)
                             {
@@ -919,11 +919,11 @@ namespace PLS.Data
                             // and is not empty.
                             if (Directory.Exists(Path.Combine(Settings.AppFullPath,"DBArchive")) && Directory.GetFiles(Path.Combine(Settings.AppFullPath, "DBArchive")).Count() > 0)
                             {
-                                var directory2 = new DirectoryInfo(Path.Combine(Settings.AppFullPath, "DBArchive"));
-                                var file2 = directory2.GetFiles().OrderBy(x => x.CreationTime).ToList().Last();
+                                var archiveDirectory = new DirectoryInfo(Path.Combine(Settings.AppFullPath, "DBArchive"));
+                                var newestArchiveFile = archiveDirectory.GetFiles().OrderBy(x => x.CreationTime).ToList().Last();
                                 
                                 //test conversions from per daily DB target day.
-                                OpenConnection(expectedFilex, "");
+                                OpenConnection(expectedDayFile, "");
                             }
                         }
                         counter++;
@@ -942,20 +942,20 @@ namespace PLS.Data
                             counter++;
                             continue;
                         }
-                        var name2 = name.Remove(name.IndexOf("data"), "data".Length);
-                        name2 = name2.Substring(0, name2.Length - 4);
-                        DateTime temptime = DateTime.Now;
+                        var datePart = name.Remove(name.IndexOf("data"), "data".Length);
+                        datePart = datePart.Substring(0, datePart.Length - 4);
+                        DateTime fileDate = DateTime.Now;
                         try
                         {
-                            if (name2.Contains('-'))
+                            if (datePart.Contains('-'))
                             {
-                                name2 = name2.Replace('-', '/');
+                                datePart = datePart.Replace('-', '/');
                             }
-                            if (name2.Contains('.'))
+                            if (datePart.Contains('.'))
                             {
-                                name2 = name2.Replace('.', '/');
+                                datePart = datePart.Replace('.', '/');
                             }
-                            temptime = Convert.ToDateTime(name2);
+                            fileDate = Convert.ToDateTime(datePart);
                         }
                         catch (Exception)
                         {
@@ -964,7 +964,7 @@ namespace PLS.Data
                         var nowtime = DateTime.Now;
                         // Files dated in the future are set aside and counted as done. A name that
                         // cannot be parsed keeps DateTime.Now, so it is not set aside here.
-                        if (temptime > DateTime.Now)
+                        if (fileDate > DateTime.Now)
                         {
                             daysArchived.Add(file);
                             counter++;
@@ -1054,14 +1054,14 @@ namespace PLS.Data
                 }
                 foreach (var file in dailyDBFiles)
                 {
-                    var expectedFilex = this.DBinitDailyPath + "data" + day + ".mdf";
+                    var expectedDayFile = this.DBinitDailyPath + "data" + day + ".mdf";
                     try
                     {
-                        if (file.FullName.ToLower() == expectedFilex.ToLower())
+                        if (file.FullName.ToLower() == expectedDayFile.ToLower())
                         {
                             // The daily file is opened through a copy over the main data.mdf,
                             // using the "Database" connection.
-                            File.Copy(expectedFilex, Path.Combine(this.PLSInstanceBasePath, "data.mdf"), true);
+                            File.Copy(expectedDayFile, Path.Combine(this.PLSInstanceBasePath, "data.mdf"), true);
                             PLSDataContext dbcontext = new PLSDataContext("Database");
                             var query = dbcontext.PLSValues;
                             query.Load();
@@ -1125,27 +1125,27 @@ namespace PLS.Data
                                 counter++;
                                 continue;
                             }
-                            var name2 = name.Remove(name.IndexOf("data"), "data".Length);
-                            name2 = name2.Substring(0, name2.Length - 4);
-                            DateTime temptime = DateTime.Now;
+                            var datePart = name.Remove(name.IndexOf("data"), "data".Length);
+                            datePart = datePart.Substring(0, datePart.Length - 4);
+                            DateTime fileDate = DateTime.Now;
                             try
                             {
-                                if (name2.Contains('-'))
+                                if (datePart.Contains('-'))
                                 {
-                                    name2 = name2.Replace('-', '/');
+                                    datePart = datePart.Replace('-', '/');
                                 }
-                                if (name2.Contains('.'))
+                                if (datePart.Contains('.'))
                                 {
-                                    name2 = name2.Replace('.', '/');
+                                    datePart = datePart.Replace('.', '/');
                                 }
-                                temptime = Convert.ToDateTime(name2);
+                                fileDate = Convert.ToDateTime(datePart);
                             }
                             catch (Exception)
                             {
 
                             }
                             var nowtime = DateTime.Now;
-                            if (temptime > DateTime.Now)
+                            if (fileDate > DateTime.Now)
                             {
                                 daysArchived.Add(file);
                                 counter++;
@@ -1166,7 +1166,7 @@ namespace PLS.Data
                         {
                             count++;
                         }
-                        File.Move(expectedFilex, Path.Combine(tempArchivedDBpath, string.Format("daily{0}_{1}.mdf", day, count)));
+                        File.Move(expectedDayFile, Path.Combine(tempArchivedDBpath, string.Format("daily{0}_{1}.mdf", day, count)));
 
                         //Move the tempdata database to archive folder
                         File.Move(Path.Combine(this.PLSInstanceBasePath, "Tempdata.mdf"), Path.Combine(tempArchivedDBpath, string.Format("TempData{0}_{1}.mdf", day, count)));
@@ -1182,8 +1182,7 @@ namespace PLS.Data
                         
                     }
                     // This parses the dash-formatted day under the current culture.
-                    var tempdate = Convert.ToDateTime(day);
-                    if (tempdate.Year <= 2006)
+                    if (Convert.ToDateTime(day).Year <= 2006)
                     {
                         working = false;
                     }
@@ -1377,8 +1376,8 @@ namespace PLS.Data
             mDtfi.ShortDatePattern = "yyyy/MM/dd".Replace("/", "-");
             try
             {
-                this.newone.Reset();
-                this.newone.Start();
+                this.addMeasStopwatch.Reset();
+                this.addMeasStopwatch.Start();
                 if (PLSValues.Local.Count > 0)
                 {
                     // When the list is not empty, only readings dated today by UTC are added to
@@ -1443,7 +1442,7 @@ namespace PLS.Data
                 bool resetTempTable = false;
 
                 //begin rework tempdata.mdf as canidate for daily database
-                if (!this.CurrentlySavingDatabase && !this.CurrentlyRenweingTemp)
+                if (!this.CurrentlySavingDatabase && !this.CurrentlyRenewingTemp)
                 {
 
 
@@ -1463,12 +1462,12 @@ namespace PLS.Data
                         {
                             // The renew flag makes readings that arrive during the reset go to the
                             // pending list.
-                            this.CurrentlyRenweingTemp = true;
+                            this.CurrentlyRenewingTemp = true;
 
                             this.tempData.PLSValues.RemoveRange(this.tempData.PLSValues);
                             this.tempData.PLSVinTrackings.RemoveRange(this.tempData.PLSVinTrackings);
                             resetTempTable = true;
-                            this.CurrentlyRenweingTemp = false;
+                            this.CurrentlyRenewingTemp = false;
 
 
                         }
@@ -1491,7 +1490,7 @@ namespace PLS.Data
                     }
                     //end rework tempdata.mdf as canidate for daily database
                     //add measurement to tempdata after refreshing tempdata
-                    if (this.CurrentlyRenweingTemp)
+                    if (this.CurrentlyRenewingTemp)
                     {
 
                         this.TempsTempMeasurementsToAdd.Add(newmeas);
@@ -1502,10 +1501,10 @@ namespace PLS.Data
                         this.tempData.PLSValues.Local.Add(newmeas);
                         if (this.TempsTempMeasurementsToAdd.Count > 0)
                         {
-                            List<PLSMeasurements> tempTempMeastoaddLIST = new List<PLSMeasurements>();
+                            List<PLSMeasurements> pendingMeasurements = new List<PLSMeasurements>();
                             try
                             {
-                                tempTempMeastoaddLIST.AddRange(this.TempsTempMeasurementsToAdd);
+                                pendingMeasurements.AddRange(this.TempsTempMeasurementsToAdd);
                             }
                             catch (Exception e)
                             {
@@ -1514,17 +1513,17 @@ namespace PLS.Data
 
                             // Pending readings are copied before being added, so the list can be
                             // cleared afterward.
-                            foreach (PLSMeasurements mymeas in tempTempMeastoaddLIST)
+                            foreach (PLSMeasurements pendingMeas in pendingMeasurements)
                             {
-                                this.tempData.PLSValues.Local.Add(mymeas);
+                                this.tempData.PLSValues.Local.Add(pendingMeas);
                             }
                             this.TempsTempMeasurementsToAdd.Clear();
-                            tempTempMeastoaddLIST.Clear();
+                            pendingMeasurements.Clear();
                         }
 
                     }
-                    Console.WriteLine("IT TOOOK +++++++++++++++++++++++++++++++++++ " + this.newone.Elapsed.ToString());
-                    this.newone.Stop();
+                    Console.WriteLine("IT TOOOK +++++++++++++++++++++++++++++++++++ " + this.addMeasStopwatch.Elapsed.ToString());
+                    this.addMeasStopwatch.Stop();
                 }
                 else
                 { 
@@ -1703,7 +1702,7 @@ namespace PLS.Data
             DateTimeFormatInfo mDtfi = new DateTimeFormatInfo();
             mDtfi.ShortDatePattern = "yyyy/MM/dd".Replace("/", "-");
             this.CurrentlySavingDatabase = true;
-            this.Today.Start();
+            this.saveTodayStopwatch.Start();
             try
             {
                 this.tempData.PLSValues.Load();
@@ -1729,8 +1728,8 @@ namespace PLS.Data
                 Console.WriteLine("***************  Problem with tempdata and saving **************");
             }
 
-            Console.WriteLine(" ========================   Today" + this.Today.Elapsed.ToString());
-            this.Today.Stop();
+            Console.WriteLine(" ========================   Today" + this.saveTodayStopwatch.Elapsed.ToString());
+            this.saveTodayStopwatch.Stop();
             this.CurrentlySavingDatabase = false;
         }
 

@@ -25,7 +25,7 @@ namespace PLS.Templates
                // value is compared, not its name).
                bool connected = values[0].ToString() == "Connected" && Equals(values[1], InitializationStatus.Initialized) ? true : false;
 
-               BitmapImage bitmap = Utility.GetDeviceImage((DeviceType)type, connected);
+               BitmapImage bitmap = Utility.GetDeviceImage(type, connected);
 
                // Freezing makes the shared bitmap read-only, so it can be used from any thread.
                bitmap.Freeze();
@@ -39,7 +39,7 @@ namespace PLS.Templates
                {
                   Console.WriteLine("Found Error : Converter device type value was null");
                }
-               BitmapImage bitmap = Utility.GetDeviceImage((DeviceType)DeviceType.Unknown, false);
+               BitmapImage bitmap = Utility.GetDeviceImage(DeviceType.Unknown, false);
 
                bitmap.Freeze();
                return bitmap;
@@ -62,7 +62,7 @@ namespace PLS.Templates
                Console.WriteLine("Error attempting to draw image to the device template" + ex2.ToString());
             }
 
-            BitmapImage bitmap2 = Utility.GetDeviceImage((DeviceType)DeviceType.Unknown, false);
+            BitmapImage bitmap2 = Utility.GetDeviceImage(DeviceType.Unknown, false);
 
             bitmap2.Freeze();
             return bitmap2;

@@ -275,19 +275,19 @@ namespace PLS.Utils
             // An entry is a comma list: type, a second field, window name, then visibility. An
             // entry with fewer than three fields throws here, and a matching entry with only three
             // throws on the write.
-            string[] newSize = settings.GetSetting(string.Format("Control{0}", i), "").Split(',');
-            if (newSize[0] == "DynamicWindow" && newSize[2] == myWindowName)
+            string[] entry = settings.GetSetting(string.Format("Control{0}", i), "").Split(',');
+            if (entry[0] == "DynamicWindow" && entry[2] == myWindowName)
             {
                if (visibility)
                {
-                  newSize[3] = "show";
+                  entry[3] = "show";
                }
                else
                {
-                  newSize[3] = "hide";
+                  entry[3] = "hide";
                }
                // Every matching entry is rewritten, not just the first.
-               settings.SetSettingList(string.Format("Control{0}", i), newSize.ToList());
+               settings.SetSettingList(string.Format("Control{0}", i), entry.ToList());
             }
          }
       }

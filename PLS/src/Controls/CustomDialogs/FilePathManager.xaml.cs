@@ -18,9 +18,9 @@ namespace PLS.Controls.CustomDialogs
         /// <summary>
         /// In-memory list of database paths; it is the source for the rows shown in the grid.
         /// </summary>
-        List<string> dbCounts = new List<string>();
-        List<string> temppaths = new List<string>(); 
-        List<string> toprint = new List<string>();
+        List<string> dbPaths = new List<string>();
+        List<string> savedPaths = new List<string>(); 
+        List<string> pathsToAdd = new List<string>();
         private PLS.ViewModels.MainViewModel ViewModel;
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace PLS.Controls.CustomDialogs
             {
                 if (line.Contains("DatabasePath"))
                 {
-                    dbCounts.Add(line.Split('=').Last());
+                    dbPaths.Add(line.Split('=').Last());
                 }
 
             }
@@ -65,7 +65,7 @@ namespace PLS.Controls.CustomDialogs
             this.gridPaths.Children.Clear();
 
 
-            foreach (var item in dbCounts)
+            foreach (var item in dbPaths)
             {
                 // A path counts as found only if it exists as a directory right now.
                 bool connection_stat = TestConnection(item);
@@ -99,30 +99,30 @@ namespace PLS.Controls.CustomDialogs
         {
 
             StackPanel pnlTextControls = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(5, 5, 5, 5) };
-            TextBox textbox1 = new TextBox();
-            textbox1.Width = 400;
-            textbox1.Height = 40;
-            textbox1.Margin = new Thickness(5, 5, 5, 5);
-            textbox1.Text = item.ToString();
+            TextBox pathTextBox = new TextBox();
+            pathTextBox.Width = 400;
+            pathTextBox.Height = 40;
+            pathTextBox.Margin = new Thickness(5, 5, 5, 5);
+            pathTextBox.Text = item.ToString();
 
             Label lbl = new Label();
             lbl.Content = "ConnectionStatus :";
             lbl.Margin = new Thickness(5, 5, 5, 5);
-            Label label1 = new Label();
+            Label statusLabel = new Label();
 
             if(hasconnection)
             {
-                label1.Content = "DataBase Found";
-                label1.Foreground = System.Windows.Media.Brushes.Green;
+                statusLabel.Content = "DataBase Found";
+                statusLabel.Foreground = System.Windows.Media.Brushes.Green;
             }
             else
             {
-                label1.Content = "DataBase Not Detect";
-                label1.Foreground = System.Windows.Media.Brushes.Red;
+                statusLabel.Content = "DataBase Not Detect";
+                statusLabel.Foreground = System.Windows.Media.Brushes.Red;
             }
 
            
-            label1.Margin = new Thickness(5, 5, 5, 5);
+            statusLabel.Margin = new Thickness(5, 5, 5, 5);
 
             Button btndel = new Button();
             btndel.Content = "-";
@@ -131,9 +131,9 @@ namespace PLS.Controls.CustomDialogs
             btndel.Width = 90;
             btndel.ToolTip = "Removes this path from databases to import";
 
-            pnlTextControls.Children.Add(textbox1);
+            pnlTextControls.Children.Add(pathTextBox);
             pnlTextControls.Children.Add(lbl);
-            pnlTextControls.Children.Add(label1);
+            pnlTextControls.Children.Add(statusLabel);
             pnlTextControls.Children.Add(btndel);
 
 
@@ -143,11 +143,11 @@ namespace PLS.Controls.CustomDialogs
         public StackPanel AddNewStackPanel()
         {
             StackPanel pnlTextControls = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Horizontal, Margin = new Thickness(5, 5, 5, 5) };
-            TextBox textbox1 = new TextBox();
-            textbox1.Width = 400;
-            textbox1.Height = 30;
-            textbox1.Margin = new Thickness(5, 5, 5, 5);
-            textbox1.KeyDown += Keydown;
+            TextBox pathTextBox = new TextBox();
+            pathTextBox.Width = 400;
+            pathTextBox.Height = 30;
+            pathTextBox.Margin = new Thickness(5, 5, 5, 5);
+            pathTextBox.KeyDown += Keydown;
             Button btnbrowse = new Button();
             btnbrowse.Content = "Browse";
             btnbrowse.Margin = new Thickness(5, 5, 5, 5);
@@ -158,7 +158,7 @@ namespace PLS.Controls.CustomDialogs
             btnadd.Click += new RoutedEventHandler(btnAddNewDatabase_Click);
             btnbrowse.ToolTip = "Adds another database path";
 
-            pnlTextControls.Children.Add(textbox1);
+            pnlTextControls.Children.Add(pathTextBox);
             pnlTextControls.Children.Add(btnbrowse);
             pnlTextControls.Children.Add(btnadd);
             return pnlTextControls;
@@ -177,7 +177,7 @@ namespace PLS.Controls.CustomDialogs
                     string path = txt.Text;
                     if (path != null && path != "")
                     {
-                        this.dbCounts.Add(path);
+                        this.dbPaths.Add(path);
                     }
                 }
 
@@ -197,7 +197,7 @@ namespace PLS.Controls.CustomDialogs
             {
                 if (!string.IsNullOrWhiteSpace(Browser.SelectedPath))
                 {
-                    this.dbCounts.Add(Browser.SelectedPath);
+                    this.dbPaths.Add(Browser.SelectedPath);
                 }
             }
             SavePaths();
@@ -211,7 +211,7 @@ namespace PLS.Controls.CustomDialogs
                 string path = txt.Text;
                 if (path != null && path != "")
                 {
-                    this.dbCounts.Add(path);
+                    this.dbPaths.Add(path);
                 }
             }
 
@@ -249,7 +249,7 @@ namespace PLS.Controls.CustomDialogs
             File.Delete(SettingsFilePath);
             File.Move(tempFile, SettingsFilePath);
             RemoveEmptyLines();
-            this.dbCounts.Remove(pathchosentodelete);
+            this.dbPaths.Remove(pathchosentodelete);
             DisplayImportPaths();
 
         }
@@ -273,34 +273,34 @@ namespace PLS.Controls.CustomDialogs
         /// </summary>
         public void SavePaths()
         {
-            temppaths.Clear();
-            toprint.Clear();
+            savedPaths.Clear();
+            pathsToAdd.Clear();
 
             string[] readText = File.ReadAllLines(SettingsFilePath);
             foreach(var line in readText)
             {
                 if(line.Contains("DatabasePath"))
                 {
-                    temppaths.Add(line.Split('=').Last());
+                    savedPaths.Add(line.Split('=').Last());
                 }
                
             }
-            foreach( var tem in dbCounts)
+            foreach( var path in dbPaths)
             {
 
-                if (!temppaths.Contains(tem))
+                if (!savedPaths.Contains(path))
                 {
-                    toprint.Add(tem);
+                    pathsToAdd.Add(path);
                 }
             }
-            foreach (var to in toprint)
+            foreach (var path in pathsToAdd)
             {
                 // Each entry starts on a new line; any blank line this leaves is removed
                 // afterwards.
-                File.AppendAllText(SettingsFilePath, Environment.NewLine + "DatabasePath=" + to);
-                if (!dbCounts.Contains(to))
+                File.AppendAllText(SettingsFilePath, Environment.NewLine + "DatabasePath=" + path);
+                if (!dbPaths.Contains(path))
                 {
-                    dbCounts.Add(to);
+                    dbPaths.Add(path);
                 }
             }
             

@@ -96,11 +96,11 @@ public partial class InputDialog : DXWindow
         }
         else
         {
-            foreach (string intString in Values)
+            foreach (string octet in Values)
             {
                 // int.TryParse accepts a leading sign, so "+1" or "-0" passes the parse and the
                 // range check.
-                if (!int.TryParse(intString, out _))
+                if (!int.TryParse(octet, out _))
                 {
                     isValidIP = false;
                     break;
@@ -108,10 +108,10 @@ public partial class InputDialog : DXWindow
 
                 // The value is parsed a second time here; the TryParse above guarantees this
                 // conversion cannot throw.
-                int intSet = Convert.ToInt32(intString);
+                int octetValue = Convert.ToInt32(octet);
 
                 // Each set can consist of a number within 0 - 255.
-                if (intSet < 0 || intSet > 255)
+                if (octetValue < 0 || octetValue > 255)
                 {
                     isValidIP = false;
                     break;

@@ -81,8 +81,7 @@ namespace PLS.Controls.Summary
                 if (CurrentModel != null)
                 {
                     CurrentDoorTextBox.Text = CurrentModel.DoorDisplayName(CurrentDoorLocation);
-                    var image = CurrentModel.DoorImage(CurrentDoorLocation);
-                    CurrentDoorImage.Source = image;
+                    CurrentDoorImage.Source = CurrentModel.DoorImage(CurrentDoorLocation);
                     // Age falls back to 0 when the location or vehicle is null. A limit of exactly
                     // 0.0 counts as not set, so its label and value are hidden and the value reads
                     // N/A.
@@ -171,8 +170,7 @@ namespace PLS.Controls.Summary
         public double ConvertSpeedUnits(double value, UnitsOfMeasurement_Legacy d)
         {
             var number = (value * 100) / 100;
-            var roundValue = Math.Round(number, 3, MidpointRounding.AwayFromZero);
-            return roundValue;
+            return Math.Round(number, 3, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>

@@ -534,17 +534,17 @@ namespace PLS.Controls.Summary
 
                 for (int j = 0; j < DynamicGridControl.ColumnDefinitions.Count(); j++)
                 {
-                    TextBlock nothing = new TextBlock();
-                    nothing.Text = "       ";
-                    nothing.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
-                    nothing.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
-                    nothing.ToolTip = "(" + rowPos	.ToString() + "," + columnPos.ToString() + ")";
+                    TextBlock dummyBlock = new TextBlock();
+                    dummyBlock.Text = "       ";
+                    dummyBlock.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
+                    dummyBlock.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
+                    dummyBlock.ToolTip = "(" + rowPos	.ToString() + "," + columnPos.ToString() + ")";
 
 
-                    Grid.SetRow(nothing, i);
-                    Grid.SetColumn(nothing, j);
+                    Grid.SetRow(dummyBlock, i);
+                    Grid.SetColumn(dummyBlock, j);
 
-                    DynamicGridControl.Children.Add(nothing);
+                    DynamicGridControl.Children.Add(dummyBlock);
                     columnPos += 1;
 
 
@@ -632,8 +632,8 @@ namespace PLS.Controls.Summary
             try
             {
                 var toBeRemoved = new List<IExtensibleUI>();
-                var query = (System.Windows.Application.Current.MainWindow as MainWindow)?.DataContext as MainViewModel;
-                var measurementQueryables = query?.MeasurementQueryables;
+                var mainViewModel = (System.Windows.Application.Current.MainWindow as MainWindow)?.DataContext as MainViewModel;
+                var measurementQueryables = mainViewModel?.MeasurementQueryables;
                 if (measurementQueryables != null)
                 {
                     foreach (var obj in measurementQueryables)
@@ -653,19 +653,18 @@ namespace PLS.Controls.Summary
             {
                 // Fallback cleanup looks only at the first child of the inner grid.
                 Console.WriteLine(ex.ToString());
-                Grid ABC = (Grid)DynamicGrid.Children[0];
-                if (ABC.Children[0].GetType() == typeof(GlobalPieControl))
+                Grid innerGrid = (Grid)DynamicGrid.Children[0];
+                if (innerGrid.Children[0].GetType() == typeof(GlobalPieControl))
                 {
-                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove(ABC.Children[0] as IExtensibleUI);
+                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove(innerGrid.Children[0] as IExtensibleUI);
                 }
-                if (ABC.Children[0].GetType() == typeof(HistogramControl))
+                if (innerGrid.Children[0].GetType() == typeof(HistogramControl))
                 {
-                    HistogramControl temp = (HistogramControl)ABC.Children[0];
-                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove(temp);
+                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove((HistogramControl)innerGrid.Children[0]);
                 }
-                if (ABC.Children[0].GetType() == typeof(TrendLineControl))
+                if (innerGrid.Children[0].GetType() == typeof(TrendLineControl))
                 {
-                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove(ABC.Children[0] as IExtensibleUI);
+                    ((MainViewModel)((MainWindow)(System.Windows.Application.Current.MainWindow)).DataContext).MeasurementQueryables.Remove(innerGrid.Children[0] as IExtensibleUI);
 
                 }
 

@@ -56,7 +56,7 @@ namespace PLS.Controls.Summary
             // Both subscriptions are removed in Deregister when ClearUI is raised, so the control
             // does not keep receiving view model changes.
             var mvm = DataContext as MainViewModel; mvm.PropertyChanged += DeviceConnectionChanged;
-            var mvm1 = DataContext as MainViewModel; mvm1.ClearUI += Deregister;
+            mvm.ClearUI += Deregister;
         }
         #region TO CLEAN PROPERTY
         /// <summary>
@@ -65,7 +65,7 @@ namespace PLS.Controls.Summary
         public void Deregister(object sender, EventArgs e)
         {
             var mvm = DataContext as MainViewModel; mvm.PropertyChanged -= DeviceConnectionChanged;
-            var mvm1 = DataContext as MainViewModel; mvm1.ClearUI -= Deregister;
+            mvm.ClearUI -= Deregister;
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace PLS.Controls.Summary
             }
             else
             {
-                starButton_Clicked();
+                startButton_Clicked();
             }
         }
 
@@ -402,11 +402,11 @@ namespace PLS.Controls.Summary
             previousFakeMeasurement = null;
             currentFakeMeasurement = null;
             // Ends the session on every connected device, not only the one that received readings.
-            foreach (EZSimpleDevice devices in (DataContext as MainViewModel).PLSConnect.DevicesConnected)
+            foreach (EZSimpleDevice device in (DataContext as MainViewModel).PLSConnect.DevicesConnected)
             {
-                if (devices != null)
+                if (device != null)
                 {
-                    devices.SessionActive = false;
+                    device.SessionActive = false;
                 }
             }
         }
@@ -495,7 +495,7 @@ namespace PLS.Controls.Summary
         }
 
 
-        private void starButton_Clicked()
+        private void startButton_Clicked()
         {
             System.Collections.ObjectModel.ObservableCollection<EZSimpleDevice> devices = (DataContext as MainViewModel).PLSConnect.DevicesConnected;
 

@@ -122,10 +122,10 @@ namespace PLS.Controls.Summary
                     // recent-vehicle control is present.
                     VM.ImportFromImport(VinTextBox.Text);
                 }
-                Random r2 = new Random();
-                int c2 = r2.Next(1000000000, 1999999999);
+                Random random = new Random();
+                int vinDigits = random.Next(1000000000, 1999999999);
                 // Here the padding applies only to the ten-digit number, so no zeros are added.
-                VinTextBox.Text = "1NG1ABC" + c2.ToString().PadLeft(10, '0');
+                VinTextBox.Text = "1NG1ABC" + vinDigits.ToString().PadLeft(10, '0');
                 VM.barcode = true;
 
                 // The model is taken from the first connected device, if there is one.

@@ -39,8 +39,7 @@ namespace PLS.Controls.Summary
             // The main window's view model owns the measurement collection, so this control
             // subscribes to it here and unsubscribes in Deregister when ClearUI is raised.
             InitializeComponent();
-            var mw = (MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext;
-            mw.PLSValues.CollectionChanged += OnCollectionChanged;
+            ((MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext).PLSValues.CollectionChanged += OnCollectionChanged;
             ((MainViewModel)DataContext).ClearUI += Deregister;
             if (Range == 0)
             {
@@ -57,8 +56,7 @@ namespace PLS.Controls.Summary
         /// </summary>
         public void Deregister(object sender, EventArgs e)
         {
-            var mw = (MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext;
-            mw.PLSValues.CollectionChanged -= OnCollectionChanged;
+            ((MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext).PLSValues.CollectionChanged -= OnCollectionChanged;
             ((MainViewModel)DataContext).ClearUI -= Deregister;
         }
 
@@ -145,8 +143,8 @@ namespace PLS.Controls.Summary
 
                 // Each variable keeps the first non-null door reading found across the devices,
                 // taken in device list order.
-                Measurement rmeas = null;
                 Measurement lmeas = null;
+                Measurement rmeas = null;
                 //Make sure we check through every device to make sure we are getting the most recent measurement.
                 foreach (CalvoMex.EZAnything.EZSimpleDevice tb in deviceList)
                 {
@@ -159,21 +157,21 @@ namespace PLS.Controls.Summary
                         var m = tb.CurVehicleMeasurements.Where(x => x.Location.Door == DoorLocation.LeftFront).LastOrDefault();
                         var n = tb.CurVehicleMeasurements.Where(x => x.Location.Door == DoorLocation.RightFront).LastOrDefault();
 
-                        if (rmeas == null)
-                        {
-                            rmeas = m;
-                        }
-
                         if (lmeas == null)
                         {
-                            lmeas = n;
+                            lmeas = m;
+                        }
+
+                        if (rmeas == null)
+                        {
+                            rmeas = n;
                         }
 
                     }
                 }
 
                 //We do not have both front doors that we need to graph so let the user know by hiding the graph
-                if (rmeas == null || lmeas == null)
+                if (lmeas == null || rmeas == null)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
@@ -189,7 +187,7 @@ namespace PLS.Controls.Summary
 
                 // A reading that exists but has no verdict yet gets the same notice as a missing
                 // one.
-                if (rmeas.Verdict == Verdict.None || lmeas.Verdict == Verdict.None)
+                if (lmeas.Verdict == Verdict.None || rmeas.Verdict == Verdict.None)
                 {
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                     {
@@ -215,11 +213,11 @@ namespace PLS.Controls.Summary
                     gridBackGauge.Visibility = Visibility.Visible;
                 }));
 
-                var right = GetMeasurementValue(rmeas, ((MainViewModel)DataContext).LHFRSummaryMeasurement);
-                var left = GetMeasurementValue(lmeas, ((MainViewModel)DataContext).RHFRSummaryMeasurement);
+                var left = GetMeasurementValue(lmeas, ((MainViewModel)DataContext).LHFRSummaryMeasurement);
+                var right = GetMeasurementValue(rmeas, ((MainViewModel)DataContext).RHFRSummaryMeasurement);
                 // The needle shows the first value minus the second. For example, 105.0 and 103.5
                 // give 1.5.
-                Difference = MathThoseDoors(right, left);
+                Difference = MathThoseDoors(left, right);
 
                 SetUpGraph();
             }));

@@ -95,7 +95,7 @@ namespace PLS.Controls.Summary
 
                 DataContext.CurrentDynamicWindow = controlName;
 
-                var window = new DemoControls("GlobalWindowPieControl", true)
+                var dialogResult = new DemoControls("GlobalWindowPieControl", true)
                 {
                     Title = controlName,
                     Icon = BitmapFrame.Create(iconUri),
@@ -513,19 +513,19 @@ namespace PLS.Controls.Summary
 
         public void ExportCSV()
         {
-            var saveFileDialog1 = new Microsoft.Win32.SaveFileDialog()
+            var saveFileDialog = new Microsoft.Win32.SaveFileDialog()
             {
                 Title = "Export As...",
                 Filter = "CSV File (*.csv)|*.csv"
             };
-            if (saveFileDialog1.ShowDialog() == true)
+            if (saveFileDialog.ShowDialog() == true)
             {
                 try
                 {
                     // The file is created or truncated. FileShare.Read lets other programs read it
                     // while it is being written. An IOException, for example from a file held open
                     // by another program, shows the error message.
-                    using (StreamWriter sw = new StreamWriter(new FileStream(saveFileDialog1.FileName, FileMode.Create, FileAccess.Write, FileShare.Read)))
+                    using (StreamWriter sw = new StreamWriter(new FileStream(saveFileDialog.FileName, FileMode.Create, FileAccess.Write, FileShare.Read)))
                     {
                         // The "Sep=;" line tells Excel to split the fields on semicolons.
                         sw.WriteLine("Sep=;");

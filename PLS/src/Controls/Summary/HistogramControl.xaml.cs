@@ -98,17 +98,17 @@ namespace PLS.Controls.Summary
             ShowNoActiveModelMessage(vm.CurrentModel == null);
             if (bars <= 0)
             {
-                List<string> sam = new List<string>();
-                List<string> ba = new List<string>();
-                ba.Add(SettingsBaseFilePath);
-                foreach (var s in new CalvoMex.Data.Settings(ba, "GraphSettings").GetSetting("HistogramControl", "100,8,2").Split(','))
+                List<string> settingValues = new List<string>();
+                List<string> settingsPaths = new List<string>();
+                settingsPaths.Add(SettingsBaseFilePath);
+                foreach (var s in new CalvoMex.Data.Settings(settingsPaths, "GraphSettings").GetSetting("HistogramControl", "100,8,2").Split(','))
                 {
-                    sam.Add(s);
+                    settingValues.Add(s);
                 }
-                if (sam.Count > 2)
+                if (settingValues.Count > 2)
                 {
-                    vm.HistogramSamplesNumber = int.Parse(sam[0]);
-                    bars = int.Parse(sam[1]);
+                    vm.HistogramSamplesNumber = int.Parse(settingValues[0]);
+                    bars = int.Parse(settingValues[1]);
                     if (bars == 0)
                     {
                         bars = 1;
@@ -118,14 +118,14 @@ namespace PLS.Controls.Summary
                         // When parsing with the current culture fails, a value written with '.' is
                         // retried with ',' in its place. This covers a settings file written with
                         // a different decimal separator.
-                        vm.HistoInterval = double.Parse(sam[2], System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CurrentCulture);
+                        vm.HistoInterval = double.Parse(settingValues[2], System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CurrentCulture);
                         interval = vm.HistoInterval;
                     }
                     catch (FormatException)
                     {
-                        if (sam[2].Contains("."))
+                        if (settingValues[2].Contains("."))
                         {
-                            string replaced = sam[2].Replace('.', ',');
+                            string replaced = settingValues[2].Replace('.', ',');
                             vm.HistoInterval = double.Parse(replaced);
                             interval = vm.HistoInterval;
                         }
@@ -689,15 +689,15 @@ namespace PLS.Controls.Summary
                 // last bar is its start edge, and Points.Last() of the first bar is its end edge.
                 // These two edges mark where the open-ended outer bars begin.
                 BarSideBySideSeries2D FirstBar = ActualBars.First();
-                SeriesPoint FirstBarLastPoint = FirstBar.Points.First();
-                SeriesPoint FirstBarFirstPoint = FirstBar.Points.Last();
+                SeriesPoint FirstBarFirstPoint = FirstBar.Points.First();
+                SeriesPoint FirstBarLastPoint = FirstBar.Points.Last();
                 // LT and UT here are the first bar's end edge and the last bar's start edge, used
                 // for the crosshair labels. They are not the model tolerances held in this.UT.
-                double LT = FirstBarFirstPoint.NumericalArgument;
+                double LT = FirstBarLastPoint.NumericalArgument;
                 BarSideBySideSeries2D LastBar = ActualBars.Last();
-                SeriesPoint LastBarLastPoint = LastBar.Points.First();
-                SeriesPoint LastBarFirstPoint = LastBar.Points.Last();
-                double UT = LastBarLastPoint.NumericalArgument;
+                SeriesPoint LastBarFirstPoint = LastBar.Points.First();
+                SeriesPoint LastBarLastPoint = LastBar.Points.Last();
+                double UT = LastBarFirstPoint.NumericalArgument;
                 string fieldname = mainVM.CurrentDoorLowestClosedValueFieldName;
                 string valuefieldname= mainVM.CurrentDoorValueFieldName;
                 if (update == false || first)
@@ -711,18 +711,18 @@ namespace PLS.Controls.Summary
                     }
                     MaxPossibleUnit = 0;
                     MinPossibleUnit = 0;
-                    double UT2 = this.UT + (bars * (interval));
-                    MaxPossibleUnit = UT2;
-                    double LT2 = this.UT - (bars * (interval));
-                    MinPossibleUnit = LT2;
+                    double maxX = this.UT + (bars * (interval));
+                    MaxPossibleUnit = maxX;
+                    double minX = this.UT - (bars * (interval));
+                    MinPossibleUnit = minX;
                     App.Current.Dispatcher.Invoke(() =>
                     {
                         xyDiagram2D.ActualAxisX.ActualVisualRange.SetAuto();
                         xyDiagram2D.ActualAxisX.ActualWholeRange.SetAuto();
-                        xyDiagram2D.ActualAxisX.ActualVisualRange.MinValue = LT2;
-                        xyDiagram2D.ActualAxisX.ActualVisualRange.MaxValue = UT2;
-                        xyDiagram2D.ActualAxisX.ActualWholeRange.MinValue = LT2;
-                        xyDiagram2D.ActualAxisX.ActualWholeRange.MaxValue = UT2;
+                        xyDiagram2D.ActualAxisX.ActualVisualRange.MinValue = minX;
+                        xyDiagram2D.ActualAxisX.ActualVisualRange.MaxValue = maxX;
+                        xyDiagram2D.ActualAxisX.ActualWholeRange.MinValue = minX;
+                        xyDiagram2D.ActualAxisX.ActualWholeRange.MaxValue = maxX;
                     });
                 }
                 if (update == false || first)
@@ -730,39 +730,39 @@ namespace PLS.Controls.Summary
                     foreach (PLSMeasurements p in mainVM.LastN_PLSValues_Histogram)
                     {
                         double val = p.RawAverageValue;
-                        double rad = (double)p.Radius;
+                        double rad = p.Radius;
                         MeasurementType type = mainVM.ConvertToMeasurementType((PLSMeasurementType)p.PLSMeasurementType);
                         double valuetouse = mainVM.ConvertToUnit(val, type, rad);
                         // A value above the start of the last bar is counted in the last bar, so
                         // that bar collects everything at or above it.
-                        if (valuetouse > LastBarLastPoint.NumericalArgument)
+                        if (valuetouse > LastBarFirstPoint.NumericalArgument)
                         {
                             // A point created with only an argument has no finite count yet, so
                             // the first hit sets the count to 1 instead of adding to it.
-                            if (HasValue(Convert.ToDouble(LastBarLastPoint.Value)))
+                            if (HasValue(Convert.ToDouble(LastBarFirstPoint.Value)))
                             {
-                                LastBarLastPoint.Value += 1;
+                                LastBarFirstPoint.Value += 1;
                             }
                             else
                             {
-                                LastBarLastPoint.Value = 1;
+                                LastBarFirstPoint.Value = 1;
 
                             }
                             incomingcount++;
-                            LastBar.CrosshairLabelPattern = "{V} Samples at or higher then " + Math.Round(LastBarLastPoint.NumericalArgument, 3).ToString();
+                            LastBar.CrosshairLabelPattern = "{V} Samples at or higher then " + Math.Round(LastBarFirstPoint.NumericalArgument, 3).ToString();
                         }
-                        else if (valuetouse < FirstBarFirstPoint.NumericalArgument)
+                        else if (valuetouse < FirstBarLastPoint.NumericalArgument)
                         {
-                            if (HasValue(Convert.ToDouble(FirstBarLastPoint.Value)))
+                            if (HasValue(Convert.ToDouble(FirstBarFirstPoint.Value)))
                             {
-                                FirstBarLastPoint.Value += 1;
+                                FirstBarFirstPoint.Value += 1;
                             }
                             else
                             {
-                                FirstBarLastPoint.Value = 1;
+                                FirstBarFirstPoint.Value = 1;
                             }
                             incomingcount++;
-                            FirstBar.CrosshairLabelPattern = "{V} Samples at or lower then " + Math.Round(FirstBarLastPoint.NumericalArgument, 3).ToString();
+                            FirstBar.CrosshairLabelPattern = "{V} Samples at or lower then " + Math.Round(FirstBarFirstPoint.NumericalArgument, 3).ToString();
                         }
                         else
                         {
@@ -889,27 +889,27 @@ namespace PLS.Controls.Summary
                             {
                                 valuetouse = device.Measurements.Last().RawValue;
                             }
-                            if (valuetouse > LastBarLastPoint.NumericalArgument)
+                            if (valuetouse > LastBarFirstPoint.NumericalArgument)
                             {
-                                if (HasValue(Convert.ToDouble(LastBarLastPoint.Value)))
+                                if (HasValue(Convert.ToDouble(LastBarFirstPoint.Value)))
                                 {
-                                    LastBarLastPoint.Value += 1;
+                                    LastBarFirstPoint.Value += 1;
                                 }
                                 else
                                 {
-                                    LastBarLastPoint.Value = 1;
+                                    LastBarFirstPoint.Value = 1;
                                 }
                                 incomingcount++;
                             }
-                            else if (valuetouse < FirstBarFirstPoint.NumericalArgument)
+                            else if (valuetouse < FirstBarLastPoint.NumericalArgument)
                             {
-                                if (HasValue(Convert.ToDouble(FirstBarLastPoint.Value)))
+                                if (HasValue(Convert.ToDouble(FirstBarFirstPoint.Value)))
                                 {
-                                    FirstBarLastPoint.Value += 1;
+                                    FirstBarFirstPoint.Value += 1;
                                 }
                                 else
                                 {
-                                    FirstBarLastPoint.Value = 1;
+                                    FirstBarFirstPoint.Value = 1;
                                 }
                                 incomingcount++;
                             }
@@ -997,24 +997,24 @@ namespace PLS.Controls.Summary
                                 {
                                     valuetouse = SessionToRemove.RawValue;
                                 }
-                                if (valuetouse > LastBarLastPoint.NumericalArgument)
+                                if (valuetouse > LastBarFirstPoint.NumericalArgument)
                                 {
 
-                                    if (HasValue(Convert.ToDouble(LastBarLastPoint.Value)))
+                                    if (HasValue(Convert.ToDouble(LastBarFirstPoint.Value)))
                                     {
                                         // Decrements only when the count is finite. A bar that
                                         // never got a count is left alone.
-                                        LastBarLastPoint.Value += -1;
+                                        LastBarFirstPoint.Value += -1;
                                     }
                                     incomingcount--;
                                 }
-                                else if (valuetouse < FirstBarFirstPoint.NumericalArgument)
+                                else if (valuetouse < FirstBarLastPoint.NumericalArgument)
                                 {
 
 
-                                    if (HasValue(Convert.ToDouble(FirstBarLastPoint.Value)))
+                                    if (HasValue(Convert.ToDouble(FirstBarFirstPoint.Value)))
                                     {
-                                        FirstBarLastPoint.Value += -1;
+                                        FirstBarFirstPoint.Value += -1;
                                     }
                                     incomingcount--;
                                 }
@@ -1101,8 +1101,7 @@ namespace PLS.Controls.Summary
                 }
                 else
                 {
-                    var modelToReplace = new BarHolder(mainVM.CurrentModel);
-                    SelectedModel = modelToReplace;
+                    SelectedModel = new BarHolder(mainVM.CurrentModel);
                     AllModels.Add(new BarHolder(mainVM.CurrentModel));
 
                 }
@@ -1309,10 +1308,10 @@ namespace PLS.Controls.Summary
                     ParentWindow.Topmost = false;
 
                 ((PLS.ViewModels.MainViewModel)this.DataContext).CurrentDynamicWindow = controlName;
-                Window w1 = new DemoControls("HistogramControlWindowSettings", true);
-                w1.Title = controlName;
-                w1.WindowState = WindowState.Maximized;
-                w1.ShowDialog();
+                Window newWindow = new DemoControls("HistogramControlWindowSettings", true);
+                newWindow.Title = controlName;
+                newWindow.WindowState = WindowState.Maximized;
+                newWindow.ShowDialog();
 
                 // After the dialog closes, the axis ranges return to automatic.
                 xyDiagram2D.ActualAxisY.ActualVisualRange.SetAuto();
@@ -1378,11 +1377,11 @@ namespace PLS.Controls.Summary
         /// </summary>
         private async void ExportGraphToClipboard()
         {
-            var ct = this.chartControl;
-            DevExpress.Xpf.Core.ThemeManager.SetThemeName(ct, "Office 2013");
+            var chart = this.chartControl;
+            DevExpress.Xpf.Core.ThemeManager.SetThemeName(chart, "Office 2013");
             await Task.Delay(1000);
-            var oldWidth = ct.Width;
-            var oldHeight = ct.Height;
+            var oldWidth = chart.Width;
+            var oldHeight = chart.Height;
             double W = 1000;
             double H = 620;
             var renderTargetBitmap =
@@ -1390,15 +1389,15 @@ namespace PLS.Controls.Summary
             var drawingVisual = new DrawingVisual();
             using (var drawingContext = drawingVisual.RenderOpen())
             {
-                var visualBrush = new VisualBrush(ct);
+                var visualBrush = new VisualBrush(chart);
                 drawingContext.DrawRectangle(visualBrush, null, new Rect(new System.Windows.Point(), new Size(W, H)));
             }
 
             renderTargetBitmap.Render(drawingVisual);
             Clipboard.SetImage(renderTargetBitmap);
-            DevExpress.Xpf.Core.ThemeManager.SetThemeName(ct, "EZ3D");
-            ct.Width = oldWidth;
-            ct.Height = oldHeight;
+            DevExpress.Xpf.Core.ThemeManager.SetThemeName(chart, "EZ3D");
+            chart.Width = oldWidth;
+            chart.Height = oldHeight;
         }
         public void ExportCSV()
         {

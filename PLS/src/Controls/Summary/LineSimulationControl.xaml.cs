@@ -39,8 +39,7 @@ namespace PLS.Controls.Summary
 
       // Reads the view model from the main window, so this control has to be built after that
       // window's DataContext is set.
-      MainViewModel model = (MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext;
-      this.DataContext = model;
+      this.DataContext = (MainViewModel)((MainWindow)Application.Current.MainWindow).DataContext;
       _modelsList = ((MainViewModel)DataContext).Models.ToList();
       this.GenerateNextModel();
     }
@@ -90,10 +89,10 @@ namespace PLS.Controls.Summary
         return;
       }
 
-      MainViewModel model = (MainViewModel)this.DataContext;
+      MainViewModel viewModel = (MainViewModel)this.DataContext;
 
-      if (model?.PLSConnect?.DevicesConnected == null ||
-          !model.PLSConnect.DevicesConnected.Any(device =>
+      if (viewModel?.PLSConnect?.DevicesConnected == null ||
+          !viewModel.PLSConnect.DevicesConnected.Any(device =>
               device.ConnectionStatus == ConnectionStatuses.Connected))
       {
         DXMessageBox.Show("Please connect a device to run the line simulation");
@@ -108,14 +107,13 @@ namespace PLS.Controls.Summary
 
       _sendVinTimer = new Timer();
       // The value is taken as seconds; for example 5 gives an interval of 5000 ms.
-      TimeSpan timer = new TimeSpan(0, 0, timerSeconds);
-      _sendVinTimer.Interval = timer.TotalMilliseconds;
+      _sendVinTimer.Interval = new TimeSpan(0, 0, timerSeconds).TotalMilliseconds;
       // System.Timers.Timer raises Elapsed on a thread-pool thread, not on the UI thread.
       _sendVinTimer.Elapsed += FakeVehicleRun;
 
       btnStart.IsEnabled = false;
       btnStop.IsEnabled = true;
-      model.LineSimulationMode = true;
+      viewModel.LineSimulationMode = true;
       _sendVinTimer.Start();
       _simulationActive = true;
     }

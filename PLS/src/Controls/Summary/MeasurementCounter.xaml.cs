@@ -24,8 +24,7 @@ namespace PLS.Controls.Summary
     {
       InitializeComponent();
       var mainWindow = (MainWindow)Application.Current.MainWindow;
-      MainViewModel viewmodel = (MainViewModel)mainWindow.DataContext;
-      DataContext = viewmodel;
+      DataContext = (MainViewModel)mainWindow.DataContext;
       // The count saved by AddMeasurements carries on from where it stood.
       if (File.Exists(DataContext.SettingsBaseFilePath + "Count.data"))
         this.lblCounter.Content = File.ReadAllText(DataContext.SettingsBaseFilePath + "Count.data");

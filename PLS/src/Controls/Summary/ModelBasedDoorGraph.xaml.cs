@@ -241,16 +241,16 @@ namespace PLS.Controls.Summary
                     // second bar is labelled with the display name plus " Window".
                     foreach (var window in Locations)
                     {
-                        var IsAWINDOWWILLSOONBEATHING = false;
+                        var isWindow = false;
                         // Any label that contains "Window" selects the window counters instead of
                         // the door counters.
-                        if (window.Contains("Window")) { IsAWINDOWWILLSOONBEATHING = true; }
+                        if (window.Contains("Window")) { isWindow = true; }
                         // Each label produces three series in the fixed order in, out, not
                         // measured. ExportCSV reads the series in steps of three and relies on
                         // this order.
-                        BarSideBySideFullStackedSeries2D inband = new BarSideBySideFullStackedSeries2D(); inband.ArgumentScaleType = ScaleType.Qualitative; inband.DisplayName = "In tolerance"; SeriesPoint inpoint = new SeriesPoint(); inpoint.Argument = window; inpoint.Value = GetInValueBasedOnLocation(item, IsAWINDOWWILLSOONBEATHING); inband.Points.Add(inpoint);
-                        BarSideBySideFullStackedSeries2D outband = new BarSideBySideFullStackedSeries2D(); outband.ArgumentScaleType = ScaleType.Qualitative; outband.DisplayName = "Out of tolerance"; SeriesPoint outpoint = new SeriesPoint(); outpoint.Argument = window; outpoint.Value = GetOutValueBasedOnLocation(item, IsAWINDOWWILLSOONBEATHING); outband.Points.Add(outpoint);
-                        BarSideBySideFullStackedSeries2D noband = new BarSideBySideFullStackedSeries2D(); noband.ArgumentScaleType = ScaleType.Qualitative; noband.DisplayName = "Not measured"; SeriesPoint nopoint = new SeriesPoint(); nopoint.Argument = window; nopoint.Value = GetNoValueBasedOnLocation(item, IsAWINDOWWILLSOONBEATHING); noband.Points.Add(nopoint);
+                        BarSideBySideFullStackedSeries2D inband = new BarSideBySideFullStackedSeries2D(); inband.ArgumentScaleType = ScaleType.Qualitative; inband.DisplayName = "In tolerance"; SeriesPoint inpoint = new SeriesPoint(); inpoint.Argument = window; inpoint.Value = GetInValueBasedOnLocation(item, isWindow); inband.Points.Add(inpoint);
+                        BarSideBySideFullStackedSeries2D outband = new BarSideBySideFullStackedSeries2D(); outband.ArgumentScaleType = ScaleType.Qualitative; outband.DisplayName = "Out of tolerance"; SeriesPoint outpoint = new SeriesPoint(); outpoint.Argument = window; outpoint.Value = GetOutValueBasedOnLocation(item, isWindow); outband.Points.Add(outpoint);
+                        BarSideBySideFullStackedSeries2D noband = new BarSideBySideFullStackedSeries2D(); noband.ArgumentScaleType = ScaleType.Qualitative; noband.DisplayName = "Not measured"; SeriesPoint nopoint = new SeriesPoint(); nopoint.Argument = window; nopoint.Value = GetNoValueBasedOnLocation(item, isWindow); noband.Points.Add(nopoint);
 
                         xyDiagram2D.Series.Add(inband);
                         xyDiagram2D.Series.Add(outband);

@@ -174,13 +174,13 @@ namespace PLS.Controls.Summary
                               // The series name ends up as the label of the last point added.
                               DoorSeries.DisplayName = time;
 
-                              var msp = new SeriesPoint
+                              var point = new SeriesPoint
                               {
                                   Argument = time,
                                   Value = measurement.AverageValue
                               };
 
-                              DoorSeries.Points.Add(msp);
+                              DoorSeries.Points.Add(point);
                           }
                       }
                   }

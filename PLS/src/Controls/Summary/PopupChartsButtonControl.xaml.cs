@@ -146,26 +146,26 @@ namespace PLS.Controls.Summary
         {
 
             // see if already open
-            DemoControls controlPanal = null;
-            foreach (Window wind in Application.Current.Windows)
+            DemoControls controlPanel = null;
+            foreach (Window window in Application.Current.Windows)
             {
-                if (wind is DemoControls de)
+                if (window is DemoControls demo)
                 {
                     // The match uses the localized title, which ShowWindow also gives the
                     // window it opens.
-                    if (de.Title == Properties.strings.ControlPanelText)
+                    if (demo.Title == Properties.strings.ControlPanelText)
                     {
-                        controlPanal = de;
+                        controlPanel = demo;
                         break;
                     }
                 }
             }
 
             //maximize the open window since it may be minimized
-            if (controlPanal != null)
+            if (controlPanel != null)
             {
 
-                controlPanal.RestoreFromMinimized();
+                controlPanel.RestoreFromMinimized();
             }
 
         }

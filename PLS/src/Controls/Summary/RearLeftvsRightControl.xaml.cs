@@ -315,17 +315,17 @@ namespace PLS.Controls.Summary
                 }
             };
 
-            var arcted = new DevExpress.Xpf.Gauges.ArcScaleRangeBar()
+            var arcIdeal = new DevExpress.Xpf.Gauges.ArcScaleRangeBar()
             {
                 AnchorValue = 0 - Range,
                 Value = 0 + Range
             };
-            arcted.Options = new DevExpress.Xpf.Gauges.ArcScaleRangeBarOptions()
+            arcIdeal.Options = new DevExpress.Xpf.Gauges.ArcScaleRangeBarOptions()
             {
                 Thickness = 300,
                 Offset = -200
             };
-            arcted.Presentation = new DevExpress.Xpf.Gauges.DefaultArcScaleRangeBarPresentation()
+            arcIdeal.Presentation = new DevExpress.Xpf.Gauges.DefaultArcScaleRangeBarPresentation()
             {
 
                 Fill = new RadialGradientBrush()
@@ -381,7 +381,7 @@ namespace PLS.Controls.Summary
             };
 
             arcscale.RangeBars.Add(arcLT);
-            arcscale.RangeBars.Add(arcted);
+            arcscale.RangeBars.Add(arcIdeal);
             arcscale.RangeBars.Add(arcUT);
         }
 
@@ -420,8 +420,7 @@ namespace PLS.Controls.Summary
         public double MathThoseDoors(double left, double right)
         {
             // Sign follows the left-minus-right order; swapping the arguments mirrors the needle.
-            var ans = left - right;
-            return ans;
+            return left - right;
         }
 
 

@@ -229,9 +229,9 @@ namespace PLS.Controls.Summary
             // index is the button position: a match at index 4 means the fifth button. The
             // snapshot is taken before any shift below, so later matches use the old positions.
             List<string> list = new List<string> { ((MainViewModel)DataContext).VinOneText, ((MainViewModel)DataContext).VinTwoText, ((MainViewModel)DataContext).VinThreeText, ((MainViewModel)DataContext).VinFourText, ((MainViewModel)DataContext).VinFiveText, ((MainViewModel)DataContext).VinSixText, ((MainViewModel)DataContext).VinSevenText, ((MainViewModel)DataContext).VinEightText, ((MainViewModel)DataContext).VinNineText, ((MainViewModel)DataContext).VinTenText, ((MainViewModel)DataContext).VinElevenText, ((MainViewModel)DataContext).VinTwelveText, ((MainViewModel)DataContext).VinThirteenText, ((MainViewModel)DataContext).VinFourteenText, ((MainViewModel)DataContext).VinFifteenText, ((MainViewModel)DataContext).VinSixteenText, ((MainViewModel)DataContext).VinSeventeenText, ((MainViewModel)DataContext).VinEighteenText, ((MainViewModel)DataContext).VinNineteenText, ((MainViewModel)DataContext).VinTwentyText};
-            // alreadyImported is set when the VIN is already shown in a slot. chk is set when
-            // PLSValues holds at least one measurement for the VIN.
-            bool alreadyImported = false, chk = false;
+            // alreadyImported is set when the VIN is already shown in a slot. hasMeasurements is
+            // set when PLSValues holds at least one measurement for the VIN.
+            bool alreadyImported = false, hasMeasurements = false;
 
 
             for (int i = 0; i < list.Count; i++)
@@ -248,14 +248,14 @@ namespace PLS.Controls.Summary
             {
                 if (currentLocation.Vehicle.Vin == m.Vin)
                 {
-                    chk = true;
+                    hasMeasurements = true;
                     break;
                 }
             }
             // New vehicle with stored data: every slot moves down one place and slot one takes the
             // new VIN. The old slot twenty text and data are dropped. Example: the VIN in slot 3
             // moves to slot 4, and the VIN in slot 20 is gone.
-            if (chk && !alreadyImported)
+            if (hasMeasurements && !alreadyImported)
             {
                 ((MainViewModel)DataContext).VinTwentyText = ((MainViewModel)DataContext).VinNineteenText;
                 ((MainViewModel)DataContext).vinTwenty.Clear();
@@ -457,23 +457,23 @@ namespace PLS.Controls.Summary
             }
             else if (!((MainViewModel)DataContext).TurnThisGreenYo)
             {
-                // chk2 records whether the current VIN is shown in any slot. This branch runs only
+                // vinShown records whether the current VIN is shown in any slot. This branch runs only
                 // when TurnThisGreenYo is false, and it resets that flag to false when it ends.
-                bool chk2 = false;
+                bool vinShown = false;
 
                 // Highlights the first slot holding the current VIN.
                 for (int j = 0; j < list.Count; j++)
                 {
                     if (currentLocation.Vehicle.Vin == list[j])
                     {
-                        chk2 = true;
+                        vinShown = true;
                         TurnGreen(j);
                         break;
                     }
                 }
                 // A vehicle that is not in the list clears every highlight, so no stale slot stays
                 // green.
-                if (chk2 == false)
+                if (vinShown == false)
                 {
                     ClearAll();
                 }
@@ -718,87 +718,87 @@ namespace PLS.Controls.Summary
                 MainViewModel viewModel = (MainViewModel)DataContext;
                 // Collects only the slot dictionaries whose slot text is set. Each one must hold
                 // at least one entry, because the loop below calls First on it.
-                List<Dictionary<string, double[]>> List = new List<Dictionary<string, double[]>>();
+                List<Dictionary<string, double[]>> filledSlots = new List<Dictionary<string, double[]>>();
 
                 if (viewModel.VinTwoText != null)
-                    List.Add(viewModel.vinTwo);
+                    filledSlots.Add(viewModel.vinTwo);
 
                 if (viewModel.VinThreeText != null)
-                    List.Add(viewModel.vinThree);
+                    filledSlots.Add(viewModel.vinThree);
 
                 if (viewModel.VinFourText != null)
-                    List.Add(viewModel.vinFour);
+                    filledSlots.Add(viewModel.vinFour);
 
                 if (viewModel.VinFiveText != null)
-                    List.Add(viewModel.vinFive);
+                    filledSlots.Add(viewModel.vinFive);
 
                 if (viewModel.VinSixText != null)
-                    List.Add(viewModel.vinSix);
+                    filledSlots.Add(viewModel.vinSix);
 
                 if (viewModel.VinSevenText != null)
-                    List.Add(viewModel.vinSeven);
+                    filledSlots.Add(viewModel.vinSeven);
 
                 if (viewModel.VinEightText != null)
-                    List.Add(viewModel.vinEight);
+                    filledSlots.Add(viewModel.vinEight);
 
                 if (viewModel.VinNineText != null)
-                    List.Add(viewModel.vinNine);
+                    filledSlots.Add(viewModel.vinNine);
 
                 if (viewModel.VinTenText != null)
-                    List.Add(viewModel.vinTen);
+                    filledSlots.Add(viewModel.vinTen);
 
                 if (viewModel.VinElevenText != null)
-                    List.Add(viewModel.vinEleven);
+                    filledSlots.Add(viewModel.vinEleven);
 
                 if (viewModel.VinTwelveText != null)
-                    List.Add(viewModel.vinTwelve);
+                    filledSlots.Add(viewModel.vinTwelve);
 
                 if (viewModel.VinThirteenText != null)
-                    List.Add(viewModel.vinThirteen);
+                    filledSlots.Add(viewModel.vinThirteen);
 
                 if (viewModel.VinFourteenText != null)
-                    List.Add(viewModel.vinFourteen);
+                    filledSlots.Add(viewModel.vinFourteen);
 
                 if (viewModel.VinFifteenText != null)
-                    List.Add(viewModel.vinFifteen);
+                    filledSlots.Add(viewModel.vinFifteen);
 
                 if (viewModel.VinSixteenText != null)
-                    List.Add(viewModel.vinSixteen);
+                    filledSlots.Add(viewModel.vinSixteen);
 
                 if (viewModel.VinSeventeenText != null)
-                    List.Add(viewModel.vinSeventeen);
+                    filledSlots.Add(viewModel.vinSeventeen);
 
                 if (viewModel.VinEighteenText != null)
-                    List.Add(viewModel.vinEighteen);
+                    filledSlots.Add(viewModel.vinEighteen);
 
                 if (viewModel.VinNineteenText != null)
-                    List.Add(viewModel.vinNineteen);
+                    filledSlots.Add(viewModel.vinNineteen);
 
                 if (viewModel.VinTwentyText != null)
-                    List.Add(viewModel.vinTwenty);
+                    filledSlots.Add(viewModel.vinTwenty);
 
                 // Ten zeros. When a match is found, this array replaces slot one's data.
                 double[] temp = new double[10];
                 // Compares slot one's first value with each older slot's first value at indices 0
                 // through 3 and 5 through 8. Index 4 is not compared. The first match replaces
                 // slot one's value with zeros and ends the loop.
-                for (int i = 0; i < List.Count; i++)
+                for (int i = 0; i < filledSlots.Count; i++)
                 {
-                    if (viewModel.vinOne.First().Value[0] == List[i].First().Value[0])
+                    if (viewModel.vinOne.First().Value[0] == filledSlots[i].First().Value[0])
                     {
-                        if (viewModel.vinOne.First().Value[1] == List[i].First().Value[1])
+                        if (viewModel.vinOne.First().Value[1] == filledSlots[i].First().Value[1])
                         {
-                            if (viewModel.vinOne.First().Value[2] == List[i].First().Value[2])
+                            if (viewModel.vinOne.First().Value[2] == filledSlots[i].First().Value[2])
                             {
-                                if (viewModel.vinOne.First().Value[3] == List[i].First().Value[3])
+                                if (viewModel.vinOne.First().Value[3] == filledSlots[i].First().Value[3])
                                 {
-                                    if (viewModel.vinOne.First().Value[5] == List[i].First().Value[5])
+                                    if (viewModel.vinOne.First().Value[5] == filledSlots[i].First().Value[5])
                                     {
-                                        if (viewModel.vinOne.First().Value[6] == List[i].First().Value[6])
+                                        if (viewModel.vinOne.First().Value[6] == filledSlots[i].First().Value[6])
                                         {
-                                            if (viewModel.vinOne.First().Value[7] == List[i].First().Value[7])
+                                            if (viewModel.vinOne.First().Value[7] == filledSlots[i].First().Value[7])
                                             {
-                                                if (viewModel.vinOne.First().Value[8] == List[i].First().Value[8])
+                                                if (viewModel.vinOne.First().Value[8] == filledSlots[i].First().Value[8])
                                                 {
                                                     viewModel.vinOne[viewModel.vinOne.First().Key] = temp;
                                                     break;

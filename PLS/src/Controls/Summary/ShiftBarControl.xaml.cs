@@ -305,76 +305,76 @@ namespace PLS.Controls.Summary
 
                         string ChartArgument = chartValue.ShiftName + "\r\n" + monthDate + "/" + dayDate;
 
-                        BarSideBySideStackedSeries2D TotalBarValueSeries = new BarSideBySideStackedSeries2D();
-                        TotalBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        TotalBarValueSeries.DisplayName = "Incomplete";
+                        BarSideBySideStackedSeries2D IncompleteBarSeries = new BarSideBySideStackedSeries2D();
+                        IncompleteBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        IncompleteBarSeries.DisplayName = "Incomplete";
                         // StackedGroup set to the shift name makes each shift its own stack beside
                         // the others at the same day.
-                        TotalBarValueSeries.StackedGroup = ShiftName;
-                        TotalBarValueSeries.Brush = Brushes.Gray;
-                        TotalBarValueSeries.LabelsVisibility = true;
-                        TotalBarValueSeries.Label = new SeriesLabel();
-                        TotalBarValueSeries.Label.TextPattern = "{v}";
+                        IncompleteBarSeries.StackedGroup = ShiftName;
+                        IncompleteBarSeries.Brush = Brushes.Gray;
+                        IncompleteBarSeries.LabelsVisibility = true;
+                        IncompleteBarSeries.Label = new SeriesLabel();
+                        IncompleteBarSeries.Label.TextPattern = "{v}";
                         // Legends are hidden per series here and then turned on only for the first
                         // four series, so each state appears once in the legend instead of once
                         // per bar.
-                        TotalBarValueSeries.ShowInLegend = false;
-                        TotalBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        TotalBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartNotFinishedSamplesNumber));
+                        IncompleteBarSeries.ShowInLegend = false;
+                        IncompleteBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        IncompleteBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartNotFinishedSamplesNumber));
                         // All series use the secondary X axis declared in the XAML.
-                        XYDiagram2D.SetSeriesAxisX(TotalBarValueSeries, axisx0);
-                        TotalBarValueSeries.Visible = true;
-                        TotalBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
+                        XYDiagram2D.SetSeriesAxisX(IncompleteBarSeries, axisx0);
+                        IncompleteBarSeries.Visible = true;
+                        IncompleteBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
 
-                        BarSideBySideStackedSeries2D IncreasedBarValueSeries = new BarSideBySideStackedSeries2D();
-                        IncreasedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        IncreasedBarValueSeries.DisplayName = "Within";
-                        IncreasedBarValueSeries.StackedGroup = ShiftName;
-                        IncreasedBarValueSeries.Brush = Brushes.Green;
-                        IncreasedBarValueSeries.LabelsVisibility = true;
-                        IncreasedBarValueSeries.Label = new SeriesLabel();
-                        IncreasedBarValueSeries.Label.TextPattern = "{v}";
-                        IncreasedBarValueSeries.ShowInLegend = false;
-                        IncreasedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        IncreasedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartGoodSamplesNumber));
-                        XYDiagram2D.SetSeriesAxisX(IncreasedBarValueSeries, axisx0);
-                        IncreasedBarValueSeries.Visible = true;
-                        IncreasedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
+                        BarSideBySideStackedSeries2D WithinBarSeries = new BarSideBySideStackedSeries2D();
+                        WithinBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        WithinBarSeries.DisplayName = "Within";
+                        WithinBarSeries.StackedGroup = ShiftName;
+                        WithinBarSeries.Brush = Brushes.Green;
+                        WithinBarSeries.LabelsVisibility = true;
+                        WithinBarSeries.Label = new SeriesLabel();
+                        WithinBarSeries.Label.TextPattern = "{v}";
+                        WithinBarSeries.ShowInLegend = false;
+                        WithinBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        WithinBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartGoodSamplesNumber));
+                        XYDiagram2D.SetSeriesAxisX(WithinBarSeries, axisx0);
+                        WithinBarSeries.Visible = true;
+                        WithinBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
 
-                        BarSideBySideStackedSeries2D UnChangedBarValueSeries = new BarSideBySideStackedSeries2D();
-                        UnChangedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        UnChangedBarValueSeries.DisplayName = "Warning";
-                        UnChangedBarValueSeries.StackedGroup = ShiftName;
-                        UnChangedBarValueSeries.Brush = Brushes.Goldenrod;
-                        UnChangedBarValueSeries.Label = new SeriesLabel();
-                        UnChangedBarValueSeries.LabelsVisibility = true;
-                        UnChangedBarValueSeries.Label.TextPattern = "{v}";
-                        UnChangedBarValueSeries.ShowInLegend = false;
-                        UnChangedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        UnChangedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartWarningSamplesNumber));
-                        XYDiagram2D.SetSeriesAxisX(UnChangedBarValueSeries, axisx0);
-                        UnChangedBarValueSeries.Visible = true;
-                        UnChangedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
+                        BarSideBySideStackedSeries2D WarningBarSeries = new BarSideBySideStackedSeries2D();
+                        WarningBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        WarningBarSeries.DisplayName = "Warning";
+                        WarningBarSeries.StackedGroup = ShiftName;
+                        WarningBarSeries.Brush = Brushes.Goldenrod;
+                        WarningBarSeries.Label = new SeriesLabel();
+                        WarningBarSeries.LabelsVisibility = true;
+                        WarningBarSeries.Label.TextPattern = "{v}";
+                        WarningBarSeries.ShowInLegend = false;
+                        WarningBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        WarningBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartWarningSamplesNumber));
+                        XYDiagram2D.SetSeriesAxisX(WarningBarSeries, axisx0);
+                        WarningBarSeries.Visible = true;
+                        WarningBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
 
-                        BarSideBySideStackedSeries2D DecreadsedBarValueSeries = new BarSideBySideStackedSeries2D();
-                        DecreadsedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        DecreadsedBarValueSeries.DisplayName = "Exceeded";
-                        DecreadsedBarValueSeries.StackedGroup = ShiftName;
-                        DecreadsedBarValueSeries.Brush = Brushes.Red;
-                        DecreadsedBarValueSeries.Label = new SeriesLabel();
-                        DecreadsedBarValueSeries.LabelsVisibility = true;
-                        DecreadsedBarValueSeries.Label.TextPattern = "{v}";
-                        DecreadsedBarValueSeries.ShowInLegend = false;
-                        DecreadsedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        DecreadsedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartOutOfToleranceSamplesNumber));
-                        XYDiagram2D.SetSeriesAxisX(DecreadsedBarValueSeries, axisx0);
-                        DecreadsedBarValueSeries.Visible = true;
-                        DecreadsedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
+                        BarSideBySideStackedSeries2D ExceededBarSeries = new BarSideBySideStackedSeries2D();
+                        ExceededBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        ExceededBarSeries.DisplayName = "Exceeded";
+                        ExceededBarSeries.StackedGroup = ShiftName;
+                        ExceededBarSeries.Brush = Brushes.Red;
+                        ExceededBarSeries.Label = new SeriesLabel();
+                        ExceededBarSeries.LabelsVisibility = true;
+                        ExceededBarSeries.Label.TextPattern = "{v}";
+                        ExceededBarSeries.ShowInLegend = false;
+                        ExceededBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        ExceededBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartOutOfToleranceSamplesNumber));
+                        XYDiagram2D.SetSeriesAxisX(ExceededBarSeries, axisx0);
+                        ExceededBarSeries.Visible = true;
+                        ExceededBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP}";
 
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(TotalBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(IncreasedBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(UnChangedBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(DecreadsedBarValueSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(IncompleteBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(WithinBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(WarningBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(ExceededBarSeries);
                     }
                     ShiftBarChartControl.EndInit();
                 }
@@ -427,86 +427,86 @@ namespace PLS.Controls.Summary
 
                         string ChartArgument = chartValue.ShiftName + "\r\n" + monthDate + "/" + dayDate;
 
-                        BarSideBySideFullStackedSeries2D TotalBarValueSeries = new BarSideBySideFullStackedSeries2D();
-                        TotalBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        TotalBarValueSeries.DisplayName = "Incomplete";
-                        TotalBarValueSeries.StackedGroup = ShiftName;
-                        TotalBarValueSeries.Brush = Brushes.Gray;
-                        TotalBarValueSeries.LabelsVisibility = true;
-                        TotalBarValueSeries.ShowInLegend = false;
-                        TotalBarValueSeries.Model = new BorderlessSimpleBar2DModel();
+                        BarSideBySideFullStackedSeries2D IncompleteBarSeries = new BarSideBySideFullStackedSeries2D();
+                        IncompleteBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        IncompleteBarSeries.DisplayName = "Incomplete";
+                        IncompleteBarSeries.StackedGroup = ShiftName;
+                        IncompleteBarSeries.Brush = Brushes.Gray;
+                        IncompleteBarSeries.LabelsVisibility = true;
+                        IncompleteBarSeries.ShowInLegend = false;
+                        IncompleteBarSeries.Model = new BorderlessSimpleBar2DModel();
                         // Multiplying every segment by the same factor leaves the shares
                         // unchanged. For example, counts 1/3/0/0 become 10/30/0/0 and still show
                         // 25% and 75%.
-                        TotalBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartNotFinishedSamplesNumber*10));
-                        XYDiagram2D.SetSeriesAxisX(TotalBarValueSeries, axisx0);
-                        TotalBarValueSeries.Visible = true;
-                        TotalBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
-                        if (TotalBarValueSeries.Label == null)
+                        IncompleteBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartNotFinishedSamplesNumber*10));
+                        XYDiagram2D.SetSeriesAxisX(IncompleteBarSeries, axisx0);
+                        IncompleteBarSeries.Visible = true;
+                        IncompleteBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
+                        if (IncompleteBarSeries.Label == null)
                         {
-                            TotalBarValueSeries.Label = new SeriesLabel();
+                            IncompleteBarSeries.Label = new SeriesLabel();
                         }
-                        TotalBarValueSeries.Label.TextPattern = "{VP:0%}";
+                        IncompleteBarSeries.Label.TextPattern = "{VP:0%}";
 
-                        BarSideBySideFullStackedSeries2D IncreasedBarValueSeries = new BarSideBySideFullStackedSeries2D();
-                        IncreasedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        IncreasedBarValueSeries.DisplayName = "Within";
-                        IncreasedBarValueSeries.StackedGroup = ShiftName;
-                        IncreasedBarValueSeries.Brush = Brushes.Green;
-                        IncreasedBarValueSeries.LabelsVisibility = true;
-                        IncreasedBarValueSeries.ShowInLegend = false;
-                        IncreasedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        IncreasedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartGoodSamplesNumber*10));
-                        XYDiagram2D.SetSeriesAxisX(IncreasedBarValueSeries, axisx0);
-                        IncreasedBarValueSeries.Visible = true;
-                        IncreasedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
-                        if (IncreasedBarValueSeries.Label == null)
+                        BarSideBySideFullStackedSeries2D WithinBarSeries = new BarSideBySideFullStackedSeries2D();
+                        WithinBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        WithinBarSeries.DisplayName = "Within";
+                        WithinBarSeries.StackedGroup = ShiftName;
+                        WithinBarSeries.Brush = Brushes.Green;
+                        WithinBarSeries.LabelsVisibility = true;
+                        WithinBarSeries.ShowInLegend = false;
+                        WithinBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        WithinBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartGoodSamplesNumber*10));
+                        XYDiagram2D.SetSeriesAxisX(WithinBarSeries, axisx0);
+                        WithinBarSeries.Visible = true;
+                        WithinBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
+                        if (WithinBarSeries.Label == null)
                         {
-                            IncreasedBarValueSeries.Label = new SeriesLabel();
+                            WithinBarSeries.Label = new SeriesLabel();
                         }
-                        IncreasedBarValueSeries.Label.TextPattern = "{VP:0%}";
+                        WithinBarSeries.Label.TextPattern = "{VP:0%}";
 
-                        BarSideBySideFullStackedSeries2D UnChangedBarValueSeries = new BarSideBySideFullStackedSeries2D();
-                        UnChangedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        UnChangedBarValueSeries.DisplayName = "Warning";
-                        UnChangedBarValueSeries.StackedGroup = ShiftName;
-                        UnChangedBarValueSeries.Brush = Brushes.Goldenrod;
-                        UnChangedBarValueSeries.LabelsVisibility = true;
-                        UnChangedBarValueSeries.ShowInLegend = false;
-                        UnChangedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        UnChangedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartWarningSamplesNumber*10));
-                        XYDiagram2D.SetSeriesAxisX(UnChangedBarValueSeries, axisx0);
-                        UnChangedBarValueSeries.Visible = true;
-                        UnChangedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
-                        if (UnChangedBarValueSeries.Label == null)
+                        BarSideBySideFullStackedSeries2D WarningBarSeries = new BarSideBySideFullStackedSeries2D();
+                        WarningBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        WarningBarSeries.DisplayName = "Warning";
+                        WarningBarSeries.StackedGroup = ShiftName;
+                        WarningBarSeries.Brush = Brushes.Goldenrod;
+                        WarningBarSeries.LabelsVisibility = true;
+                        WarningBarSeries.ShowInLegend = false;
+                        WarningBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        WarningBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartWarningSamplesNumber*10));
+                        XYDiagram2D.SetSeriesAxisX(WarningBarSeries, axisx0);
+                        WarningBarSeries.Visible = true;
+                        WarningBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
+                        if (WarningBarSeries.Label == null)
                         {
-                            UnChangedBarValueSeries.Label = new SeriesLabel();
+                            WarningBarSeries.Label = new SeriesLabel();
                         }
-                        UnChangedBarValueSeries.Label.TextPattern = "{VP:0%}";
+                        WarningBarSeries.Label.TextPattern = "{VP:0%}";
 
-                        BarSideBySideFullStackedSeries2D DecreadsedBarValueSeries = new BarSideBySideFullStackedSeries2D();
-                        DecreadsedBarValueSeries.ArgumentScaleType = ScaleType.Qualitative;
-                        DecreadsedBarValueSeries.DisplayName = "Exceeded";
-                        DecreadsedBarValueSeries.StackedGroup = ShiftName;
-                        DecreadsedBarValueSeries.Brush = Brushes.Red;
-                        DecreadsedBarValueSeries.LabelsVisibility = true;
-                        DecreadsedBarValueSeries.ShowInLegend = false;
-                        DecreadsedBarValueSeries.Model = new BorderlessSimpleBar2DModel();
-                        DecreadsedBarValueSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartOutOfToleranceSamplesNumber*10));
-                        XYDiagram2D.SetSeriesAxisX(DecreadsedBarValueSeries, axisx0);
-                        DecreadsedBarValueSeries.Visible = true;
-                        DecreadsedBarValueSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
-                        DecreadsedBarValueSeries.ToolTipSeriesPattern = "{VP:0%";
-                        if (DecreadsedBarValueSeries.Label == null)
+                        BarSideBySideFullStackedSeries2D ExceededBarSeries = new BarSideBySideFullStackedSeries2D();
+                        ExceededBarSeries.ArgumentScaleType = ScaleType.Qualitative;
+                        ExceededBarSeries.DisplayName = "Exceeded";
+                        ExceededBarSeries.StackedGroup = ShiftName;
+                        ExceededBarSeries.Brush = Brushes.Red;
+                        ExceededBarSeries.LabelsVisibility = true;
+                        ExceededBarSeries.ShowInLegend = false;
+                        ExceededBarSeries.Model = new BorderlessSimpleBar2DModel();
+                        ExceededBarSeries.Points.Add(new SeriesPoint(argument, chartValue.ShiftBarChartOutOfToleranceSamplesNumber*10));
+                        XYDiagram2D.SetSeriesAxisX(ExceededBarSeries, axisx0);
+                        ExceededBarSeries.Visible = true;
+                        ExceededBarSeries.CrosshairLabelPattern = "{G} - {S} : {VP:0%}";
+                        ExceededBarSeries.ToolTipSeriesPattern = "{VP:0%";
+                        if (ExceededBarSeries.Label == null)
                         {
-                            DecreadsedBarValueSeries.Label = new SeriesLabel();
+                            ExceededBarSeries.Label = new SeriesLabel();
                         }
-                        DecreadsedBarValueSeries.Label.TextPattern = "{VP:0%}";
+                        ExceededBarSeries.Label.TextPattern = "{VP:0%}";
 
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(TotalBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(IncreasedBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(UnChangedBarValueSeries);
-                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(DecreadsedBarValueSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(IncompleteBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(WithinBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(WarningBarSeries);
+                        (ShiftBarChartControl.Diagram as XYDiagram2D).Series.Add(ExceededBarSeries);
                     }
                     ShiftBarChartControl.EndInit();
                 }
@@ -545,13 +545,13 @@ namespace PLS.Controls.Summary
         }
 
         /// <summary>
-        /// The third argument is the end of the window, even though it is named StartDate. The
-        /// window reaches ShiftDays days back from it.
+        /// The third argument, EndDate, is the end of the window. The window reaches ShiftDays days
+        /// back from it.
         /// </summary>
-        List<PLSMeasurements> GetPLSMeasurementsByDate(List<PLSMeasurements> ListByDate, int ShiftDays, DateTime StartDate)
+        List<PLSMeasurements> GetPLSMeasurementsByDate(List<PLSMeasurements> ListByDate, int ShiftDays, DateTime EndDate)
         {
             var unfilteredMeasurementsList = new List<PLSMeasurements>();  
-            var measurementsList = FilterByDate(ListByDate, ShiftDays, StartDate);
+            var measurementsList = FilterByDate(ListByDate, ShiftDays, EndDate);
 
             return measurementsList;
         }
@@ -591,7 +591,7 @@ namespace PLS.Controls.Summary
         /// </summary>
         List<PLSMeasurements> GetPLSMeasurementsByTime(List<PLSMeasurements> pLSMeasurements, DateTime Date, DateTime fromTime, DateTime toTime, bool toTimeIsNextDay)
         {
-            List<PLSMeasurements> PLSMeasurements = new List<PLSMeasurements>();
+            List<PLSMeasurements> shiftMeasurements = new List<PLSMeasurements>();
             foreach (PLSMeasurements measurement in pLSMeasurements)
             {
                 DateTime measDate = measurement.TimeStamp.ConvertUnixToDateTime();
@@ -603,16 +603,16 @@ namespace PLS.Controls.Summary
                     if (toTimeIsNextDay == true)
                     {
                         if (fromTime.TimeOfDay <= measDate.TimeOfDay)
-                        { PLSMeasurements.Add(measurement); }
+                        { shiftMeasurements.Add(measurement); }
                     }
                     else
                     {
                         // Both bounds are inclusive, so a measurement exactly at a boundary time
                         // between two back-to-back shifts is counted in both.
                         if ((fromTime.TimeOfDay <= measDate.TimeOfDay) && (measDate.TimeOfDay <= toTime.TimeOfDay))
-                        { PLSMeasurements.Add(measurement); }
+                        { shiftMeasurements.Add(measurement); }
                         else if ((fromTime.TimeOfDay >= toTime.TimeOfDay) && (measDate.TimeOfDay <= toTime.TimeOfDay) && (measDate.TimeOfDay <= fromTime.TimeOfDay))
-                        { PLSMeasurements.Add(measurement); }
+                        { shiftMeasurements.Add(measurement); }
                     }
                 }
                 else if (toTimeIsNextDay == true)
@@ -620,20 +620,20 @@ namespace PLS.Controls.Summary
                     // The tail of a midnight-crossing shift is taken from the next calendar day,
                     // up to and including toTime.
                     if ((measDate.Date == Date.Date.AddDays(1)) && (measDate.TimeOfDay <= toTime.TimeOfDay))
-                    { PLSMeasurements.Add(measurement); }
+                    { shiftMeasurements.Add(measurement); }
                 }
             }
-            return PLSMeasurements;
+            return shiftMeasurements;
         }
 
         /// <summary>
-        /// Keeps measurements whose calendar date lies between _StartDate minus _ShiftDays and
-        /// _StartDate, with both ends inclusive. Times of day are ignored.
+        /// Keeps measurements whose calendar date lies between _EndDate minus _ShiftDays and
+        /// _EndDate, with both ends inclusive. Times of day are ignored.
         /// </summary>
-        List<PLSMeasurements> FilterByDate(List<PLSMeasurements> measurementsList, int _ShiftDays, DateTime _StartDate)
+        List<PLSMeasurements> FilterByDate(List<PLSMeasurements> measurementsList, int _ShiftDays, DateTime _EndDate)
         {
-            DateTime EndDate = _StartDate;
-            DateTime StartDate = _StartDate.AddDays(-_ShiftDays);
+            DateTime EndDate = _EndDate;
+            DateTime StartDate = _EndDate.AddDays(-_ShiftDays);
 
             List<PLSMeasurements> filteredMeasurements = new List<PLSMeasurements>();
             foreach (PLSMeasurements measurement in measurementsList)
@@ -1013,9 +1013,9 @@ namespace PLS.Controls.Summary
                 {
                     if (xyDiagram2D.ActualHeight < 300 || xyDiagram2D.ActualWidth < 300)
                     {
-                        foreach (var seri in xyDiagram2D.Series)
+                        foreach (var series in xyDiagram2D.Series)
                         {
-                            seri.LabelsVisibility = false;
+                            series.LabelsVisibility = false;
                         }
                     }
                 }

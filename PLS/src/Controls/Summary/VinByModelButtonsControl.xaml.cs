@@ -103,20 +103,20 @@ namespace PLS.Controls.Summary
             }
             string vinMask = new string(chars);
 
-            int hI = 20;
+            int maskIndex = 20;
             char r = 'a';
 
             for (int i = 0; i < parts.Count()-1; i++)
             {
                 if (parts[i] != "?" && parts[i] != " ") 
                 {
-                    hI = i;
+                    maskIndex = i;
                     string val = parts[i];
-                    int rNum = random.Next(val.Length);
-                    r = val[rNum];
+                    int randomIndex = random.Next(val.Length);
+                    r = val[randomIndex];
 
                     var sb = new StringBuilder(vinMask);
-                    sb[hI] = r;
+                    sb[maskIndex] = r;
                     vinMask = sb.ToString();
                 }
             }

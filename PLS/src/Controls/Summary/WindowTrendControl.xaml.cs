@@ -342,7 +342,7 @@ namespace PLS.Controls.Summary {
                 chartTitle.Foreground = Brushes.White;
 
                 if (mainVM.LastN_PLSValues_WindowTrendLine.Count >= 0) {
-                    string mylable;
+                    string pointLabel;
                     if (!update) {
                         var DownSampled = new List<PLSMeasurements>();
                         // The readings are fetched again here rather than taken from the cached
@@ -380,8 +380,8 @@ namespace PLS.Controls.Summary {
                             // RemovePreviousMeasOfSameVehicle to find points, and it is split on
                             // spaces in ExportCSV. All of these places must produce exactly the
                             // same text.
-                            mylable = "VIN: " + SampleGroup.Item2 + " at " + SampleGroup.Item3.ToString();
-                            windowPointLine.Points.Add(new SeriesPoint(mylable, yValue));
+                            pointLabel = "VIN: " + SampleGroup.Item2 + " at " + SampleGroup.Item3.ToString();
+                            windowPointLine.Points.Add(new SeriesPoint(pointLabel, yValue));
                         }
                     }
                     else {
@@ -389,7 +389,7 @@ namespace PLS.Controls.Summary {
                             // Only the newest reading of each connected device is considered per
                             // call.
                             var _PLSValue = device.Measurements.Last();
-                            mylable = "VIN: " + _PLSValue.Location.Vehicle.Vin + " at " + _PLSValue.TimeStamp.ToString();
+                            pointLabel = "VIN: " + _PLSValue.Location.Vehicle.Vin + " at " + _PLSValue.TimeStamp.ToString();
 
                             // When an earlier closed reading exists for the same location with an
                             // equal or lower value, the new reading is not plotted and only the
@@ -419,7 +419,7 @@ namespace PLS.Controls.Summary {
                                     windowPointLine.Points.RemoveAt(0);
                                     samplesForBigScreen -= DownSampleNumber;
                                 }
-                                windowPointLine.Points.Add(new SeriesPoint(mylable, FoundValue.Item1));
+                                windowPointLine.Points.Add(new SeriesPoint(pointLabel, FoundValue.Item1));
                                 IncomingDownSampledAuto.Clear();
                                 RemovePreviousCommitedOfSameVehicle(_PLSValue);
                             }
@@ -1014,8 +1014,8 @@ namespace PLS.Controls.Summary {
             foreach (var SampleGroup in DownSampledGroup) {
                 var yValue = SampleGroup.Item1;
                 yValue = Math.Round(yValue, 1, MidpointRounding.AwayFromZero);
-                var mylable = "VIN: " + SampleGroup.Item2 + " at " + SampleGroup.Item3.ToString();
-                windowPointLine.Points.Add(new SeriesPoint(mylable, yValue));
+                var pointLabel = "VIN: " + SampleGroup.Item2 + " at " + SampleGroup.Item3.ToString();
+                windowPointLine.Points.Add(new SeriesPoint(pointLabel, yValue));
             }
 
             // Subtracts the raw readings already plotted. For example, 100 - 6 points * 10 = 40.

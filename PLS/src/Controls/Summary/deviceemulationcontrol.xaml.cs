@@ -47,11 +47,11 @@ namespace PLS.Controls.Summary
         /// </summary>
         private void btnSendSessionStart(object sender, RoutedEventArgs e)
         {
-            var model = (MainViewModel) DataContext;
-            if (model == null)
+            var viewModel = (MainViewModel) DataContext;
+            if (viewModel == null)
                 return;
 
-            var pls = model.PLSConnect;
+            var pls = viewModel.PLSConnect;
             if (pls != null)
             {
                 foreach (var dev in pls.DevicesConnected)
@@ -62,18 +62,18 @@ namespace PLS.Controls.Summary
                         // throw here.
                         if (dev.Name == "EZ Speed 1234" || dev.Name.Contains("1234"))
                         {
-                            model.FireSessionStart();
+                            viewModel.FireSessionStart();
                             return;
                         }
 
                         else if (dev.ConnectionStatus == ConnectionStatuses.Attached)
                         {
-                            model.PLSConnect.StartSession();
+                            viewModel.PLSConnect.StartSession();
                         }
 
                         else
                         {
-                            model.FireSessionStart();
+                            viewModel.FireSessionStart();
                         }
                     }
                 }
@@ -86,11 +86,11 @@ namespace PLS.Controls.Summary
         /// </summary>
         private void btnSendSessionEnd(object sender, RoutedEventArgs e)
         {
-            var model = (MainViewModel) DataContext;
-            if (model == null)
+            var viewModel = (MainViewModel) DataContext;
+            if (viewModel == null)
                 return;
 
-            var pls = model.PLSConnect;
+            var pls = viewModel.PLSConnect;
             if (pls != null)
             {
                 foreach (var dev in pls.DevicesConnected)
@@ -102,15 +102,15 @@ namespace PLS.Controls.Summary
                             // Cleared before the event fires so handlers see the session as
                             // already closed.
                             dev.SessionActive = false;
-                            model.FireSessionEnd(this, new SessionEndEventArgs(dev));
+                            viewModel.FireSessionEnd(this, new SessionEndEventArgs(dev));
                         }
                         else if (dev.ConnectionStatus == ConnectionStatuses.Attached)
                         {
-                            model.PLSConnect.EndSession();
+                            viewModel.PLSConnect.EndSession();
                         }
                         else
                         {
-                            model.FireSessionEnd(this, new SessionEndEventArgs(dev));
+                            viewModel.FireSessionEnd(this, new SessionEndEventArgs(dev));
                         }
                     }
                 }
@@ -123,9 +123,9 @@ namespace PLS.Controls.Summary
         /// </summary>
         private void btnClosed(object sender, RoutedEventArgs e)
         {
-            MainViewModel model = (MainViewModel)this.DataContext;
+            MainViewModel viewModel = (MainViewModel)this.DataContext;
             // Only CurrentModel is checked; DataContext and CurrentLocation are assumed set.
-            if (model.CurrentModel == null)
+            if (viewModel.CurrentModel == null)
             {
                 DXMessageBox.Show("No Active Model", "No Model", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
@@ -133,7 +133,7 @@ namespace PLS.Controls.Summary
 
             if (string.IsNullOrEmpty(txtMeas.Text))
             {
-                txtMeas.Text = model.GetRandomValue(model.CurrentModel, model.CurrentLocation.Door).ToString();
+                txtMeas.Text = viewModel.GetRandomValue(viewModel.CurrentModel, viewModel.CurrentLocation.Door).ToString();
             }
             else
             {
@@ -143,14 +143,14 @@ namespace PLS.Controls.Summary
             // Safe to convert here because the text is either a generated number or passed
             // TxtCheckForNum.
             double val = Convert.ToDouble(txtMeas.Text);
-            Measurement meas = model.CreateFakeMeasFromModelDemo(model.CurrentModel, model.CurrentLocation.Vehicle.Vin, val, false);
+            Measurement meas = viewModel.CreateFakeMeasFromModelDemo(viewModel.CurrentModel, viewModel.CurrentLocation.Vehicle.Vin, val, false);
 
             // Determine the appropriate device type for this measurement
             List<DeviceType> compatibleDeviceTypes = GetDeviceTypesForMeasurement(meas.Type);
     
             // First connected device whose type can take this measurement; order in
             // DevicesConnected decides ties.
-            EZSimpleDevice device = model.PLSConnect.DevicesConnected
+            EZSimpleDevice device = viewModel.PLSConnect.DevicesConnected
                 .FirstOrDefault(dev => compatibleDeviceTypes.Contains(dev.Type));
 
             if (device != null)
@@ -160,7 +160,7 @@ namespace PLS.Controls.Summary
                 device.CurSessionMeasurements.Add(meas);
                 device.CurVehicleMeasurements.Add(meas);
                 device.Measurements.Add(meas);
-                model.Connect_OnMeasurement(this, new MeasurementEventArgs(meas, "Add", device));
+                viewModel.Connect_OnMeasurement(this, new MeasurementEventArgs(meas, "Add", device));
             }
             else
             {

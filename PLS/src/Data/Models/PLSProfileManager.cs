@@ -88,7 +88,7 @@ namespace PLS.Data.Models
             // duplicate keys.
             var settings = profile.Definition.Settings.ToDictionary(
                 setting => setting.UniqueKey,
-                setting => (object)setting.Value
+                setting => setting.Value
             );
 
             // Setting key to name. A name that parses as a MeasurementType is treated as an on/off
@@ -168,7 +168,7 @@ namespace PLS.Data.Models
             var returnProfile = new Profile(profile.Name, profile.DeviceType, profile.UniqueID);
             var settings = profile.Definition.Settings.ToDictionary(
                 setting => setting.UniqueKey,
-                setting => (object)setting.Value
+                setting => setting.Value
             );
 
             // Same mapping as SpeedPod plus 600 and 609; the parsing loop below matches

@@ -60,16 +60,16 @@ namespace PLS.Data.Models
         /// </summary>
         private Profile HandleDeviceProfile(DeviceType deviceType, ManagedProfile profile)
         {
-            Profile device = null;
+            Profile result = null;
 
             switch (deviceType)
             {
                 case DeviceType.SpeedPod:
-                    device = HandleSpeedPodProfile(profile);
+                    result = HandleSpeedPodProfile(profile);
                     break;
 
                 case DeviceType.EnergyPod:
-                    device = HandleEnergyPodProfile(profile);
+                    result = HandleEnergyPodProfile(profile);
                     break;
 
                 case DeviceType.CoriolisPod:
@@ -83,7 +83,7 @@ namespace PLS.Data.Models
                     break;
             }
 
-            return device;
+            return result;
         }
 
         /// <summary>
