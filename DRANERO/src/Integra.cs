@@ -191,15 +191,20 @@ namespace DRANERO
                 var ASCII  =   Encoding.ASCII;
                 var bytes  = new Byte[HEADER_LENGTH];
                 var offset =  0;
+                // Read is repeated until count bytes have come; only the end of the stream leaves
+                // a shortfall, which the callers treat as fatal.
+                int ReadFully(Byte[] buffer, int start, int count)
+                {
+                    int total = 0, part;
+                    while (total < count && (part = stream.Read(buffer, start + total, count - total)) > 0)
+                        total += part;
+                    return total;
+                }
                 while (!token.IsCancellationRequested)
                 {
                     var count = HEADER_LENGTH - offset;
                     this.OnLog(Text.Format("Attempting to read {0} byte(s) from stream...", count));
-                    // Read is repeated until the header is complete; only the end of the stream
-                    // leaves a shortfall, which is fatal below.
-                    int read = 0, part;
-                    while (read < count && (part = stream.Read(bytes, offset + read, count - read)) > 0)
-                        read += part;
+                    var read = ReadFully(bytes, offset, count);
                     if (read > 0)
                         this.OnLog(Text.Format("Read {0} byte(s) from stream.", read));
                     offset += read;
@@ -286,12 +291,8 @@ namespace DRANERO
                             throw new Integra.ExpectedException(Text.Format("Could not parse telegram length: \"{0}\" [{1}].", text, hex));
                         }
                         var user_data = new Byte[length - HEADER_LENGTH];
-                        // The user data is read until complete or until the stream ends, so it may
-                        // arrive in several parts.
-                        offset = 0;
-                        while (offset < user_data.Length && (read = stream.Read(user_data, offset, user_data.Length - offset)) > 0)
-                            offset += read;
-                        if (user_data.Length != offset)
+                        // The user data may arrive in several parts.
+                        if (user_data.Length != (offset = ReadFully(user_data, 0, user_data.Length)))
                         {
                             var text = ASCII.GetString(user_data, 0, offset);
                             var hex = BitConverter.ToString(user_data, 0, offset);
