@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
+using System.Xml.Linq;
 
 namespace CalvoMex.Data
 {
@@ -365,7 +366,7 @@ namespace CalvoMex.Data
                 Logger.Log("File " + _settingsFilePath + " does not exist.", LogType.Error);
                 // A new file gets only the ParentWindow line; that line is not added to the
                 // in-memory list, so the first SaveSettings removes it from the file.
-                File.AppendAllText(_settingsFilePath, $"ParentWindow={parentSettingFileName}");
+                File.AppendAllText(_settingsFilePath, fileType == "xml" ? new XElement("Settings", new XElement("ParentWindow", parentSettingFileName)).ToString() : $"ParentWindow={parentSettingFileName}");
                 return;
             }
 
@@ -438,8 +439,12 @@ namespace CalvoMex.Data
                     }
                 }
 
-                // Always writes the name=value text format, even for settings loaded from XML.
-                File.AppendAllLines(_settingsFilePath, _savedSettings.Select(s => s.Name + "=" + s.Value));
+                // An .xml file is written in the Settings element form the constructor reads, any
+                // other in the name=value text format.
+                if (Path.GetExtension(_settingsFilePath) == ".xml")
+                    new XElement("Settings", _savedSettings.Select(s => new XElement(s.Name, s.Value))).Save(_settingsFilePath);
+                else
+                    File.AppendAllLines(_settingsFilePath, _savedSettings.Select(s => s.Name + "=" + s.Value));
             }
             catch (Exception ex)
             {

@@ -32,5 +32,26 @@ namespace PLS.Tests.CalvoMex
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void XmlSettingsFileIsWrittenAsXmlAndReadBack()
+        {
+            string folder = Path.Combine(Settings.AppFullPath, "XmlSettingsTests");
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            var subFolders = new List<string> { "XmlSettingsTests" };
+            try
+            {
+                var settings = new Settings(subFolders, "SettingsTests", "none", "xml");
+                Assert.Equal(7, settings.GetSetting("Doors", 7));
+
+                var reread = new Settings(subFolders, "SettingsTests", "none", "xml");
+                Assert.Equal(7, reread.GetSetting("Doors", 4));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
