@@ -34,6 +34,9 @@ namespace PLS.Tests.Wizard
         {
             ToleranceManager manager = new ToleranceManager();
             CarModelSheet car = AddSedan(manager);
+            // A car added under a tab name the list holds is dropped, and the held one stays selected.
+            manager.AddnewCarToWorkBook(false, "Sedan", "Sedan 2 door");
+            Assert.Same(car, manager.SelectedWorkbook.SelectedCarModel);
             Assert.True(manager.Save());
 
             CarModelSheet read = new CarModelSheet(true, 2, "Sedan", "");

@@ -254,10 +254,10 @@ namespace RendaBex.Core.Tolerance
             CarModelList.AddRange(carmodels);
 
             // Keeps the first model per TabName, so a new car whose tab name is already in the
-            // list is dropped here, yet it still becomes the selection below.
+            // list is dropped here, and the model kept under that tab name is selected.
             List<CarModelSheet> tempcarmodellist = CarModelList.GroupBy(x => x?.TabName).Select(y => y.FirstOrDefault()).ToList();
             CarModelList = (tempcarmodellist.Distinct()).ToList();
-            SelectedCarModel = newcar;
+            SelectedCarModel = CarModelList.First(x => x?.TabName == newcar.TabName);
 
         }
 
