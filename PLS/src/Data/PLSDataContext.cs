@@ -205,6 +205,13 @@ namespace PLS.Data
             {
                 try
                 {
+                    // The database that failed to open is kept in DBArchive before it is
+                    // recreated empty, so its readings are not lost.
+                    if (File.Exists(MigrationFlags.DatabaseFilepath))
+                    {
+                        Directory.CreateDirectory(Path.Combine(this.PLSInstanceBasePath, "DBArchive"));
+                        File.Copy(MigrationFlags.DatabaseFilepath, Path.Combine(this.PLSInstanceBasePath, "DBArchive", "data" + DateTime.Now.ToFileTime().ToString() + ".mdf"));
+                    }
                     this.Database.Delete();
                     MigrationFlags.EmptyDatabase = true;
                     this.Database.Initialize(true);
