@@ -126,6 +126,11 @@ namespace RendaBex.Core.DBSettings
                 // The full set is passed on, and the day's rows are filtered again from it.
                 SaveaDatabaseDay(AllValues, yearmonday, MList);
             }
+            // Each day pass leaves only its day in this database, so every row is written back.
+            PLSValues.RemoveRange(PLSValues);
+            SaveChanges();
+            PLSValues.AddRange(AllValues);
+            SaveChanges();
         }
 
         /// <summary>
