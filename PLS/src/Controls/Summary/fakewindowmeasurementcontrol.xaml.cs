@@ -76,6 +76,13 @@ namespace PLS.Controls.Summary
             meas.WindowDisplacement = windowdisplaceval;
             meas.DoorOpeningSpeed = doorOpeningSpeed;
             meas.Nominal = nominalVal;
+
+            // As from the emulation control, the measurement goes into the device's lists and
+            // then to the view model, which handles it as a device reading.
+            EZSpeed.CurSessionMeasurements.Add(meas);
+            EZSpeed.CurVehicleMeasurements.Add(meas);
+            EZSpeed.Measurements.Add(meas);
+            MainVM.Connect_OnMeasurement(this, new MeasurementEventArgs(meas, "Add", EZSpeed));
         }
 
         /// <summary>
