@@ -466,10 +466,10 @@ namespace PLS.Controls.Summary
         private List<DeviceType> GetDeviceTypesForMeasurement(MeasurementType measurementType)
         {
             // Unmapped measurement types get an empty list, so no device matches and the
-            // measurement is not saved. GAP has no entry here, so EZ Speed gap readings find no
-            // compatible device.
+            // measurement is not saved. EZ Speed gap readings go to an EZ Speed device.
             var measurementToDeviceMapping = new Dictionary<MeasurementType, List<DeviceType>>
             {
+                {MeasurementType.GAP, new List<DeviceType> {DeviceType.EZ_SPEED } },
                 {MeasurementType.GAP_FLUSH, new List<DeviceType> {DeviceType.DR250, DeviceType.DR250IET } },
                 {MeasurementType.GAP_X, new List<DeviceType> {DeviceType.DR250, DeviceType.DR250IET } },
                 {MeasurementType.SPU, new List<DeviceType> {DeviceType.DR250, DeviceType.DR250IET } },
