@@ -551,10 +551,10 @@ namespace PLS.ViewModels
                 // failure in this second parse is not caught.
                 if (toconvert.Contains("."))
                 {
-                    // This parse uses the current culture with default number styles, so on a
-                    // '.'-decimal culture "1.5" becomes "1,5" and may read as a thousands-grouped
-                    // value.
-                    tempnum = Double.Parse(toconvert.Replace('.', ','));
+                    // '.' is read as the decimal point whatever the current culture, so a
+                    // '.'-decimal culture does not read a ',' put in its place as a thousands
+                    // separator.
+                    tempnum = Double.Parse(toconvert, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 
