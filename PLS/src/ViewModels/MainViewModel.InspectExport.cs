@@ -352,7 +352,8 @@ namespace PLS.ViewModels
                     ParameterName = "data",
                     Value = data,
                     DbType = DbType.String,
-                    Size = 100
+                    // -1 sends the whole payload, however many measurements it holds.
+                    Size = -1
                 });
                 command.CommandType = CommandType.StoredProcedure;
                 command.CommandText = "dbo.custom_EZ_Speed";
