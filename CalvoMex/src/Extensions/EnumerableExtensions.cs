@@ -381,14 +381,14 @@ namespace CalvoMex.Extensions
         }
 
         /// <summary>
-        /// Yields a result for each pair predicate accepts. second is read through a single
-        /// enumerator shared across all items of first.
+        /// Yields a result for each pair predicate accepts. second is read again for each item
+        /// of first.
         /// </summary>
         public static IEnumerable<TResult> Zip<TFirst, TSecond, TResult>(this IEnumerable<TFirst> first, IEnumerable<TSecond> second, Func<TFirst, TSecond, bool> predicate, Func<TFirst, TSecond, TResult> resultSelector)
         {
-            using(var enumerator = second.GetEnumerator())
+            foreach(var firstObj in first)
             {
-                foreach(var firstObj in first)
+                using(var enumerator = second.GetEnumerator())
                 {
                     while(enumerator.MoveNext())
                     {
