@@ -17,8 +17,8 @@ namespace CalvoMex.Methods
 			where TMethod : IMethod<TMethod>
 		{ method.Contextualize(action); }
 
-		public static void Do<TMethod, TResult>(this TMethod method, Func<TMethod, TResult> func)
+		public static TResult Do<TMethod, TResult>(this TMethod method, Func<TMethod, TResult> func)
 			where TMethod : IMethod<TMethod>
-		{ method.Contextualize(func); }
+		{ return method.Contextualize(func); }
 	}
 }
