@@ -116,7 +116,7 @@ namespace CalvoMex.Manager
         public static bool Download()
         {
             WebClient webClient = new WebClient();
-            Uri downloadCenteUri = new Uri(@"http://downloadcenter.example/SoftwareUpdates/LatestDLC/LatestDLC.exe");
+            Uri downloadCenteUri = new Uri(@"https://downloadcenter.example/SoftwareUpdates/LatestDLC/LatestDLC.exe");
 
             Directory.CreateDirectory(BASE_DOWNLOAD_PATH);
             try
